@@ -1,0 +1,178 @@
+using UnityEngine;
+
+/// <summary>
+/// Sand layer that is rubbed away by stamping transparent texels into a 32x32 mask and tracks how
+/// much opaque sand is left.
+/// </summary>
+public class CutOutImage : MonoBehaviour
+{
+    int maskSize = 32;
+
+    Texture2D maskTex;
+    public Texture2D stampTex;
+    [SerializeField]
+    private Texture2D mainTex;
+
+    [SerializeField]
+    private Sprite currentSprite;
+
+    Vector3 screenPosition;
+    Vector2 stampDimensions;
+
+    int remaining;
+    Color zeroColor;
+
+    int total;
+
+    public Shader shader;
+
+
+    private bool initialized = false;
+
+    void Start()
+    {
+        zeroColor = Color.black;
+        zeroColor.a = 0;
+
+        // Starts at 32 * 32 = 1024; Initialize subtracts the texels that are already transparent.
+        remaining = maskSize * maskSize;
+
+        Initialize();
+    }
+
+    private float xRatio;
+    private float yRatio;
+
+    void Initialize()
+    {
+        maskTex = new Texture2D(maskSize, maskSize, TextureFormat.ARGB32, false);
+
+        // Integer division truncates the ratio: a 100-wide texture over 32 gives 3, so only
+        // columns 0..93 are sampled.
+        xRatio = mainTex.width / maskTex.width;
+        yRatio = mainTex.height / maskTex.height;
+        Color col;
+        for (int v = 0; v < maskTex.height; v++)
+        {
+            for (int u = 0; u < maskTex.width; u++)
+            {
+                col = mainTex.GetPixel((int)(u * xRatio), (int)(v * yRatio));
+
+                if (col.a == 0)
+                { 
+                    remaining--;
+                }
+
+                maskTex.SetPixel(u, v, col);
+            }
+        }
+
+        maskTex.wrapMode = TextureWrapMode.Clamp;
+        maskTex.Apply();
+
+        stampDimensions = new Vector2(stampTex.width, stampTex.height);
+
+        // total counts only texels that started with alpha above zero, so the percentage ignores
+        // holes already in the sprite.
+        total = remaining;
+
+        // sharedMaterial is shared by every renderer using it, so they all see this mask.
+        GetComponent<Renderer>().sharedMaterial.SetTexture("_MaskTex", maskTex);
+
+        initialized = true;
+    }
+
+	/// <summary>
+	/// Returns how many opaque mask texels this stamp cleared; already cleared texels are not
+	/// counted again.
+	/// </summary>
+	public int CutOutAt( Vector3 worldPos )
+	{
+		var bounds = currentSprite.bounds;
+		// Shifting by the extents maps the sprite's bottom-left to 0 and its top-right to 1, when
+		// the sprite is centred on the transform.
+		worldPos += bounds.extents;
+		var diff = worldPos - transform.position;
+
+		// Example: a 4-unit-wide sprite at x = 0, touched at x = 1, gives (1 + 2) / 4 = 0.75,
+		// which is mask column 24.
+		var point = Vector3.Scale(diff , new Vector3(1f / bounds.size.x , 1f / bounds.size.y , 0f) );
+		Vector3 screenPosition;
+		screenPosition = new Vector3(
+			point.x * maskTex.width ,
+			point.y * maskTex.height , 
+			0);
+
+		// Centres the stamp on the touch. An 8-texel stamp at column 24 starts at column 20.
+		screenPosition.x = screenPosition.x - stampTex.width / 2f;
+		screenPosition.y = screenPosition.y - stampTex.height / 2f;
+
+		// Clips the stamp so it never writes past the right or top edge of the mask.
+		int width = Mathf.Min((int)stampDimensions.x, maskTex.width - (int)screenPosition.x);
+		int height = Mathf.Min((int)stampDimensions.y, maskTex.height - (int)screenPosition.y);
+
+		width = Mathf.Max(width, 0);
+		height = Mathf.Max(height, 0);
+
+		int maskWidth = maskTex.width;
+		int maskHeight = maskTex.height;
+
+		// Stamp rows and columns that fall left of or below the mask are skipped.
+		int minX = -(int)screenPosition.x;
+		int minY = -(int)screenPosition.y;
+
+		if (minX < 0) minX = 0;
+		if (minY < 0) minY = 0;
+
+		minX = Mathf.Min((int)stampDimensions.x, minX);
+		minY = Mathf.Min((int)stampDimensions.y, minY);
+
+		bool stampHasAlpha, externalMaskHasAlpha;
+		int screenPosition_x = (int)screenPosition.x,
+			screenPosition_y = (int)screenPosition.y;
+
+		Color col;
+		var old = remaining;
+
+		for (int v = minY; v < height; v++)
+		{
+			for (int u=minX ; u < width ; u++)
+			{
+				col = stampTex.GetPixel(u, v);
+				stampHasAlpha = col.a > 0;
+				externalMaskHasAlpha = maskTex.GetPixel(screenPosition_x + u, screenPosition_y + v).a > 0;
+		
+				if (stampHasAlpha)
+				{
+					if (externalMaskHasAlpha)
+					{
+						maskTex.SetPixel(screenPosition_x + u, screenPosition_y + v, zeroColor);
+						remaining--;
+					}
+				}
+			}
+		}
+
+		maskTex.Apply();
+
+		if (remaining <= 0)
+		{
+			Debug.Log("Done");
+		}
+		var eraseAmount =  old - remaining;
+
+		return eraseAmount;
+	}
+
+	public float GetRemainingPercentage()
+	{
+		return remaining / (float)total;
+	}
+
+
+    void OnDestroy()
+    {
+        // Clears the mask from the shared material when this object goes.
+        GetComponent<Renderer>().sharedMaterial.SetTexture("_MaskTex", null);
+    }
+}

@@ -1,0 +1,29 @@
+using UnityEngine;
+using DPCommon;
+
+namespace DRATEREX.Town.Holiday
+{
+    public class DeepSeaSmallFish : DeepSeaFish
+    {
+        private Vector2 currentTartgetPosition;
+
+        public void SetTartgetPosition(Vector2 targetPosition)
+        {
+            currentTartgetPosition = targetPosition;
+        }
+
+        /// <summary>
+        /// The target comes only from the group via SetTartgetPosition, never from the boundaries.
+        /// </summary>
+        protected override void GetNewTargetPos()
+        {
+            this.targetPos = currentTartgetPosition;
+        }
+
+        protected override void FishSwim(float delay, float swimSpeed)
+        {
+            // The passed delay and speed are ignored, so Flee is no faster than roaming here.
+            base.FishSwim(Random.Range(0, 1.5f), this.swimSpeed);
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace DRATEREX.Town.Pets
+{
+    /// <summary>
+    /// Empty pets save container.
+    /// </summary>
+    public class TownPetsSaveData
+    {
+        public TownPetsSaveData()
+        {
+
+        }
+    }
+}
