@@ -1,0 +1,17 @@
+using DRATEREX.Town.Core;
+
+namespace DRATEREX.Town.Holiday
+{
+    /// <summary>
+    /// The drift bottle's slot; it takes items only while the bottle is up.
+    /// </summary>
+    public class BeachDriftBottleAreaSlot : ActionAreaAttachSlot
+    {
+        public bool CanItemTriggeState { get; set; } = true;
+
+        public override bool CanItemTriggerArea(ItemDraggable item, bool ignoreActiveStatus = false)
+        {
+            return CanItemTriggeState && base.CanItemTriggerArea(item, ignoreActiveStatus);
+        }
+    }
+}

@@ -1,0 +1,47 @@
+using DRATEREX.Town.Core;
+using SVGImporter;
+using UnityEngine;
+
+namespace DRATEREX.Town.Holiday
+{
+    /// <summary>
+    /// Shake flavours of the pool's machine; None is the machine switched off.
+    /// </summary>
+    public enum ShakeCategory
+    {
+        None,
+        Strawberry,
+        Banana,
+        Blueberry,
+        Kiwi
+    }
+
+    /// <summary>
+    /// A cup the shake machine fills; a filled cup shows the shake topping.
+    /// </summary>
+    public class SwimmingPoolShakeCup : ItemDrinkable
+    {
+        [SerializeField]
+        private SVGRenderer[] shakeRenderers;
+
+        public override void Initialize()
+        {
+            base.Initialize();
+            // A shake cup is only ever filled with a shake.
+            ToggleShake(!IsEmpty);
+        }
+
+        public void FillShake()
+        {
+            ToggleShake(true);
+        }
+
+        private void ToggleShake(bool on)
+        {
+            for (int i = 0; i < shakeRenderers.Length; i++)
+            {
+                shakeRenderers[i].enabled = on;
+            }
+        }
+    }
+}

@@ -1,0 +1,128 @@
+using System;
+using DRATEREX.Town.Core;
+using SVGImporter;
+using UnityEngine;
+
+namespace DRATEREX.Town.Mall
+{
+    public enum ItemPetFaceType
+    {
+        Normal,
+        Happy,
+        Sleeping
+    }
+
+    public enum PetColor
+    {
+        None,
+        White,
+        Black,
+        Brown,
+        Red,
+        Orange,
+        Yellow,
+        Green,
+        Blue,
+        Purple,
+        Pink
+    }
+
+    public enum PetPattern
+    {
+        None,
+        Dots,
+        Stripes,
+        Stars,
+        Hearts
+    }
+
+    /// <summary>
+    /// A pet's look: its main colour, the pattern and the pattern's colour.
+    /// </summary>
+    [Serializable]
+    public class PetVisualSettings
+    {
+        public PetColor Color1;
+        public PetColor Color2;
+        public PetPattern Pattern;
+    }
+
+    /// <summary>
+    /// The paint of each pet colour; None leaves the art untinted.
+    /// </summary>
+    public static class PetVisualManager
+    {
+        public static Color GetPetColor(PetColor color)
+        {
+            switch (color)
+            {
+                case PetColor.White: return new Color(0.97f, 0.96f, 0.93f);
+                case PetColor.Black: return new Color(0.2f, 0.2f, 0.22f);
+                case PetColor.Brown: return new Color(0.55f, 0.36f, 0.2f);
+                case PetColor.Red: return new Color(0.9f, 0.25f, 0.22f);
+                case PetColor.Orange: return new Color(0.97f, 0.58f, 0.2f);
+                case PetColor.Yellow: return new Color(0.98f, 0.85f, 0.3f);
+                case PetColor.Green: return new Color(0.45f, 0.78f, 0.33f);
+                case PetColor.Blue: return new Color(0.3f, 0.6f, 0.92f);
+                case PetColor.Purple: return new Color(0.62f, 0.42f, 0.85f);
+                case PetColor.Pink: return new Color(0.97f, 0.6f, 0.75f);
+                default: return Color.white;
+            }
+        }
+    }
+
+    /// <summary>
+    /// A pet that can be carried around and wears a hat.
+    /// </summary>
+    public class ItemPet : ItemDraggable
+    {
+        [SerializeField]
+        private PetVisual petVisual;
+        [SerializeField]
+        private ActionAreaAttachSlot hatArea;
+
+        public PetVisual PetVisual { get { return petVisual; } }
+        public ActionAreaAttachSlot HatArea { get { return hatArea; } }
+
+        public void SetVisualSettings(PetVisualSettings settings)
+        {
+            petVisual.ApplySettings(settings);
+        }
+    }
+
+    /// <summary>
+    /// The pet's look: face, body colour and the pattern (patternRenderers in PetPattern order).
+    /// </summary>
+    public class PetVisual : FaceVisual
+    {
+        [SerializeField]
+        private SVGRenderer[] bodyRenderers;
+        [SerializeField]
+        private SVGRenderer[] patternRenderers;
+
+        public void SetFace(ItemPetFaceType face, float duration)
+        {
+            ShowFace((int)face, duration);
+        }
+
+        public void ApplySettings(PetVisualSettings settings)
+        {
+            for (int i = 0; i < bodyRenderers.Length; i++)
+            {
+                bodyRenderers[i].color = PetVisualManager.GetPetColor(settings.Color1);
+            }
+            for (int i = 0; i < patternRenderers.Length; i++)
+            {
+                patternRenderers[i].enabled = i == (int)settings.Pattern;
+                patternRenderers[i].color = PetVisualManager.GetPetColor(settings.Color2);
+            }
+        }
+    }
+
+    /// <summary>
+    /// A toy for pets, such as the thermometer a pet holds in its mouth.
+    /// </summary>
+    public class ItemPetToy : ItemDraggable
+    {
+    }
+}
