@@ -143,6 +143,8 @@ namespace DRATEREX.Town.Core
                 return false;
             }
             item.EnterArea(this);
+            SortInArea(item, item.transform.position);
+            ItemDraggableFrontPlan.GetInstance().DeregisterItemDraggable(item);
             item.OnAttachedToArea(this);
             item.OnItemTriggeredArea(this);
             return true;

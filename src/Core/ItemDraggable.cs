@@ -98,7 +98,7 @@ namespace DRATEREX.Town.Core
         {
             return new ItemSaveData
             {
-                UniqueId = base.GetSaveData().UniqueId,
+                UniqueId = UniqueId,
                 DefaultLocationId = defaultLocationId,
                 ItemId = itemId,
                 LocationId = currentArea != null ? currentArea.LocationId : null,

@@ -152,9 +152,20 @@ namespace DRATEREX.Town.Core
         }
 
         // Areas tell their owner through these, since the hooks above are protected.
-        internal void NotifyAttached(ActionAreaAttach area, ItemDraggable item) { OnItemAttachedToOwnedArea(area, item); }
-        internal void NotifyInPosition(ActionAreaAttach area, ItemDraggable item) { OnItemInPositionInOwnedArea(area, item); }
-        internal void NotifyDetached(ActionAreaAttach area, ItemDraggable item) { OnItemDetachedFromOwnedArea(area, item); }
+        internal void NotifyAttached(ActionAreaAttach area, ItemDraggable item)
+        {
+            OnItemAttachedToOwnedArea(area, item);
+        }
+
+        internal void NotifyInPosition(ActionAreaAttach area, ItemDraggable item)
+        {
+            OnItemInPositionInOwnedArea(area, item);
+        }
+
+        internal void NotifyDetached(ActionAreaAttach area, ItemDraggable item)
+        {
+            OnItemDetachedFromOwnedArea(area, item);
+        }
 
         private List<ActionArea> RefreshOwnedAreas()
         {
@@ -207,20 +218,7 @@ namespace DRATEREX.Town.Core
             {
                 orderOffsets[pair.Key] = pair.Value - sortingOrder;
             }
-            sortingLayerValue = LayerValue(layerId);
-        }
-
-        internal static int LayerValue(int layerId)
-        {
-            SortingLayer[] layers = SortingLayer.layers;
-            for (int i = 0; i < layers.Length; i++)
-            {
-                if (layers[i].id == layerId)
-                {
-                    return i;
-                }
-            }
-            return 0;
+            sortingLayerValue = SortingLayer.GetLayerValueFromID(layerId);
         }
 
         /// <summary>

@@ -67,6 +67,7 @@ namespace DRATEREX.Town.Mall
             {
                 jigsawRender.vectorGraphics = jigsawAssets[(int)jigsawType];
             }
+            // A piece locked in its slot takes input again.
             if (isRightPosition)
             {
                 SetRightPositionState(false);

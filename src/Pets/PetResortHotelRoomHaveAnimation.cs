@@ -80,9 +80,7 @@ namespace DRATEREX.Town.Pets
 
             for(int i = 0; i < area.Length; i++)
             {
-                // Runs on both open and close with the same arguments; the result depends on
-                // ToggleArea.
-                area[i].ToggleArea(ObjectState.InActive, true);
+                area[i].ToggleArea(isOpen ? ObjectState.Active : ObjectState.InActive, true);
             }
         }
         #endregion

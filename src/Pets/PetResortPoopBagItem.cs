@@ -68,7 +68,7 @@ namespace DRATEREX.Town.Pets
 
         public override SaveData GetSaveData()
         {
-            PoopBagSaveData saveData = new PoopBagSaveData(base.GetSaveData());
+            PoopBagSaveData saveData = new PoopBagSaveData((ItemSaveData)base.GetSaveData());
             saveData.Packed = Packed;
             return saveData;
         }

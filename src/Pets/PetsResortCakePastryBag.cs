@@ -66,7 +66,7 @@ namespace DRATEREX.Town.Pets
 
         public override SaveData GetSaveData()
         {
-            PastryBagSaveData saveData = new PastryBagSaveData(base.GetSaveData());
+            PastryBagSaveData saveData = new PastryBagSaveData((ItemSaveData)base.GetSaveData());
             saveData.PastryBagIndex = (int)pastryBagType;
             return saveData;
         }

@@ -57,13 +57,6 @@ namespace UnityEngine
 
         public int length { get { return keyList.Count; } }
 
-        public int AddKey(float time, float value)
-        {
-            keyList.Add(new Keyframe(time, value));
-            keyList.Sort((a, b) => a.time.CompareTo(b.time));
-            return keyList.FindIndex(k => k.time == time);
-        }
-
         public float Evaluate(float time)
         {
             if (keyList.Count == 0)
@@ -96,11 +89,6 @@ namespace UnityEngine
         {
             float slope = timeEnd == timeStart ? 0f : (valueEnd - valueStart) / (timeEnd - timeStart);
             return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, slope), new Keyframe(timeEnd, valueEnd, slope, 0f));
-        }
-
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            return new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
         }
     }
 
@@ -232,8 +220,6 @@ namespace UnityEngine
         /// <summary>Plays the default clip whenever the component becomes enabled.</summary>
         public bool playAutomatically { get; set; } = true;
 
-        public WrapMode wrapMode { get; set; }
-
         public AnimationClip clip
         {
             get { return defaultClip; }
@@ -343,7 +329,7 @@ namespace UnityEngine
                     continue;
                 }
                 state.Advance(deltaTime);
-                var mode = state.wrapMode != WrapMode.Default ? state.wrapMode : wrapMode != WrapMode.Default ? wrapMode : state.stateClip.wrapMode;
+                var mode = state.wrapMode != WrapMode.Default ? state.wrapMode : state.stateClip.wrapMode;
                 float length = state.length;
                 if (state.time >= length)
                 {

@@ -89,11 +89,6 @@ namespace UnityEngine
             return (T)EngineLoop.Clone(original, parent, null, null, false);
         }
 
-        public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object
-        {
-            return (T)EngineLoop.Clone(original, parent, null, null, instantiateInWorldSpace);
-        }
-
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
             return (T)EngineLoop.Clone(original, null, position, rotation, true);
@@ -312,14 +307,6 @@ namespace UnityEngine
             components.Add(t);
             transform = t;
             EngineLoop.Register(this);
-        }
-
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (var type in components)
-            {
-                AddComponent(type);
-            }
         }
 
         public Transform transform { get; private set; }

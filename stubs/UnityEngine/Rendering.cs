@@ -147,15 +147,6 @@ namespace UnityEngine
             name = shader != null ? shader.name : "";
         }
 
-        public Material(Material source) : this(source.shader)
-        {
-            name = source.name;
-            foreach (var pair in source.textures)
-            {
-                textures[pair.Key] = pair.Value;
-            }
-        }
-
         public Shader shader { get; set; }
 
         public void SetTexture(string name, Texture value)

@@ -74,6 +74,7 @@ namespace UnityEngine
         {
             if (parent == null)
             {
+                // A destroyed parent counts as none.
                 parent = null;
             }
             if (ReferenceEquals(parent, parentTransform))
