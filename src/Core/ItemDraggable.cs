@@ -21,7 +21,8 @@ namespace DRATEREX.Town.Core
         [SerializeField]
         private bool canDestroy = true;
         /// <summary>
-        /// Where a drop over no area sends the item; when not set, back to the area it came from.
+        /// Where a drop over no area sends the item; when not set, back to the area it came from, else
+        /// to the area it started in (its default location).
         /// </summary>
         [SerializeField]
         private ActionArea fallbackArea;
@@ -188,7 +189,8 @@ namespace DRATEREX.Town.Core
             {
                 return;
             }
-            ActionArea fallback = fallbackArea != null ? fallbackArea : lastArea;
+            ActionArea fallback = fallbackArea != null ? fallbackArea : lastArea != null ? lastArea
+                : string.IsNullOrEmpty(defaultLocationId) ? null : ActionArea.FindByLocationId(defaultLocationId);
             if (fallback != null && fallback != area && (ignoreArea == null || !ignoreArea.Contains(fallback.GetType()))
                 && CanAttachArea(fallback) && fallback.CanItemTriggerArea(this))
             {

@@ -96,20 +96,32 @@ namespace DRATEREX.Town.Core
             HashSet<object> initialized = new HashSet<object>();
             foreach (ActionArea area in FindObjectsOfType<ActionArea>())
             {
-                if (initialized.Add(area)) area.Initialize();
+                if (initialized.Add(area))
+                {
+                    area.Initialize();
+                }
             }
             saveables.AddRange(FindObjectsOfType<SaveableObject>());
             foreach (SaveableObject saveable in saveables)
             {
-                if (initialized.Add(saveable)) saveable.Initialize();
+                if (initialized.Add(saveable))
+                {
+                    saveable.Initialize();
+                }
             }
             foreach (IInitializeable initializeable in FindObjectsOfType<IInitializeable>())
             {
-                if (initialized.Add(initializeable)) initializeable.Initialize();
+                if (initialized.Add(initializeable))
+                {
+                    initializeable.Initialize();
+                }
             }
             foreach (ObjectInitializer initializer in FindObjectsOfType<ObjectInitializer>())
             {
-                if (initialized.Add(initializer)) initializer.Initialize();
+                if (initialized.Add(initializer))
+                {
+                    initializer.Initialize();
+                }
             }
 
             Dictionary<string, SaveData> kept;
