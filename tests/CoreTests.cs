@@ -181,5 +181,127 @@ namespace DRATEREX.Town.Tests
                 Assert.Equal((Vector3.one, Vector3.up, true), (copy.Position, copy.LocalPosition, copy.EffectSaveData));
             }
         }
+        [Fact]
+        public void RefusedDropsAndDropsOverNothingGoToTheFallbackAfterDetaching()
+        {
+            TestScene.SceneManager();
+            var shelf = TestScene.Make<ActionAreaAttach>("Shelf", new Vector3(-4f, 0f), null, 2);
+            var floor = TestScene.Make<ActionAreaAttach>("Floor", new Vector3(0f, -4f), null, 2);
+            var slot = TestScene.Make<ActionAreaAttachSlot>("Slot", new Vector3(4f, 0f), null, 2);
+            TestScene.Make<ItemDraggable>("Taken", new Vector3(4f, 0f), slot.transform, 1);
+            var plate = TestScene.Make<ItemDraggable>("Plate", new Vector3(-4f, 0f), shelf.transform, 1).Set("fallbackArea", floor);
+            TestScene.Make<ActionAreaAttach>("PlateTop", new Vector3(-4f, 0f), plate.transform, 1);
+            var detached = 0;
+            shelf.OnItemDetached += (area, item) => detached += item == plate ? 1 : 0;
+            TestScene.Frames();
+            Assert.Contains(plate, shelf.PossessedObjects);
+
+            TestScene.Drag(new Vector3(-4f, 0f), new Vector3(4f, 0f), release: false);
+            Assert.DoesNotContain(plate, shelf.PossessedObjects);
+            Assert.Equal(1, detached);
+            DPInput.Instance.Release(TestScene.ToScreen(new Vector3(4f, 0f)));
+            TestScene.Run(1f);
+            Assert.Single(slot.PossessedObjects); // the full slot refused it
+            Assert.Same(floor.transform, plate.transform.parent);
+            Assert.Contains(plate, floor.PossessedObjects);
+
+            // Over nothing but its own area: the plate skips its own area and falls back again.
+            var start = plate.transform.position;
+            TestScene.Drag(start, new Vector3(0f, 4f));
+            TestScene.Run(1f);
+            Assert.Same(floor.transform, plate.transform.parent);
+            Assert.True(Vector3.Distance(new Vector3(0f, -3f), plate.transform.position) < 0.01f);
+        }
+
+        [Fact]
+        public void DraggedItemsHoverAreasAndATouchWithoutDragIsATap()
+        {
+            TestScene.SceneManager();
+            var sink = TestScene.Make<ActionAreaAttachHover>("Sink", new Vector3(3f, 0f), null, 2);
+            var gift = TestScene.Make<ItemDraggable>("Gift", Vector3.zero, null, 1);
+            var wrap = TestScene.Go("Wrap", default, gift.transform);
+            gift.EffectManager.Set("wrapObject", wrap);
+            var hovers = 0;
+            sink.OnItemIsHovering += (area, item) => hovers += item == gift ? 1 : 0;
+            TestScene.Frames();
+            gift.EffectManager.SetWrapped(true);
+
+            TestScene.Drag(Vector3.zero, new Vector3(3f, 0f));
+            Assert.True(hovers > 0);
+            Assert.Contains(gift, sink.PossessedObjects);
+            Assert.True(gift.IsWrapped()); // a drag is no tap
+
+            TestScene.Run(1f);
+            TestScene.Tap(gift.transform.position);
+            Assert.False(gift.IsWrapped());
+            Assert.False(wrap.activeSelf);
+        }
+
+        [Fact]
+        public void ToggleObjectSwitchesInputAndVisibilityOfTheObjectItsAreasAndItems()
+        {
+            var box = TestScene.Make<SaveableObject>("Box", Vector3.zero, null, 2);
+            var look = box.gameObject.AddComponent<SpriteRenderer>();
+            var off = TestScene.Go("Off", default, box.transform).AddComponent<SpriteRenderer>();
+            off.enabled = false;
+            var inside = TestScene.Make<ActionAreaAttach>("Inside", Vector3.zero, box.transform, 1);
+            var toy = TestScene.Make<ItemDraggable>("Toy", Vector3.zero, inside.transform, 0.5f);
+            var toyLook = toy.gameObject.AddComponent<SpriteRenderer>();
+            TestScene.SceneManager();
+            TestScene.Frames();
+            Collider2D boxInput = box.GetComponent<Collider2D>(), insideInput = inside.GetComponent<Collider2D>(), toyInput = toy.GetComponent<Collider2D>();
+
+            box.ToggleObject(ObjectState.InActiveAndHiding);
+            Assert.False(boxInput.enabled || insideInput.enabled || toyInput.enabled || look.enabled || toyLook.enabled);
+            box.ToggleObject(ObjectState.Active);
+            Assert.True(boxInput.enabled && insideInput.enabled && toyInput.enabled && look.enabled && toyLook.enabled);
+            Assert.False(off.enabled); // switched off on purpose, it stays off
+            box.ToggleObject(ObjectState.InActive);
+            Assert.False(boxInput.enabled || toyInput.enabled);
+            Assert.True(look.enabled && toyLook.enabled);
+            box.ToggleObject(ObjectState.Disabled);
+            box.ToggleObject(ObjectState.Enabled);
+            Assert.True(boxInput.enabled && toyInput.enabled && look.enabled);
+        }
+
+        [Fact]
+        public void SceneManagerKeepsSaveDataByUniqueIdAcrossASceneReload()
+        {
+            HolidayShipNavigation ship = null;
+            ActionAreaAttach deck = null;
+            ItemDraggable ball = null;
+            EngineLoop.RegisterScene("Forest", () => TestScene.SceneManager());
+            EngineLoop.RegisterScene("Ship", () =>
+            {
+                TestScene.SceneManager();
+                ship = TestScene.Make<HolidayShipNavigation>("Ship").Set("uniqueId", "ship")
+                    .Set("destinationArray", new[] { HolidayScenes.Forest, HolidayScenes.Beach, HolidayScenes.Mountain })
+                    .Set("shipNavigationDisplayerReferences", new GameObject[0]).Set("shipNavigationControllerReferences", new GameObject[0]);
+                var hold = TestScene.Make<ActionAreaAttach>("Hold", new Vector3(-4f, 0f), null, 2);
+                deck = TestScene.Make<ActionAreaAttach>("Deck", new Vector3(4f, 0f), null, 2);
+                ball = TestScene.Make<ItemDraggable>("Ball", new Vector3(-4f, 0f), hold.transform, 1).Set("uniqueId", "ball");
+            });
+            UnityEngine.SceneManagement.SceneManager.LoadScene("Ship");
+            TestScene.Frames();
+            var resolver = ship.Get<HolidayShipDestinationResolver>("resolver");
+            resolver.ControllerLock.Lock(ship);
+            resolver.SetProgress(ship, 0.5f, true);
+            resolver.ControllerLock.Unlock(ship);
+            TestScene.Drag(new Vector3(-4f, 0f), new Vector3(4.5f, 0.5f));
+            TestScene.Run(1f);
+            var oldBall = ball;
+
+            TownLoader.LoadSceneWithId(30000 + (int)HolidayScenes.Forest);
+            TestScene.Frames(2);
+            Assert.Equal("Ship", TownLoader.PreviousSceneName);
+            TownLoader.LoadSceneWithId(TownGameName.MainSceneID);
+            TestScene.Frames(2);
+
+            Assert.NotSame(oldBall, ball);
+            Assert.Same(deck.transform, ball.transform.parent);
+            Assert.True(Vector3.Distance(new Vector3(4.5f, 0.5f), ball.transform.position) < 0.01f);
+            Assert.Equal(0.5f, ship.Get<HolidayShipDestinationResolver>("resolver").CurrnetProgress, 3);
+            Assert.False(TownLoader.IsLoading());
+        }
     }
 }

@@ -4,14 +4,16 @@ using DRATEREX.Town.Core;
 using DRATEREX.Town.Holiday;
 using SVGImporter;
 using UnityEngine;
-using UnityEngine.SceneManagement;
+using Loader = UnityEngine.SceneManagement.SceneManager;
 using Xunit;
+using static DRATEREX.Town.Tests.TestScene;
 
 namespace DRATEREX.Town.Tests
 {
     public class ShipTests
     {
-        private static readonly Vector3 WheelAt = new Vector3(-5, -2), ViewAt = new Vector3(3, 2);
+        private static readonly Vector3 WheelAt = new Vector3(-5, -2), ViewAt = new Vector3(3, 2), ViewL = new Vector3(1.1f, 2), ViewR = new Vector3(4.9f, 2);
+        private static readonly HolidayScenes[] Route = { HolidayScenes.Beach, HolidayScenes.Forest, HolidayScenes.Mountain };
         private HolidayShipNavigation nav;
         private HolidayShipWheel wheel;
         private HolidayShipWindow window;
@@ -21,90 +23,335 @@ namespace DRATEREX.Town.Tests
 
         public ShipTests()
         {
-            TestScene.Reset();
+            Reset();
         }
 
+        internal static Vector3 V(float x, float y, float z = 0) { return new Vector3(x, y, z); }
+        private static Vector3 IslandTap(int i) { return V(2 * i - 2, -4); }
         private HolidayShipDestinationResolver R { get { return nav.Get<HolidayShipDestinationResolver>("resolver"); } }
         private float P { get { return R.CurrnetProgress; } }
-        private static Vector3 IslandTap(int i) { return new Vector3(2 * i - 2, -4); }
+        private INavationLockUser Holder { get { return R.ControllerLock.CurrentUser; } }
+        private static string Active { get { return Loader.GetActiveScene().name; } }
 
-        /// <summary>The ship bridge: route Beach, Forest, Mountain, a wheel, a window with island taps and the displays.</summary>
+        // The bridge: route Beach, Forest, Mountain; a wheel, a window with island taps, and the displays.
         private void BuildShip()
         {
-            TestScene.SceneManager();
-            art = TestScene.Go("WheelArt").transform;
-            wheel = TestScene.Make<DPTapChecker>("Wheel", WheelAt, null, 2).gameObject.AddComponent<HolidayShipWheel>();
+            SceneManager();
+            wheel = Make<DPTapChecker>("Wheel", WheelAt, null, 2).gameObject.AddComponent<HolidayShipWheel>();
             wheel.gameObject.AddComponent<DPDrag2D>();
-            wheel.Set("wheelVisuals", new[] { art }).Set("turningFactor", 1f);
-            var view = TestScene.Make<DPRaycastReceiver>("View", ViewAt, null, 4);
+            wheel.Set("wheelVisuals", new[] { art = Go("WheelArt").transform }).Set("turningFactor", 4f);
+            var view = Make<DPRaycastReceiver>("View", ViewAt, null, 4);
             var islands = new HolidayShipIslandCollider[3];
             var marks = new HolidayShipMapMark[3];
-            var refs = new[] { new IslaneReference { Progress = 0 }, new IslaneReference { Progress = 0.5f }, new IslaneReference { Progress = 1 } };
-            var map = TestScene.Make<HolidayShipMap>("Map");
-            var sea = TestScene.Make<HolidayShipSea>("Sea");
-            var adv = TestScene.Make<HolidayShipSeaAdvanced>("Islands");
+            var refs = new IslaneReference[3];
+            var adv = Make<HolidayShipSeaAdvanced>("Islands").transform;
             for (int i = 0; i < 3; i++)
             {
-                var scene = new[] { HolidayScenes.Beach, HolidayScenes.Forest, HolidayScenes.Mountain }[i];
-                islands[i] = new HolidayShipIslandCollider().Set("Scene", scene).Set("TapChecker", TestScene.Make<DPTapChecker>("Tap" + i, IslandTap(i), null, 1));
-                marks[i] = new HolidayShipMapMark { Scene = scene, WayPoint = points[i] = TestScene.Go("Way" + i, new Vector3(i, i * i)).transform };
-                isles[i] = TestScene.Go("Isle" + i, default, adv.transform).transform;
-                refs[i].Point = TestScene.Go("Ref" + i, new Vector3(6 * i, 0), adv.transform).transform;
+                islands[i] = new HolidayShipIslandCollider().Set("Scene", Route[i]).Set("TapChecker", Make<DPTapChecker>("Tap" + i, IslandTap(i), null, 1));
+                marks[i] = new HolidayShipMapMark { Scene = Route[i], WayPoint = points[i] = Go("Way" + i, V(i, i * i)).transform };
+                isles[i] = Go("Isle" + i, default, adv).transform;
+                refs[i] = new IslaneReference { Progress = i / 2f, Point = Go("Ref" + i, V(6 * i, 0), adv).transform };
                 refs[i].Point.localScale = Vector3.one * (i == 1 ? 3 : 1);
-                doors[i] = TestScene.Make<DPTapChecker>("Door" + i, new Vector3(-6 + 2 * i, 3), null, 1).gameObject.AddComponent<HolidayScenePortal>();
-                doors[i].Set("tapChecker", doors[i].GetComponent<DPTapChecker>()).Set("targetSceneID", 30000 + (int)scene).Set("soundName", "Portal")
-                    .Set("animators", new StreetSVGAnimator[0]).Set("effects", new EffectController[0]).Set("animations", new Animation[0]);
+                doors[i] = Portal("Door" + i, V(-6 + 2 * i, 3), 30000 + (int)Route[i]);
             }
             window = view.gameObject.AddComponent<HolidayShipWindow>().Set("touchReceivers", new[] { view }).Set("islands", islands);
-            map.Set("marks", marks).Set("ship", marker = TestScene.Go("Marker").transform);
-            flag = TestScene.Go("Flag", default, sea.transform).transform;
-            cloud = TestScene.Go("Cloud", new Vector3(6, 0), sea.transform).transform;
-            sea.Set("flagPoint", flag).Set("children", new[] { cloud }).Set("leftLimitPoint", TestScene.Go("L", default, sea.transform).transform)
-                .Set("rightLimitPoint", TestScene.Go("R", new Vector3(9, 0), sea.transform).transform);
-            adv.Set("flagPoint", TestScene.Go("AdvFlag", default, adv.transform).transform).Set("references", refs).Set("children", isles);
-            var dash = TestScene.Make<HolidayShipDashboard>("Dash").Set("rotateTransform", dial = TestScene.Go("Dial").transform);
-            var doorManager = TestScene.Make<HolidayShipDoorManager>("Doors").Set("islands", doors);
-            nav = TestScene.Make<HolidayShipNavigation>("Nav").Set("uniqueId", "ship")
-                .Set("destinationArray", new[] { HolidayScenes.Beach, HolidayScenes.Forest, HolidayScenes.Mountain })
-                .Set("shipNavigationDisplayerReferences", new[] { wheel.gameObject, dash.gameObject, map.gameObject, sea.gameObject, adv.gameObject, doorManager.gameObject })
-                .Set("shipNavigationControllerReferences", new[] { wheel.gameObject, view.gameObject });
-            TestScene.Frames(1);
+            adv.GetComponent<HolidayShipSeaAdvanced>().Set("flagPoint", Go("AdvFlag", default, adv).transform).Set("references", refs).Set("children", isles);
+            var sea = Make<HolidayShipSea>("Sea").transform;
+            sea.GetComponent<HolidayShipSea>().Set("flagPoint", flag = Go("Flag", default, sea).transform).Set("children", new[] { cloud = Go("Cloud", V(6, 0), sea).transform })
+                .Set("leftLimitPoint", Go("L", default, sea).transform).Set("rightLimitPoint", Go("R", V(9, 0), sea).transform);
+            var shown = new[] { wheel.gameObject, adv.gameObject, sea.gameObject, Make<HolidayShipMap>("Map").Set("marks", marks).Set("ship", marker = Go("Marker").transform).gameObject,
+                Make<HolidayShipDashboard>("Dash").Set("rotateTransform", dial = Go("Dial").transform).gameObject, Make<HolidayShipDoorManager>("Doors").Set("islands", doors).gameObject };
+            nav = Make<HolidayShipNavigation>("Nav").Set("uniqueId", "ship").Set("destinationArray", Route)
+                .Set("shipNavigationDisplayerReferences", shown).Set("shipNavigationControllerReferences", new[] { wheel.gameObject, view.gameObject });
         }
 
-        private static bool Playing(string sound)
+        private void Bridge()
+        {
+            BuildShip();
+            Frames(1);
+        }
+
+        private static HolidayScenePortal Portal(string name, Vector3 at, int sceneId)
+        {
+            var portal = Make<DPTapChecker>(name, at, null, 1).gameObject.AddComponent<HolidayScenePortal>();
+            return portal.Set("tapChecker", portal.GetComponent<DPTapChecker>()).Set("targetSceneID", sceneId).Set("soundName", "Portal")
+                .Set("enableSoundName", "Door_Open").Set("animators", new StreetSVGAnimator[0]).Set("effects", new EffectController[0]).Set("animations", new Animation[0]);
+        }
+
+        private static void Scenes(params string[] names)
+        {
+            foreach (string name in names)
+            {
+                EngineLoop.RegisterScene(name, () => SceneManager());
+            }
+        }
+
+        private static void Up(Vector3 at)
+        {
+            DPInput.Instance.Release(ToScreen(at));
+        }
+
+        private static void Near(Vector3 expected, Vector3 actual)
+        {
+            Assert.True((expected - actual).magnitude < 0.01f);
+        }
+
+        internal static bool Playing(string sound)
         {
             return LocalSceneManager.Instance.SoundPlayer.IsSoundPlaying(sound);
         }
 
         [Fact]
-        public void J31_WheelTapAdvancesAndDragSnapsToNearestDestination()
+        public void J31_WheelTapAndDragSteer()
         {
-            BuildShip();
-            TestScene.Tap(WheelAt);
-            Assert.Same(wheel, R.ControllerLock.CurrentUser);
-            TestScene.Run(1.2f);
-            Assert.Equal(1 / 3f, P, 3);
-            Assert.False(R.ControllerLock.IsLocked);
+            Bridge();
+            Tap(WheelAt);
+            Assert.Same(wheel, Holder);
+            Run(1.2f);
+            Assert.True(Holder == null && Mathf.Abs(P - 1 / 3f) < 1e-3f);
 
-            // A quarter turn anticlockwise: the wheel turns, progress goes the other way.
-            TestScene.Drag(WheelAt + new Vector3(0.8f, 0), WheelAt + new Vector3(0, 0.8f), 10, false);
-            Assert.InRange(wheel.transform.localEulerAngles.z, 80f, 100f);
-            Assert.True(R.Get<float>("targetProgress") < P - 0.2f);
+            // The finger turns 56 degrees anticlockwise: the wheel turns a quarter of it, progress goes back.
+            Drag(WheelAt + V(0.95f, -0.5f), WheelAt + V(0.95f, 0.5f), 10, false);
+            Assert.InRange(wheel.transform.localEulerAngles.z, 12f, 16f);
             Assert.True(Playing("Ship_Wheel"));
-            DPInput.Instance.Release(TestScene.ToScreen(WheelAt + new Vector3(0, 0.8f)));
-            TestScene.Run(0.1f);
-            Assert.Equal(0f, wheel.transform.localEulerAngles.z);
-            Assert.Same(wheel, R.ControllerLock.CurrentUser);
-            TestScene.Run(2);
-            Assert.Equal(0f, P, 3);
-            Assert.False(R.ControllerLock.IsLocked);
-            Assert.False(Playing("Ship_Wheel"));
+            Run(0.5f);
+            Assert.InRange(P, 0.1f, 0.3f);
+            Up(WheelAt + V(0.95f, 0.5f));
+            Run(0.1f);
+            Assert.True(wheel.transform.localEulerAngles.z == 0 && Holder == wheel);
+            Run(2);
+            Assert.True(P < 1e-3f && Holder == null && !Playing("Ship_Wheel"));
 
             // Idle for 10 s: the hint swings the wheel.
-            TestScene.Run(10.5f);
+            Run(10.5f);
             float angle = art.localEulerAngles.z;
-            TestScene.Run(0.5f);
+            Run(0.5f);
             Assert.NotEqual(angle, art.localEulerAngles.z);
+        }
+
+        [Fact]
+        public void J32_WindowScrollsAndIslandTap()
+        {
+            Bridge();
+            Tap(IslandTap(1));
+            Run(1.5f);
+            Assert.Equal(1 / 3f, P, 3);
+
+            Drag(ViewL, ViewR, 10, false);
+            float held = P;
+            Assert.True(Holder == window && held > 1 / 3f + 0.04f);
+            Up(ViewR);
+            Frames(1);
+            Assert.True(P > held);
+            Run(2);
+            Assert.True(Mathf.Abs(P - 2 / 3f) < 1e-3f && Holder == null);
+        }
+
+        [Fact]
+        public void J33_DisplaysFollowProgress()
+        {
+            Bridge();
+            Tap(IslandTap(2));
+            Run(0.4f);
+            // Half way down the leg Mountain -> Beach (the ring's end): no door is near.
+            float p = P;
+            Assert.InRange(p, 0.75f, 0.95f);
+            Assert.Equal(Mathf.DeltaAngle(0, -p * 180), Mathf.DeltaAngle(0, dial.localEulerAngles.z), 2);
+            Near(Vector3.Lerp(points[2].position, points[0].position, p * 3 - 2), marker.position);
+            Assert.All(doors, d => Assert.False(d.GetComponent<BoxCollider2D>().enabled));
+
+            Run(1.5f);
+            Assert.Equal(2 / 3f, P, 3);
+            Near(points[2].position, marker.position);
+            Near(V(6, 0), flag.localPosition);
+            Near(V(3, 0), cloud.localPosition);
+            Near(V(8, 0), isles[0].localPosition);
+            Near(Vector3.one * 7 / 3f, isles[0].localScale);
+            Near(Vector3.zero, isles[1].localPosition);
+            Assert.Equal(new[] { false, false, true }, System.Array.ConvertAll(doors, d => d.GetComponent<BoxCollider2D>().enabled));
+        }
+
+        [Fact]
+        public void J34_ProgressRestoredFromIsland()
+        {
+            EngineLoop.RegisterScene("Ship", BuildShip);
+            Scenes("Beach", "Start");
+            Loader.LoadScene("Ship");
+            Frames(1);
+            Tap(IslandTap(1));
+            Run(1.5f);
+            TownLoader.LoadSceneWithId(30500);
+            Frames(1);
+            TownLoader.LoadSceneWithId(30100);
+            Frames(1);
+            Assert.Equal(1 / 3f, P, 4);
+
+            // From elsewhere: at an island, not always the same.
+            var seen = new HashSet<float>();
+            for (int i = 0; i < 6; i++)
+            {
+                Loader.LoadScene("Start");
+                TownLoader.LoadSceneWithId(30100);
+                Frames(1);
+                Assert.Equal(Mathf.Round(P * 3), P * 3, 3);
+                seen.Add(Mathf.Round(P * 3));
+            }
+            Assert.True(seen.Count > 1);
+        }
+
+        [Fact]
+        public void NavigationLock_OtherControllerIgnored()
+        {
+            Bridge();
+            // A finger resting on the window holds the lock: wheel taps and island taps change nothing.
+            DPInput.Instance.Press(ToScreen(ViewAt), 1);
+            Tap(WheelAt);
+            Run(1.5f);
+            Assert.True(Holder == window && P == 0);
+            DPInput.Instance.Release(ToScreen(ViewAt), 1);
+            Run(0.5f);
+            Assert.Null(Holder);
+
+            // The wheel's tap holds it: a swipe on the window and an island tap are ignored.
+            Tap(WheelAt);
+            Drag(ViewL, ViewR);
+            Tap(IslandTap(2));
+            Assert.Same(wheel, Holder);
+            Run(1.5f);
+            Assert.Equal(1 / 3f, P, 3);
+        }
+
+        [Fact]
+        public void WindowSnap_TenthOfLegThreshold_RingWrap()
+        {
+            Bridge();
+            Drag(ViewAt, ViewAt + V(0.6f, 0), 3, false);
+            Assert.InRange(P, 0.005f, 0.03f);
+            Up(ViewAt + V(0.6f, 0));
+            Run(1);
+            Assert.Equal(0f, P, 3);
+
+            // Backwards from Beach: progress wraps to the ring's top and goes on to Mountain, not to Forest.
+            Drag(ViewR, ViewL);
+            Assert.InRange(P, 0.8f, 0.99f);
+            Run(2);
+            Assert.Equal(2 / 3f, P, 3);
+        }
+
+        [Fact]
+        public void J56_WaterWavesDayAndNight()
+        {
+            SceneManager();
+            var time = Make<DayNightController>("DayNight").Set("nightStartHour", 0).Set("nightEndHour", 0);
+            SVGRenderer tint = Make<SVGRenderer>("Tint"), day = Make<SVGRenderer>("Day"), night = Make<SVGRenderer>("Night");
+            Make<HolidayWaterWaveChangeColor>("Waves").Set("dayNightsystem", time).Set("waterWaveSVG", new[] { tint })
+                .Set("waterWaveNightColor", Color.blue).Set("dayWaterWaveSVG", new[] { day }).Set("nightWaterWaveSVG", new[] { night })
+                .Set("daySound", "Sea_Day").Set("nightSound", "Sea_Night");
+            Run(0.6f);
+            Assert.True(day.enabled && !night.enabled && Playing("Sea_Day") && tint.color == Color.white);
+
+            time.Set("nightEndHour", 24);
+            Frames(1);
+            Assert.True(!day.enabled && night.enabled && Playing("Sea_Night") && !Playing("Sea_Day") && tint.color == Color.blue);
+        }
+
+        [Fact]
+        public void J57_IslandPortals()
+        {
+            HolidayScenePortal portal = null;
+            StreetSVGAnimator door = null;
+            Scenes("Forest");
+            EngineLoop.RegisterScene("Ship", () =>
+            {
+                SceneManager();
+                portal = Portal("Portal", V(-3, 0), 30400);
+                portal.Set("animators", new[] { door = Make<StreetSVGAnimator>("DoorArt", default, portal.transform) });
+                Make<ActionAreaDoorPortal>("DoorArea", V(3, 0), portal.transform, 1);
+                var limbs = Make<AnimalLimpManager>("Cat", V(0, -3), null, 1);
+                limbs.gameObject.AddComponent<Animal>().Set("animalLimpManager", limbs.Set("animator", limbs.gameObject.AddComponent<Animator>()));
+            });
+            Loader.LoadScene("Ship");
+            Frames(1);
+            Drag(V(0, -3), V(3, 0));
+            Frames(30);
+            Assert.True(Active == "Forest" && door.isPlaying);
+
+            Loader.LoadScene("Ship");
+            Frames(1);
+            portal.ToggleIsland(false);
+            Assert.False(portal.GetComponent<BoxCollider2D>().enabled);
+            Tap(V(-3, 0));
+            Assert.Equal("Ship", Active);
+            portal.ToggleIsland(true);
+            Assert.True(portal.GetComponent<BoxCollider2D>().enabled && Playing("Door_Open"));
+            Tap(V(-3, 0));
+            Assert.True(Active == "Forest" && door.isPlaying);
+        }
+
+        [Fact]
+        public void J58_MusicAndRadio()
+        {
+            EngineLoop.RegisterScene("Beach", () => Make<HolidayMusicPlayer>("Music"));
+            Loader.LoadScene("Beach");
+            Frames(1);
+            var music = HolidayMusicPlayer.Instance;
+            var sounds = music.GetComponent<Core.Dependency.SoundPlayer>();
+            Assert.True(sounds.IsSoundPlaying("BGM_Beach_Day"));
+
+            music.SetPlayBackgroundSoundState(false);
+            music.PlayBeachRadioSound();
+            music.PlayBackgroundSound("Pool");
+            Assert.True(sounds.IsSoundPlaying("Beach_Lifeguard_Radio") && !sounds.IsSoundPlaying("BGM_Beach_Day"));
+
+            music.SetPlayBackgroundSoundState(true);
+            Make<DayNightController>("DayNight").Set("nightStartHour", 0).Set("nightEndHour", 24);
+            music.PlayBackgroundSound("Pool");
+            Assert.True(sounds.IsSoundPlaying("BGM_Pool_Night") && !sounds.IsSoundPlaying("Beach_Lifeguard_Radio"));
+        }
+
+        [Fact]
+        public void J59_StartScene()
+        {
+            Camera main = null;
+            GameObject logo = null;
+            Animator animator = null;
+            DPRaycastReceiver play = null;
+            EngineLoop.RegisterScene("Start", () =>
+            {
+                main = Make<Camera>("Main Camera", V(0, 0, -10));
+                var end = Make<Camera>("End", V(1, 2, -10));
+                end.orthographicSize = 2;
+                end.enabled = false;
+                var cams = Make<StartSceneCameraController>("Cams").Set("mainCamera", main).Set("startCameraReference", main).Set("endCameraReference", end);
+                play = Make<DPRaycastReceiver>("Play", V(1, 1), null, 0.5f);
+                var flash = Make<SpriteRenderer>("Flash");
+                var splash = Make<StartSceneAnimator>("Splash").Set("animator", animator = Make<Animator>("Anim"))
+                    .Set("cameraController", cams).Set("flash", flash.gameObject.AddComponent<StartSceneFlash>().Set("flashRenderer", flash))
+                    .Set("logo", logo = Go("Logo")).Set("playButton", play.transform);
+                Make<HolidayStartSceneManager>("Start").Set("scenesToLoad", new[] { HolidayScenes.Beach, HolidayScenes.Forest })
+                    .Set("startSceneAnimator", splash).Set("startSceneGlobalAnimator", splash).Set("playButton", play);
+            });
+            Scenes("Ship", "Beach", "Forest");
+            Loader.LoadScene("Start");
+            Frames(1);
+            Assert.True(animator.speed == 0 && animator.GetCurrentAnimatorStateInfo(0).IsName("Holiday_SplashScreen_Animation") && !logo.activeSelf);
+            Run(0.6f);
+            Assert.Equal(1f, animator.speed);
+            Run(2.6f);
+            Assert.InRange(main.orthographicSize, 2.1f, 4.9f);
+            // A touch skips to the end at once.
+            DPInput.Instance.Press(Vector2.zero);
+            DPInput.Instance.Release(Vector2.zero);
+            Assert.True(logo.activeSelf && play.gameObject.activeSelf && main.orthographicSize == 2);
+            Run(1);
+            Tap(V(1, 1));
+            Assert.Equal("Ship", Active);
+            Frames(1);
+            Loader.LoadScene("Start");
+            Frames(1);
+            Assert.True(logo.activeSelf);
+            Tap(V(1, 1));
+            Assert.Contains(Active, new[] { "Beach", "Forest" });
         }
     }
 }

@@ -80,6 +80,15 @@ namespace DRATEREX.Town.Core
             rightHandArea.CanBeForceAttachItem = active;
         }
 
+        /// <summary>
+        /// Showing the animal again puts its current look back on (see CharacterVisual).
+        /// </summary>
+        public override void ToggleObject(ObjectState state, bool withChildren = true)
+        {
+            base.ToggleObject(state, withChildren);
+            animalVisual.Refresh();
+        }
+
         protected override void HandleOnDragStartSpecificActions()
         {
             base.HandleOnDragStartSpecificActions();
@@ -94,15 +103,32 @@ namespace DRATEREX.Town.Core
     }
 
     /// <summary>
-    /// Shows one face renderer at a time (faceRenderers in face enum order). A face set with a
-    /// duration returns to the lasting face afterwards.
+    /// The look of an animal or pet: one face renderer on at a time (faceRenderers in face enum
+    /// order). A face set with a duration returns to the lasting face afterwards. While the
+    /// character is hidden every renderer stays off; its ToggleObject calls Refresh to show the
+    /// current look again.
     /// </summary>
-    public abstract class FaceVisual : MonoBehaviour
+    public abstract class CharacterVisual : MonoBehaviour
     {
         [SerializeField]
         private SVGRenderer[] faceRenderers;
 
+        private int currentFace;
         private int lastingFace;
+
+        protected bool IsShown
+        {
+            get
+            {
+                SaveableObject owner = GetComponentInParent<SaveableObject>();
+                return owner == null || owner.CurrentState != ObjectState.InActiveAndHiding;
+            }
+        }
+
+        private void Start()
+        {
+            Refresh();
+        }
 
         protected void ShowFace(int face, float duration)
         {
@@ -115,19 +141,22 @@ namespace DRATEREX.Town.Core
             {
                 lastingFace = face;
             }
-            ApplyFace(face);
+            currentFace = face;
+            Refresh();
         }
 
         protected void RestoreLastingFace()
         {
-            ApplyFace(lastingFace);
+            currentFace = lastingFace;
+            Refresh();
         }
 
-        private void ApplyFace(int face)
+        internal virtual void Refresh()
         {
+            bool shown = IsShown;
             for (int i = 0; i < faceRenderers.Length; i++)
             {
-                faceRenderers[i].enabled = i == face;
+                faceRenderers[i].enabled = shown && i == currentFace;
             }
         }
     }
@@ -135,10 +164,10 @@ namespace DRATEREX.Town.Core
     /// <summary>
     /// The animal's look: face, costume, face mask and mud.
     /// </summary>
-    public class AnimalVisual : FaceVisual
+    public class AnimalVisual : CharacterVisual
     {
         /// <summary>
-        /// One renderer per costume the animal can wear.
+        /// The renderer of one costume the animal can wear.
         /// </summary>
         [Serializable]
         public class CostumeRenderer
@@ -159,6 +188,9 @@ namespace DRATEREX.Town.Core
         private SVGRenderer faceMaskRenderer;
         [SerializeField]
         private EffectController mudEffect;
+
+        private AnimalCostumeType? wornCostume;
+        private Color maskColor = new Color(0f, 0f, 0f, 0f);
 
         public bool IsChild { get { return isChild; } }
         public Vector3 HatPosition { get { return hatPoint.position; } }
@@ -182,10 +214,8 @@ namespace DRATEREX.Town.Core
             {
                 costumeType = costume;
             }
-            for (int i = 0; i < costumeRenderers.Length; i++)
-            {
-                costumeRenderers[i].Renderer.enabled = costumeRenderers[i].Costume == costume;
-            }
+            wornCostume = costume;
+            Refresh();
         }
 
         /// <summary>
@@ -194,12 +224,13 @@ namespace DRATEREX.Town.Core
         /// </summary>
         public bool TrySetFaceMaskColor(Color color)
         {
-            if (faceMaskRenderer == null || faceMaskRenderer.color.Equals(color))
+            if (faceMaskRenderer == null || maskColor.Equals(color))
             {
                 return false;
             }
+            maskColor = color;
             faceMaskRenderer.color = color;
-            faceMaskRenderer.enabled = color.a > 0f;
+            Refresh();
             return true;
         }
 
@@ -216,6 +247,21 @@ namespace DRATEREX.Town.Core
             else
             {
                 mudEffect.Stop();
+            }
+        }
+
+        internal override void Refresh()
+        {
+            base.Refresh();
+            bool shown = IsShown;
+            AnimalCostumeType costume = wornCostume ?? costumeType;
+            for (int i = 0; i < costumeRenderers.Length; i++)
+            {
+                costumeRenderers[i].Renderer.enabled = shown && costumeRenderers[i].Costume == costume;
+            }
+            if (faceMaskRenderer != null)
+            {
+                faceMaskRenderer.enabled = shown && maskColor.a > 0f;
             }
         }
     }

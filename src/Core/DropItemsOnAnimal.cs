@@ -25,9 +25,9 @@ namespace DRATEREX.Town.Core.AI
             {
                 return;
             }
-            while (hand.PossessedObjects.Count > 0)
+            foreach (SaveableObject held in hand.PossessedObjects.ToArray())
             {
-                ItemDraggable item = hand.PossessedObjects[0] as ItemDraggable;
+                ItemDraggable item = held as ItemDraggable;
                 hand.InterruptAction(item);
                 dropArea.TriggerAction(item, true);
             }

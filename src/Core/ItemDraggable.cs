@@ -71,12 +71,21 @@ namespace DRATEREX.Town.Core
             receiver.OnTouchAndRelease += HandleOnTouchAndRelease;
         }
 
-        /// <summary>
-        /// An item the scene put under an area (and in no area yet) attaches there, at once.
-        /// </summary>
         public override void Initialize()
         {
             base.Initialize();
+            // At the scene's start the placement waits until every object has done its own set-up.
+            if (LocalSceneManager.Instance == null || !LocalSceneManager.Instance.DeferPlacement(this))
+            {
+                PlaceInSceneArea();
+            }
+        }
+
+        /// <summary>
+        /// An item the scene put under an area (and in no area yet) attaches there, at once.
+        /// </summary>
+        internal void PlaceInSceneArea()
+        {
             if (currentArea == null)
             {
                 for (Transform t = transform.parent; t != null && t.GetComponent<SaveableObject>() == null; t = t.parent)

@@ -24,6 +24,11 @@ namespace DRATEREX.Town.Core
         /// </summary>
         private readonly HashSet<string> removedIds = new HashSet<string>();
         private string sceneName;
+        /// <summary>
+        /// Items the scene put under an area, placed once every saveable object is initialised;
+        /// null outside the scene's start.
+        /// </summary>
+        private List<ItemDraggable> pendingPlacements;
 
         public static LocalSceneManager Instance { get; private set; }
 
@@ -102,12 +107,19 @@ namespace DRATEREX.Town.Core
                 }
             }
             saveables.AddRange(FindObjectsOfType<SaveableObject>());
+            pendingPlacements = new List<ItemDraggable>();
             foreach (SaveableObject saveable in saveables)
             {
                 if (initialized.Add(saveable))
                 {
                     saveable.Initialize();
                 }
+            }
+            List<ItemDraggable> placements = pendingPlacements;
+            pendingPlacements = null;
+            foreach (ItemDraggable item in placements)
+            {
+                item.PlaceInSceneArea();
             }
             foreach (IInitializeable initializeable in FindObjectsOfType<IInitializeable>())
             {
@@ -150,6 +162,20 @@ namespace DRATEREX.Town.Core
             {
                 Instance = null;
             }
+        }
+
+        /// <summary>
+        /// During the scene's start, keeps the item's scene placement for after every object's
+        /// Initialize; false otherwise.
+        /// </summary>
+        internal bool DeferPlacement(ItemDraggable item)
+        {
+            if (pendingPlacements == null)
+            {
+                return false;
+            }
+            pendingPlacements.Add(item);
+            return true;
         }
 
         /// <summary>

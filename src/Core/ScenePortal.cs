@@ -24,18 +24,14 @@ namespace DRATEREX.Town.Core
         public int TargetSceneID { get { return targetSceneID; } }
 
         /// <summary>
-        /// The animal steps out of the door area before the scene goes, so it is not found inside
-        /// the door on the way back. False when there is no animal or a scene is already loading.
+        /// False when there is no animal, it is not in the door area, or a scene is already
+        /// loading (as while a returning scene puts the animal back in the door).
         /// </summary>
         protected bool SwitchScene(Animal animal, ActionAreaAttach area)
         {
-            if (animal == null || TownLoader.IsLoading())
+            if (animal == null || (area != null && !area.PossessedObjects.Contains(animal)) || TownLoader.IsLoading())
             {
                 return false;
-            }
-            if (area != null && area.PossessedObjects.Contains(animal))
-            {
-                area.InterruptAction(animal);
             }
             SwitchScene(new ActionAreaDoorPortal.PortalData(), area);
             return true;

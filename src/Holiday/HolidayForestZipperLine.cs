@@ -152,7 +152,7 @@ namespace DRATEREX.Town.Holiday
 				OnSlotMoveComplete(itemDraggable);
 			});
 			this.cameraMovingTweener = cameraTarget.transform.DOMoveX(cameraTargetX, 5.0f).SetEase(Ease.InOutQuad);
-			this.sequence.Append(slotTween);
+			this.sequence = DOTween.Sequence().Append(slotTween);
 			this.sequence.Join(cameraMovingTweener);
 			// Flipped right away so the next ride runs back the other way.
 			this.isLeft = !isLeft;

@@ -17,7 +17,7 @@ namespace DRATEREX.Town.Holiday
     }
 
     /// <summary>
-    /// A cup the shake machine fills; a filled cup shows the shake topping.
+    /// A cup the shake machine fills; a filled cup shows the shake (topping and straw).
     /// </summary>
     public class SwimmingPoolShakeCup : ItemDrinkable
     {

@@ -88,17 +88,29 @@ namespace DRATEREX.Town.Mall
         {
             petVisual.ApplySettings(settings);
         }
+
+        /// <summary>
+        /// Showing the pet again puts its current look back on (see CharacterVisual).
+        /// </summary>
+        public override void ToggleObject(ObjectState state, bool withChildren = true)
+        {
+            base.ToggleObject(state, withChildren);
+            petVisual.Refresh();
+        }
     }
 
     /// <summary>
-    /// The pet's look: face, body colour and the pattern (patternRenderers in PetPattern order).
+    /// The pet's look: face, body colour and the pattern (patternRenderers for the patterns after
+    /// None, in PetPattern order).
     /// </summary>
-    public class PetVisual : FaceVisual
+    public class PetVisual : CharacterVisual
     {
         [SerializeField]
         private SVGRenderer[] bodyRenderers;
         [SerializeField]
         private SVGRenderer[] patternRenderers;
+
+        private PetPattern pattern;
 
         public void SetFace(ItemPetFaceType face, float duration)
         {
@@ -107,14 +119,25 @@ namespace DRATEREX.Town.Mall
 
         public void ApplySettings(PetVisualSettings settings)
         {
+            pattern = settings.Pattern;
             for (int i = 0; i < bodyRenderers.Length; i++)
             {
                 bodyRenderers[i].color = PetVisualManager.GetPetColor(settings.Color1);
             }
             for (int i = 0; i < patternRenderers.Length; i++)
             {
-                patternRenderers[i].enabled = i == (int)settings.Pattern;
                 patternRenderers[i].color = PetVisualManager.GetPetColor(settings.Color2);
+            }
+            Refresh();
+        }
+
+        internal override void Refresh()
+        {
+            base.Refresh();
+            bool shown = IsShown;
+            for (int i = 0; i < patternRenderers.Length; i++)
+            {
+                patternRenderers[i].enabled = shown && i == (int)pattern - 1;
             }
         }
     }

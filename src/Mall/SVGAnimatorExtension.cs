@@ -24,7 +24,7 @@ namespace DRATEREX.Town.Mall
             // the current animation running.
             SVGAniamtion foundAnimation = this.Animations.Find((SVGAniamtion animation) => animation.name == name);
 
-            if (foundAnimation.frames.Length > 0)
+            if (foundAnimation.frames != null && foundAnimation.frames.Length > 0)
             {
                 this.Frames = foundAnimation.frames;
                 this.Restart();

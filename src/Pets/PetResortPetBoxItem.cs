@@ -17,15 +17,14 @@ namespace DRATEREX.Town.Pets
         [SerializeField] private GameObject petAreaObject;
         #endregion
 
-        bool isOpen = false;
+        bool isOpen = true;
 
         #region Interface
         public override void Initialize()
         {
             base.Initialize();
 
-            // Shows open on start while isOpen stays false, so the first tap sets it to true and
-            // it still looks open.
+            // The box starts open; each tap then closes or opens it.
             SetBoxState( true );
         }
 

@@ -34,6 +34,8 @@ namespace UnityEngine
         /// <summary>Runs one frame: time, Start, Update, invokes, coroutines, tweens, LateUpdate, destroys, scene load.</summary>
         public static void Frame(float deltaTime = 1f / 60f)
         {
+            // A load asked for between frames happens as the next frame begins, as in Unity.
+            LoadPendingScene();
             inFrame = true;
             try
             {
@@ -64,6 +66,11 @@ namespace UnityEngine
             {
                 inFrame = false;
             }
+            LoadPendingScene();
+        }
+
+        private static void LoadPendingScene()
+        {
             if (pendingScene != null)
             {
                 var name = pendingScene;
@@ -489,14 +496,7 @@ namespace UnityEngine
 
         internal static void RequestScene(string name)
         {
-            if (inFrame)
-            {
-                pendingScene = name;
-            }
-            else
-            {
-                LoadSceneNow(name);
-            }
+            pendingScene = name;
         }
 
         private static void LoadSceneNow(string name)

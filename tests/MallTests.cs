@@ -1,0 +1,331 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using DRATEREX.Town.Core;
+using DRATEREX.Town.Mall;
+using SVGImporter;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.Rendering;
+using Xunit;
+
+namespace DRATEREX.Town.Tests
+{
+    /// <summary>
+    /// Mall jobs J13-J22: wrapping rules, packed toys, pet toys, letter cubes, dinosaurs, jigsaw, tumbler.
+    /// </summary>
+    public class MallTests
+    {
+        public MallTests()
+        {
+            TestScene.Reset();
+        }
+
+        internal static T Item<T>(string name, float x, float y = 0f, Component parent = null, float size = 1f) where T : Component
+        {
+            return TestScene.Make<T>(name, new Vector3(x, y), parent != null ? parent.transform : null, size);
+        }
+
+        internal static T Child<T>(Component parent, string name) where T : Component
+        {
+            return TestScene.Make<T>(name, parent.transform.position, parent.transform);
+        }
+
+        internal static SVGAsset[] Art(int count)
+        {
+            var art = new SVGAsset[count];
+            for (int i = 0; i < count; i++)
+            {
+                art[i] = ScriptableObject.CreateInstance<SVGAsset>();
+            }
+            return art;
+        }
+
+        internal static void Start()
+        {
+            TestScene.SceneManager();
+            TestScene.Frames();
+        }
+
+        /// <summary>A finger drag between two world points, then time for the drop tween.</summary>
+        internal static void Move(float x0, float y0, float x1, float y1, float settle = 1f)
+        {
+            TestScene.Drag(new Vector3(x0, y0), new Vector3(x1, y1));
+            TestScene.Run(settle);
+        }
+
+        internal static bool Sound(string name)
+        {
+            return LocalSceneManager.Instance.SoundPlayer.IsSoundPlaying(name);
+        }
+
+        [Fact]
+        public void J13_RejectWrappedItemAreaRefusesOrLocksWrapping()
+        {
+            var giftTable = Item<ActionAreaAttachRejectWrappedItem>("GiftTable", -4f, 0f, null, 2f).Set("canWrap", true);
+            var shelf = Item<ActionAreaAttachRejectWrappedItem>("Shelf", 4f, 0f, null, 2f);
+            var toy = Item<ToyStoreMiniToy>("Toy", 0f);
+            Start();
+            toy.EffectManager.SetWrapped(true);
+            Move(0f, 0f, -4f, 0f);
+            Assert.Empty(giftTable.PossessedObjects);
+            TestScene.Tap(new Vector3(-4f, 0f));
+            Assert.False(toy.IsWrapped());
+            Move(-4f, 0f, 4f, 0f);
+            Assert.Contains(toy, shelf.PossessedObjects);
+            Assert.False(toy.EffectManager.SetWrapped(true));
+            Move(4f, 0f, -4f, 0f);
+            Assert.Contains(toy, giftTable.PossessedObjects);
+            Assert.True(toy.EffectManager.SetWrapped(true));
+        }
+
+        [Fact]
+        public void J14_PackableUnpacksOnFirstUnwrappedTap()
+        {
+            var go = TestScene.Go("Stick");
+            TestScene.Box(go, 1f);
+            var particles = TestScene.Make<ParticleSystem>("WrapEffect", default(Vector3), go.transform);
+            go.AddComponent<ItemEffectManager>().Set("wrapEffect", particles.gameObject.AddComponent<EffectController>());
+            var packed = TestScene.Make<SVGRenderer>("Packed", default(Vector3), go.transform);
+            var unpacked = TestScene.Make<SVGRenderer>("Unpacked", default(Vector3), go.transform);
+            unpacked.enabled = false;
+            var stick = go.AddComponent<StackingTubeStick>().Set("packedRender", packed).Set("unpackedRender", unpacked);
+            Start();
+            stick.EffectManager.SetWrapped(true);
+            TestScene.Tap(Vector3.zero);
+            Assert.False(stick.IsWrapped());
+            Assert.True(packed.enabled && !unpacked.enabled);
+            particles.Stop();
+            TestScene.Tap(Vector3.zero);
+            Assert.True(!packed.enabled && unpacked.enabled && particles.isPlaying);
+            stick.ToggleObject(ObjectState.InActiveAndHiding, true);
+            Assert.False(packed.enabled || unpacked.enabled);
+            stick.ToggleObject(ObjectState.Active, true);
+            Assert.True(!packed.enabled && unpacked.enabled);
+        }
+
+        [Fact]
+        public void J15_ThermometerAnimatesOnlyInPetMouth()
+        {
+            var pet = Item<ItemPet>("Pet", 4f);
+            var mouth = Item<ActionAreaPetMouth>("Mouth", 4f, 2f, pet, 2f);
+            var floor = Item<ActionAreaAttach>("Floor", -4f, 0f, null, 2f);
+            var thermometer = Item<ItemPetThermometer>("Thermometer", 0f);
+            var animator = Child<StreetSVGAnimator>(thermometer, "Art").Set("Frames", Art(4)).Set("loop", true);
+            thermometer.Set("animator", animator);
+            Start();
+            Move(0f, 0f, -4f, 0f);
+            Assert.Contains(thermometer, floor.PossessedObjects);
+            Assert.False(animator.isPlaying);
+            Move(-4f, 0f, 4f, 2f);
+            Assert.Contains(thermometer, mouth.PossessedObjects);
+            Assert.True(animator.isPlaying && animator.progress > 0f);
+            Move(4f, 2f, -4f, 0f);
+            Assert.False(animator.isPlaying);
+        }
+
+        [Fact]
+        public void J16_LetterCubesSpellingANameCheerTheAnimals()
+        {
+            var letters = Art(26);
+            EngineLoop.RegisterResource("Managers/LetterBoxManager", ScriptableObject.CreateInstance<LetterBoxManager>().Set("boxSVGs", letters));
+            typeof(LetterBoxManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            var animal = Item<Animal>("Animal", 6f);
+            var visual = Child<AnimalVisual>(animal, "Visual");
+            var faces = new[] { Child<SVGRenderer>(visual, "Normal"), Child<SVGRenderer>(visual, "Happy") };
+            animal.Set("animalVisual", visual.Set("faceRenderers", faces).Set("costumeRenderers", new AnimalVisual.CostumeRenderer[0]));
+            var cubes = new List<ToyStoreLetterCube>();
+            foreach (var letter in new[] { ToyStoreLetterCube.LetterID.T, ToyStoreLetterCube.LetterID.A, ToyStoreLetterCube.LetterID.M })
+            {
+                var cube = Item<ToyStoreLetterCube>("Cube" + letter, cubes.Count * 2f - 4f).Set("letter", letter);
+                cube.Set("svgRenderer", Child<SVGRenderer>(cube, "Face"));
+                Item<ActionAreaAttachSlot>("Top", cube.transform.position.x, 1f, cube);
+                cubes.Add(cube);
+            }
+            Start();
+            Assert.Same(letters[(int)ToyStoreLetterCube.LetterID.M], cubes[2].Get<SVGRenderer>("svgRenderer").vectorGraphics);
+            Move(-2f, 0f, -4f, 1f);
+            Assert.Equal(cubes[0], cubes[1].Parent);
+            Assert.False(Sound("Fame") || faces[1].enabled);
+            Move(0f, 0f, -4f, 2f);
+            Assert.Equal(cubes[1], cubes[2].Parent);
+            Assert.True(Sound("Fame"));
+            Assert.True(faces[1].enabled && !faces[0].enabled);
+        }
+
+        [Fact]
+        public void J17_DinosaursPaceOrFlyInTheirAreaUntilLifted()
+        {
+            var park = Item<ActionAreaAttach>("Park", 0f, 0f, null, 8f);
+            var walker = Item<MallPlayGroundSmallWalkerDinosaurItem>("Walker", -1f, -2f, park).Set("moveSpeed", 1f);
+            walker.Set("bodyRenderer", Child<SVGRenderer>(walker, "Body")).Set("bodyStandAsset", Art(1)[0]);
+            var flyer = Item<MallPlayGroundSmallFlyerDinosaurItem>("Flyer", 0f, 1f, park).Set("moveSpeed", 1f);
+            Child<SVGRenderer>(flyer, "Body");
+            Start();
+            var dinosaurs = new MallPlayGroundSmallDinosaurItem[] { walker, flyer };
+            foreach (var dinosaur in dinosaurs)
+            {
+                dinosaur.SetMoveArea(new Vector3(3f, 3f), new Vector3(3f, -3f), new Vector3(-3f, 3f), new Vector3(-3f, -3f));
+            }
+            var last = new[] { walker.transform.position, flyer.transform.position };
+            var facing = new float[2];
+            float minX = 0f, maxX = 0f;
+            for (int f = 0; f < 240; f++)
+            {
+                for (int i = 0; i < 2; i++)
+                {
+                    facing[i] = dinosaurs[i].transform.GetChild(0).localScale.x;
+                }
+                TestScene.Frames();
+                for (int i = 0; i < 2; i++)
+                {
+                    // Each step goes the way the dinosaur faced when it set off.
+                    Vector3 p = dinosaurs[i].transform.position;
+                    Assert.True(Mathf.Abs(p.x) <= 3.01f && Mathf.Abs(p.y) <= 3.01f);
+                    if (Mathf.Abs(p.x - last[i].x) > 0.001f)
+                    {
+                        Assert.Equal(p.x < last[i].x ? -1f : 1f, facing[i]);
+                    }
+                    last[i] = p;
+                }
+                Assert.Equal(-2f, walker.transform.position.y, 3);
+                minX = Mathf.Min(minX, walker.transform.position.x);
+                maxX = Mathf.Max(maxX, walker.transform.position.x);
+            }
+            Assert.True(minX < -2.99f && maxX > 2.99f);
+            Vector3 from = flyer.transform.position;
+            Move(from.x, from.y, 1f, -1f);
+            Vector3 dropped = flyer.transform.position;
+            TestScene.Run(2f);
+            Assert.Equal(dropped, flyer.transform.position);
+        }
+
+        [Fact]
+        public void J18_AnimatorExtensionPlaysNamedAnimation()
+        {
+            var animator = TestScene.Make<SVGAnimatorExtension>("Animator");
+            var svg = animator.gameObject.AddComponent<SVGRenderer>();
+            var idle = Art(2);
+            var jump = Art(3);
+            Type type = typeof(SVGAnimatorExtension).GetNestedType("SVGAniamtion", BindingFlags.NonPublic);
+            var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(type));
+            foreach (var pair in new[] { Tuple.Create("Idle", idle), Tuple.Create("Jump", jump) })
+            {
+                object animation = Activator.CreateInstance(type);
+                type.GetField("name").SetValue(animation, pair.Item1);
+                type.GetField("frames").SetValue(animation, pair.Item2);
+                list.Add(animation);
+            }
+            animator.Set("Animations", list);
+            animator.Play("Idle");
+            TestScene.Run(0.5f);
+            animator.Play("Jump");
+            Assert.Same(jump[0], svg.vectorGraphics);
+            Assert.True(animator.isPlaying);
+            animator.Play("Unknown");
+            TestScene.Run(0.05f);
+            Assert.Contains(svg.vectorGraphics, jump);
+        }
+
+        [Fact]
+        public void J19_TubeSortingGroupIsOffOnlyInDispenser()
+        {
+            var dispenser = Item<ToyStoreTubeAttachPoint>("Dispenser", -4f, 0f, null, 2f);
+            Item<ActionAreaAttach>("Shelf", 4f, 0f, null, 2f);
+            var tube = Item<ToyStoreTubeItem>("Tube", -4f, 0f, dispenser);
+            var group = tube.gameObject.AddComponent<SortingGroup>();
+            Start();
+            Assert.False(group.enabled);
+            Move(-4f, 0f, 4f, 0f);
+            Assert.True(group.enabled);
+        }
+
+        [Fact]
+        public void J20_JigsawSlotLocksTheRightPieceAndResets()
+        {
+            Type slotType = typeof(MallPlayGroundJigsawItem).Assembly.GetType("DRATEREX.Town.Mall.PlayGroundJigsawAreaSlot");
+            var slots = new ActionAreaAttachSlot[2];
+            for (int i = 0; i < 2; i++)
+            {
+                var go = TestScene.Go("Slot" + i, new Vector3(i * 8f - 4f, 2f));
+                TestScene.Box(go, 2f);
+                slots[i] = ((ActionAreaAttachSlot)go.AddComponent(slotType)).Set("jigsawIndex", i + 1);
+            }
+            int completed = -1;
+            slots[0].Set("OnCompleteGroup", new UnityAction<int>(index => completed = index));
+            var table = Item<ActionAreaAttach>("Table", 0f, -3f, null, 4f);
+            var art = Art(4);
+            var pieces = new MallPlayGroundJigsawItem[2];
+            for (int i = 0; i < 2; i++)
+            {
+                pieces[i] = Item<MallPlayGroundJigsawItem>("Piece" + i, i * 2f - 1f, -3f, table).Set("jigsawIndex", 1).Set("jigsawAssets", art);
+                pieces[i].Set("jigsawRender", Child<SVGRenderer>(pieces[i], "Art"));
+            }
+            Start();
+            Move(-1f, -3f, -4f, 2f, 0.7f);
+            Assert.Equal(1, completed);
+            Assert.True(pieces[0].Get<bool>("isRightPosition") && Sound("Playground_Puzzle_Insert"));
+            Assert.False(pieces[0].GetComponent<Collider2D>().enabled);
+            Move(1f, -3f, 4f, 2f);
+            Assert.Contains(pieces[1], slots[1].PossessedObjects);
+            Assert.False(pieces[1].Get<bool>("isRightPosition"));
+            Assert.True(pieces[1].GetComponent<Collider2D>().enabled);
+            slots[0].Call("RestJigsawItem", 3);
+            TestScene.Run(1f);
+            Assert.Empty(slots[0].PossessedObjects);
+            Assert.Contains(pieces[0], table.PossessedObjects);
+            Assert.Equal(new Vector3(-1f, -3f), pieces[0].transform.position);
+            Assert.True(pieces[0].GetComponent<Collider2D>().enabled && !pieces[0].Get<bool>("isRightPosition"));
+            Assert.Same(art[3], pieces[0].Get<SVGRenderer>("jigsawRender").vectorGraphics);
+        }
+
+        [Fact]
+        public void J21_TumblerShakesOnTapAndRestsInHand()
+        {
+            var table = Item<ActionAreaAttach>("Table", 0f, 0f, null, 2f);
+            var tumbler = Item<MallPlayGroundTumblerItem>("Tumbler", 0f, 0f, table);
+            var animation = tumbler.gameObject.AddComponent<Animation>();
+            foreach (string clip in new[] { "PlayGroundTumblerIdle", "PlayGroundTumblerShake" })
+            {
+                animation.AddClip(new AnimationClip { name = clip, length = 1f, wrapMode = WrapMode.Loop }, clip);
+            }
+            tumbler.Set("currentAnimation", animation);
+            var animal = Item<Animal>("Animal", 5f, -3f);
+            var hand = Item<ActionAreaAnimalHandSlot>("Hand", 5f, 0f, animal, 2f);
+            Start();
+            Assert.True(animation.IsPlaying("PlayGroundTumblerIdle"));
+            TestScene.Tap(Vector3.zero);
+            TestScene.Run(3f);
+            TestScene.Tap(Vector3.zero);
+            Assert.True(animation.IsPlaying("PlayGroundTumblerShake") && Sound("Playground_Tumblr"));
+            TestScene.Run(4.5f);
+            Assert.True(animation.IsPlaying("PlayGroundTumblerShake"));
+            TestScene.Run(0.6f);
+            Assert.True(animation.IsPlaying("PlayGroundTumblerIdle"));
+            TestScene.Tap(Vector3.zero);
+            tumbler.transform.localEulerAngles = new Vector3(0f, 0f, 20f);
+            Move(0f, 0f, 5f, 0f);
+            Assert.Contains(tumbler, hand.PossessedObjects);
+            Assert.Equal(0f, tumbler.transform.eulerAngles.z);
+            TestScene.Run(6f);
+            Assert.False(animation.IsPlaying("PlayGroundTumblerShake"));
+        }
+
+        [Fact]
+        public void J22_MiniToyAttachesWhereDroppedOrFallsBack()
+        {
+            var box = Item<ActionAreaAttach>("ToyBox", 4f, 0f, null, 2f);
+            var shelf = Item<ActionAreaAttach>("Shelf", -4f, 0f, null, 2f);
+            var toy = Item<ToyStoreMiniToy>("MiniToy", 0f).Set("fallbackArea", shelf);
+            Start();
+            Move(0f, 0f, 4f, 0f);
+            Assert.Contains(toy, box.PossessedObjects);
+            Assert.Same(box.transform, toy.transform.parent);
+            Move(4f, 0f, 0f, 3f);
+            Assert.Empty(box.PossessedObjects);
+            Assert.Contains(toy, shelf.PossessedObjects);
+            Assert.True(shelf.GetComponent<Collider2D>().OverlapPoint(toy.transform.position));
+        }
+    }
+}
