@@ -9,6 +9,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Rendering;
 using Xunit;
+using static DRATEREX.Town.Tests.TestScene;
 
 namespace DRATEREX.Town.Tests
 {
@@ -24,12 +25,12 @@ namespace DRATEREX.Town.Tests
 
         internal static T Item<T>(string name, float x, float y = 0f, Component parent = null, float size = 1f) where T : Component
         {
-            return TestScene.Make<T>(name, new Vector3(x, y), parent != null ? parent.transform : null, size);
+            return Make<T>(name, new Vector3(x, y), parent != null ? parent.transform : null, size);
         }
 
         internal static T Child<T>(Component parent, string name) where T : Component
         {
-            return TestScene.Make<T>(name, parent.transform.position, parent.transform);
+            return Make<T>(name, parent.transform.position, parent.transform);
         }
 
         internal static SVGAsset[] Art(int count)
@@ -44,15 +45,15 @@ namespace DRATEREX.Town.Tests
 
         internal static void Start()
         {
-            TestScene.SceneManager();
-            TestScene.Frames();
+            SceneManager();
+            Frames();
         }
 
         /// <summary>A finger drag between two world points, then time for the drop tween.</summary>
         internal static void Move(float x0, float y0, float x1, float y1, float settle = 1f)
         {
-            TestScene.Drag(new Vector3(x0, y0), new Vector3(x1, y1));
-            TestScene.Run(settle);
+            Drag(new Vector3(x0, y0), new Vector3(x1, y1));
+            Run(settle);
         }
 
         internal static bool Sound(string name)
@@ -70,7 +71,7 @@ namespace DRATEREX.Town.Tests
             toy.EffectManager.SetWrapped(true);
             Move(0f, 0f, -4f, 0f);
             Assert.Empty(giftTable.PossessedObjects);
-            TestScene.Tap(new Vector3(-4f, 0f));
+            Tap(new Vector3(-4f, 0f));
             Assert.False(toy.IsWrapped());
             Move(-4f, 0f, 4f, 0f);
             Assert.Contains(toy, shelf.PossessedObjects);
@@ -83,21 +84,21 @@ namespace DRATEREX.Town.Tests
         [Fact]
         public void J14_PackableUnpacksOnFirstUnwrappedTap()
         {
-            var go = TestScene.Go("Stick");
-            TestScene.Box(go, 1f);
-            var particles = TestScene.Make<ParticleSystem>("WrapEffect", default(Vector3), go.transform);
+            var go = Go("Stick");
+            Box(go, 1f);
+            var particles = Make<ParticleSystem>("WrapEffect", default(Vector3), go.transform);
             go.AddComponent<ItemEffectManager>().Set("wrapEffect", particles.gameObject.AddComponent<EffectController>());
-            var packed = TestScene.Make<SVGRenderer>("Packed", default(Vector3), go.transform);
-            var unpacked = TestScene.Make<SVGRenderer>("Unpacked", default(Vector3), go.transform);
+            var packed = Make<SVGRenderer>("Packed", default(Vector3), go.transform);
+            var unpacked = Make<SVGRenderer>("Unpacked", default(Vector3), go.transform);
             unpacked.enabled = false;
             var stick = go.AddComponent<StackingTubeStick>().Set("packedRender", packed).Set("unpackedRender", unpacked);
             Start();
             stick.EffectManager.SetWrapped(true);
-            TestScene.Tap(Vector3.zero);
+            Tap(Vector3.zero);
             Assert.False(stick.IsWrapped());
             Assert.True(packed.enabled && !unpacked.enabled);
             particles.Stop();
-            TestScene.Tap(Vector3.zero);
+            Tap(Vector3.zero);
             Assert.True(!packed.enabled && unpacked.enabled && particles.isPlaying);
             stick.ToggleObject(ObjectState.InActiveAndHiding, true);
             Assert.False(packed.enabled || unpacked.enabled);
@@ -177,7 +178,7 @@ namespace DRATEREX.Town.Tests
                 {
                     facing[i] = dinosaurs[i].transform.GetChild(0).localScale.x;
                 }
-                TestScene.Frames();
+                Frames();
                 for (int i = 0; i < 2; i++)
                 {
                     // Each step goes the way the dinosaur faced when it set off.
@@ -197,14 +198,14 @@ namespace DRATEREX.Town.Tests
             Vector3 from = flyer.transform.position;
             Move(from.x, from.y, 1f, -1f);
             Vector3 dropped = flyer.transform.position;
-            TestScene.Run(2f);
+            Run(2f);
             Assert.Equal(dropped, flyer.transform.position);
         }
 
         [Fact]
         public void J18_AnimatorExtensionPlaysNamedAnimation()
         {
-            var animator = TestScene.Make<SVGAnimatorExtension>("Animator");
+            var animator = Make<SVGAnimatorExtension>("Animator");
             var svg = animator.gameObject.AddComponent<SVGRenderer>();
             var idle = Art(2);
             var jump = Art(3);
@@ -219,12 +220,12 @@ namespace DRATEREX.Town.Tests
             }
             animator.Set("Animations", list);
             animator.Play("Idle");
-            TestScene.Run(0.5f);
+            Run(0.5f);
             animator.Play("Jump");
             Assert.Same(jump[0], svg.vectorGraphics);
             Assert.True(animator.isPlaying);
             animator.Play("Unknown");
-            TestScene.Run(0.05f);
+            Run(0.05f);
             Assert.Contains(svg.vectorGraphics, jump);
         }
 
@@ -248,8 +249,8 @@ namespace DRATEREX.Town.Tests
             var slots = new ActionAreaAttachSlot[2];
             for (int i = 0; i < 2; i++)
             {
-                var go = TestScene.Go("Slot" + i, new Vector3(i * 8f - 4f, 2f));
-                TestScene.Box(go, 2f);
+                var go = Go("Slot" + i, new Vector3(i * 8f - 4f, 2f));
+                Box(go, 2f);
                 slots[i] = ((ActionAreaAttachSlot)go.AddComponent(slotType)).Set("jigsawIndex", i + 1);
             }
             int completed = -1;
@@ -272,7 +273,7 @@ namespace DRATEREX.Town.Tests
             Assert.False(pieces[1].Get<bool>("isRightPosition"));
             Assert.True(pieces[1].GetComponent<Collider2D>().enabled);
             slots[0].Call("RestJigsawItem", 3);
-            TestScene.Run(1f);
+            Run(1f);
             Assert.Empty(slots[0].PossessedObjects);
             Assert.Contains(pieces[0], table.PossessedObjects);
             Assert.Equal(new Vector3(-1f, -3f), pieces[0].transform.position);
@@ -295,20 +296,20 @@ namespace DRATEREX.Town.Tests
             var hand = Item<ActionAreaAnimalHandSlot>("Hand", 5f, 0f, animal, 2f);
             Start();
             Assert.True(animation.IsPlaying("PlayGroundTumblerIdle"));
-            TestScene.Tap(Vector3.zero);
-            TestScene.Run(3f);
-            TestScene.Tap(Vector3.zero);
+            Tap(Vector3.zero);
+            Run(3f);
+            Tap(Vector3.zero);
             Assert.True(animation.IsPlaying("PlayGroundTumblerShake") && Sound("Playground_Tumblr"));
-            TestScene.Run(4.5f);
+            Run(4.5f);
             Assert.True(animation.IsPlaying("PlayGroundTumblerShake"));
-            TestScene.Run(0.6f);
+            Run(0.6f);
             Assert.True(animation.IsPlaying("PlayGroundTumblerIdle"));
-            TestScene.Tap(Vector3.zero);
+            Tap(Vector3.zero);
             tumbler.transform.localEulerAngles = new Vector3(0f, 0f, 20f);
             Move(0f, 0f, 5f, 0f);
             Assert.Contains(tumbler, hand.PossessedObjects);
             Assert.Equal(0f, tumbler.transform.eulerAngles.z);
-            TestScene.Run(6f);
+            Run(6f);
             Assert.False(animation.IsPlaying("PlayGroundTumblerShake"));
         }
 

@@ -8,6 +8,7 @@ using DRATEREX.Town.Pets;
 using SVGImporter;
 using UnityEngine;
 using Xunit;
+using static DRATEREX.Town.Tests.TestScene;
 using static DRATEREX.Town.Tests.MallTests;
 
 namespace DRATEREX.Town.Tests
@@ -22,13 +23,23 @@ namespace DRATEREX.Town.Tests
             TestScene.Reset();
         }
 
-        /// <summary>Carries an item from one point to another, holds it there a while, then lets go.</summary>
+        /// <summary>Carries an item from one point to another and holds it there a while.</summary>
+        private static void Hold(float x0, float y0, float x1, float y1, float seconds)
+        {
+            Drag(new Vector3(x0, y0), new Vector3(x1, y1), 10, false);
+            Run(seconds);
+        }
+
+        private static void Let(float x, float y)
+        {
+            DPInput.Instance.Release(ToScreen(new Vector3(x, y)));
+            Frames();
+        }
+
         private static void Hover(float x0, float y0, float x1, float y1, float hold)
         {
-            TestScene.Drag(new Vector3(x0, y0), new Vector3(x1, y1), 10, false);
-            TestScene.Run(hold);
-            DPInput.Instance.Release(TestScene.ToScreen(new Vector3(x1, y1)));
-            TestScene.Frames();
+            Hold(x0, y0, x1, y1, hold);
+            Let(x1, y1);
         }
 
         private static SVGRenderer[] Off(Component parent, int count)
@@ -97,8 +108,8 @@ namespace DRATEREX.Town.Tests
             cupMold.Set("noBakeCakeSVG", cupBatter).Set("cakeArea", cupArea);
             cupMold.Set("moldHoverArea", Item<ActionAreaAttachHover>("MoldHoverArea", 4f, 0f, cupMold, 2f));
             var cake = Item<ItemConsumable>("Cake", -1f, -3f);
-            var cupcake = (ItemConsumable)TestScene.Go("Cupcake", new Vector3(1f, -3f)).AddComponent(typeof(PetResortBigCakeItem).Assembly.GetType("DRATEREX.Town.Pets.PetResortCookieItem"));
-            TestScene.Box(cupcake.gameObject, 1f);
+            var cupcake = (ItemConsumable)Go("Cupcake", new Vector3(1f, -3f)).AddComponent(typeof(PetResortBigCakeItem).Assembly.GetType("DRATEREX.Town.Pets.PetResortCookieItem"));
+            Box(cupcake.gameObject, 1f);
             cupcake.Set("foodType", FoodItemTypes.Cupcake);
             Tool<PetsResortCakeTools>("Spoon", 2f, 3f, CakeToolTypeEnum.PastryBag);
             Tool<PetsResortCakeBowlTool>("Bowl", -2f, 3f, CakeToolTypeEnum.CakeBowl);
@@ -131,31 +142,29 @@ namespace DRATEREX.Town.Tests
             var bowl = Tool<PetsResortCakeBowlTool>("Bowl", -4f, 3f, CakeToolTypeEnum.CakeBowl);
             var candy = Item<PetResortCakeCandyItem>("Candy", 4f, 3f);
             Start();
-            TestScene.Drag(new Vector3(-4f, 3f), Vector3.zero, 10, false);
-            TestScene.Run(0.6f);
+            Hold(-4f, 3f, 0f, 0f, 0.6f);
             Assert.Equal(45f, bowl.transform.localEulerAngles.z, 2);
-            DPInput.Instance.Move(TestScene.ToScreen(new Vector3(2f, 3f)));
-            TestScene.Run(0.4f);
+            DPInput.Instance.Move(ToScreen(new Vector3(2f, 3f)));
+            Run(0.4f);
             Assert.Equal(45f, bowl.transform.localEulerAngles.z, 2);
-            TestScene.Run(0.2f);
+            Run(0.2f);
             Assert.Equal(0f, bowl.transform.localEulerAngles.z, 2);
-            DPInput.Instance.Release(TestScene.ToScreen(new Vector3(2f, 3f)));
+            Let(2f, 3f);
             Move(2f, 3f, 4f, -3f);
             Assert.Empty(trayArea.PossessedObjects);
             Move(4f, -3f, -4f, -3f);
             Assert.Contains(bowl, table.PossessedObjects);
-            TestScene.Drag(new Vector3(4f, 3f), new Vector3(2f, 3f), 10, false);
-            TestScene.Run(0.6f);
+            Hold(4f, 3f, 2f, 3f, 0.6f);
             Assert.Equal(-135f, Mathf.DeltaAngle(0f, candy.transform.eulerAngles.z), 2);
-            DPInput.Instance.Release(TestScene.ToScreen(new Vector3(2f, 3f)));
-            TestScene.Run(0.6f);
+            Let(2f, 3f);
+            Run(0.6f);
             Assert.Equal(0f, Mathf.DeltaAngle(0f, candy.transform.eulerAngles.z), 2);
         }
 
         [Fact]
         public void J26_EggTakesColoursAndHatchesIntoItsPet()
         {
-            var nest = TestScene.Make<SaveableObjectStatic>("Nest", new Vector3(0f, -3f));
+            var nest = Make<SaveableObjectStatic>("Nest", new Vector3(0f, -3f));
             var nestArea = Item<ActionAreaAttach>("NestArea", 0f, -3f, nest, 4f);
             var egg = Item<HatchableEgg>("Egg", 0f, -3f, nestArea);
             var looks = new[] { Child<SVGRenderer>(egg, "Base"), Child<SVGRenderer>(egg, "Pattern") };
@@ -179,7 +188,7 @@ namespace DRATEREX.Town.Tests
             emptyLook.GetComponentInParent<HatchableEgg>().ToggleObject(ObjectState.Active);
             Assert.False(emptyLook.enabled);
             egg.ChangeToPet();
-            TestScene.Run(1f);
+            Run(1f);
             Assert.True(body.color == green && patterns[0].color == blue && Shown(patterns) == 1);
             Assert.True(effect.isPlaying && !looks[0].enabled);
             Assert.Equal(new SaveableObject[] { pet }, nestArea.PossessedObjects);
@@ -193,7 +202,7 @@ namespace DRATEREX.Town.Tests
 
         private static GameObject Part(Component parent, string name)
         {
-            return TestScene.Go(name, parent.transform.position, parent.transform);
+            return Go(name, parent.transform.position, parent.transform);
         }
 
         [Fact]
@@ -222,11 +231,11 @@ namespace DRATEREX.Town.Tests
             Assert.True(swing.isPlaying);
             Move(4f, 2f, -2f, 0f);
             Assert.False(swing.isPlaying);
-            TestScene.Tap(new Vector3(-4f, -3f));
+            Tap(new Vector3(-4f, -3f));
             Assert.True(close.GetComponent<Collider2D>().enabled && !open.GetComponent<Collider2D>().enabled);
-            TestScene.Tap(new Vector3(-4f, -3f));
+            Tap(new Vector3(-4f, -3f));
             Assert.False(bed.GetComponent<Collider2D>().enabled || doorAnimation.direction);
-            TestScene.Tap(new Vector3(-4f, -3f));
+            Tap(new Vector3(-4f, -3f));
             Assert.True(bed.GetComponent<Collider2D>().enabled && doorAnimation.direction && doorAnimation.isPlaying);
         }
 
@@ -295,7 +304,7 @@ namespace DRATEREX.Town.Tests
             Start();
             foreach (bool opened in new[] { false, true, false })
             {
-                TestScene.Tap(Vector3.zero);
+                Tap(Vector3.zero);
                 Assert.True(parts[0].activeSelf == opened && parts[1].activeSelf != opened && parts[2].activeSelf == opened);
             }
         }
@@ -323,7 +332,7 @@ namespace DRATEREX.Town.Tests
         [Fact]
         public void J30_FishEyesBlinkAfterRandomWaits()
         {
-            var eyes = new Component[] { TestScene.Make<PetResortFishEye>("PetFish"), TestScene.Make<DeepSeaFishEye>("SeaFish") };
+            var eyes = new Component[] { Make<PetResortFishEye>("PetFish"), Make<DeepSeaFishEye>("SeaFish") };
             foreach (var eye in eyes)
             {
                 var blinks = new List<float>();
@@ -336,7 +345,7 @@ namespace DRATEREX.Town.Tests
                     }
                 });
                 eye.Set("fishEyeAnimator", animator);
-                TestScene.Run(60f);
+                Run(60f);
                 Assert.True(blinks.Count >= 6);
                 for (int i = 1; i < blinks.Count; i++)
                 {

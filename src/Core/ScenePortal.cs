@@ -37,6 +37,10 @@ namespace DRATEREX.Town.Core
             return true;
         }
 
+        /// <summary>
+        /// Loads the target scene unless one is already loading; the load needs nothing from the
+        /// portal data or the door area.
+        /// </summary>
         protected void SwitchScene(ActionAreaDoorPortal.PortalData portalData, ActionAreaAttach area)
         {
             if (!TownLoader.IsLoading())
