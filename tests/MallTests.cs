@@ -169,27 +169,16 @@ namespace DRATEREX.Town.Tests
             {
                 dinosaur.SetMoveArea(new Vector3(3f, 3f), new Vector3(3f, -3f), new Vector3(-3f, 3f), new Vector3(-3f, -3f));
             }
-            var last = new[] { walker.transform.position, flyer.transform.position };
-            var facing = new float[2];
             float minX = 0f, maxX = 0f;
-            for (int f = 0; f < 240; f++)
+            for (int f = 0; f < 480; f++)
             {
-                for (int i = 0; i < 2; i++)
-                {
-                    facing[i] = dinosaurs[i].transform.GetChild(0).localScale.x;
-                }
+                // Each step goes the way the dinosaur faced when it set off.
+                var d = dinosaurs[f % 2].transform;
+                Vector3 last = d.position;
+                float facing = d.GetChild(0).localScale.x;
                 Frames();
-                for (int i = 0; i < 2; i++)
-                {
-                    // Each step goes the way the dinosaur faced when it set off.
-                    Vector3 p = dinosaurs[i].transform.position;
-                    Assert.True(Mathf.Abs(p.x) <= 3.01f && Mathf.Abs(p.y) <= 3.01f);
-                    if (Mathf.Abs(p.x - last[i].x) > 0.001f)
-                    {
-                        Assert.Equal(p.x < last[i].x ? -1f : 1f, facing[i]);
-                    }
-                    last[i] = p;
-                }
+                Assert.True(Mathf.Abs(d.position.x) <= 3.01f && Mathf.Abs(d.position.y) <= 3.01f);
+                Assert.True(Mathf.Abs(d.position.x - last.x) < 0.001f || facing == (d.position.x < last.x ? -1f : 1f));
                 Assert.Equal(-2f, walker.transform.position.y, 3);
                 minX = Mathf.Min(minX, walker.transform.position.x);
                 maxX = Mathf.Max(maxX, walker.transform.position.x);
