@@ -34,7 +34,7 @@ namespace DRATEREX.Town.Tests
             return Make<T>(name, at, parent, 0.6f);
         }
 
-        // An animator on an SVGRenderer, with four frames (a sixth of a second) unless still.
+        // Four frames (a sixth of a second) unless still.
         private static StreetSVGAnimator Anim(string name, Transform parent = null, bool still = false)
         {
             var a = Make<SVGRenderer>(name, default, parent).gameObject.AddComponent<StreetSVGAnimator>();
@@ -187,10 +187,11 @@ namespace DRATEREX.Town.Tests
         public void J38_WormsRaiseAndSinkTheBottle()
         {
             var bottle = Make<BeachDriftBottle>("Bottle", V(0, -2));
-            var art = Make<SVGRenderer>("BottleArt", V(0, -2), bottle.transform);
-            var slot = Make<BeachDriftBottleAreaSlot>("Slot", V(0, -2), bottle.transform, 1);
-            var shade = Go("Shade", default, bottle.transform);
-            var bubbles = Fx("Bubbles", bottle.transform);
+            var b = bottle.transform;
+            var art = Make<SVGRenderer>("BottleArt", V(0, -2), b);
+            var slot = Make<BeachDriftBottleAreaSlot>("Slot", V(0, -2), b, 1);
+            var shade = Go("Shade", default, b);
+            var bubbles = Fx("Bubbles", b);
             bottle.Set("waveShade", shade).Set("bottleTransform", art.transform).Set("driftBottleAreaSlot", slot).Set("driftBottleEffect", bubbles)
                 .Set("tranparencySVGRenderer", new[] { art }).Set("bubbleSound", "Bubble").Set("surfaceSound", "Surface").Set("sinkSound", "Sink");
             var worms = new[] { Mover("Worm1", V(-4, 2), false), Mover("Worm2", V(4, 2), false) };
@@ -261,23 +262,25 @@ namespace DRATEREX.Town.Tests
         [Fact]
         public void J41_RadioSwapsMusic()
         {
-            EngineLoop.RegisterScene("Beach", () => SceneManager());
+            EngineLoop.RegisterScene("Beach", () => { });
             UnityEngine.SceneManagement.SceneManager.LoadScene("Beach");
+            Frames(1);
+            SceneManager();
             Make<HolidayMusicPlayer>("Music");
             var radio = Make<DPRaycastReceiver>("Radio", default, null, 1).gameObject.AddComponent<BeachRadio>();
             var model = Go("Model", default, radio.transform).transform;
             var notes = Fx("Notes", radio.transform);
             radio.Set("receiver", radio.GetComponent<DPRaycastReceiver>()).Set("model", model);
             Frames(2);
-            var music = HolidayMusicPlayer.Instance.GetComponent<Core.Dependency.SoundPlayer>();
-            Assert.True(music.IsSoundPlaying("BGM_Beach_Day"));
+            System.Func<string, bool> on = HolidayMusicPlayer.Instance.GetComponent<Core.Dependency.SoundPlayer>().IsSoundPlaying;
+            Assert.True(on("BGM_Beach_Day"));
 
             Tap(default);
             Run(0.1f);
-            Assert.True(music.IsSoundPlaying("Beach_Lifeguard_Radio") && !music.IsSoundPlaying("BGM_Beach_Day") && notes.isPlaying());
+            Assert.True(on("Beach_Lifeguard_Radio") && !on("BGM_Beach_Day") && notes.isPlaying());
             Assert.NotEqual(Vector3.one, model.localScale);
             Tap(default);
-            Assert.True(music.IsSoundPlaying("BGM_Beach_Day") && !music.IsSoundPlaying("Beach_Lifeguard_Radio") && !notes.isPlaying());
+            Assert.True(on("BGM_Beach_Day") && !on("Beach_Lifeguard_Radio") && !notes.isPlaying());
             Assert.Equal(Vector3.one, model.localScale);
         }
 

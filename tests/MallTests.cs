@@ -10,6 +10,7 @@ using UnityEngine.Events;
 using UnityEngine.Rendering;
 using Xunit;
 using static DRATEREX.Town.Tests.TestScene;
+using LetterID = DRATEREX.Town.Mall.ToyStoreLetterCube.LetterID;
 
 namespace DRATEREX.Town.Tests
 {
@@ -84,14 +85,13 @@ namespace DRATEREX.Town.Tests
         [Fact]
         public void J14_PackableUnpacksOnFirstUnwrappedTap()
         {
-            var go = Go("Stick");
-            Box(go, 1f);
-            var particles = Make<ParticleSystem>("WrapEffect", default(Vector3), go.transform);
-            go.AddComponent<ItemEffectManager>().Set("wrapEffect", particles.gameObject.AddComponent<EffectController>());
-            var packed = Make<SVGRenderer>("Packed", default(Vector3), go.transform);
-            var unpacked = Make<SVGRenderer>("Unpacked", default(Vector3), go.transform);
+            var stick = Item<StackingTubeStick>("Stick", 0f);
+            var particles = Child<ParticleSystem>(stick, "WrapEffect");
+            stick.EffectManager.Set("wrapEffect", particles.gameObject.AddComponent<EffectController>());
+            var packed = Child<SVGRenderer>(stick, "Packed");
+            var unpacked = Child<SVGRenderer>(stick, "Unpacked");
             unpacked.enabled = false;
-            var stick = go.AddComponent<StackingTubeStick>().Set("packedRender", packed).Set("unpackedRender", unpacked);
+            stick.Set("packedRender", packed).Set("unpackedRender", unpacked);
             Start();
             stick.EffectManager.SetWrapped(true);
             Tap(Vector3.zero);
@@ -137,7 +137,7 @@ namespace DRATEREX.Town.Tests
             var faces = new[] { Child<SVGRenderer>(visual, "Normal"), Child<SVGRenderer>(visual, "Happy") };
             animal.Set("animalVisual", visual.Set("faceRenderers", faces).Set("costumeRenderers", new AnimalVisual.CostumeRenderer[0]));
             var cubes = new List<ToyStoreLetterCube>();
-            foreach (var letter in new[] { ToyStoreLetterCube.LetterID.T, ToyStoreLetterCube.LetterID.A, ToyStoreLetterCube.LetterID.M })
+            foreach (var letter in new[] { LetterID.T, LetterID.A, LetterID.M })
             {
                 var cube = Item<ToyStoreLetterCube>("Cube" + letter, cubes.Count * 2f - 4f).Set("letter", letter);
                 cube.Set("svgRenderer", Child<SVGRenderer>(cube, "Face"));
@@ -145,7 +145,7 @@ namespace DRATEREX.Town.Tests
                 cubes.Add(cube);
             }
             Start();
-            Assert.Same(letters[(int)ToyStoreLetterCube.LetterID.M], cubes[2].Get<SVGRenderer>("svgRenderer").vectorGraphics);
+            Assert.Same(letters[(int)LetterID.M], cubes[2].Get<SVGRenderer>("svgRenderer").vectorGraphics);
             Move(-2f, 0f, -4f, 1f);
             Assert.Equal(cubes[0], cubes[1].Parent);
             Assert.False(Sound("Fame") || faces[1].enabled);
@@ -254,29 +254,29 @@ namespace DRATEREX.Town.Tests
             }
             Start();
             Move(-1f, -3f, -4f, 2f, 0.7f);
-            Assert.Equal(1, completed);
-            Assert.True(pieces[0].Get<bool>("isRightPosition") && Sound("Playground_Puzzle_Insert"));
-            Assert.False(pieces[0].GetComponent<Collider2D>().enabled);
+            // Placed right / takes input.
+            Func<ItemDraggable, string> state = piece => piece.Get<bool>("isRightPosition") + "/" + piece.GetComponent<Collider2D>().enabled;
+            Assert.True(completed == 1 && Sound("Playground_Puzzle_Insert"));
+            Assert.Equal("True/False", state(pieces[0]));
             Move(1f, -3f, 4f, 2f);
             Assert.Contains(pieces[1], slots[1].PossessedObjects);
-            Assert.False(pieces[1].Get<bool>("isRightPosition"));
-            Assert.True(pieces[1].GetComponent<Collider2D>().enabled);
+            Assert.Equal("False/True", state(pieces[1]));
             slots[0].Call("RestJigsawItem", 3);
             Run(1f);
             Assert.Empty(slots[0].PossessedObjects);
             Assert.Contains(pieces[0], table.PossessedObjects);
             Assert.Equal(new Vector3(-1f, -3f), pieces[0].transform.position);
-            Assert.True(pieces[0].GetComponent<Collider2D>().enabled && !pieces[0].Get<bool>("isRightPosition"));
+            Assert.Equal("False/True", state(pieces[0]));
             Assert.Same(art[3], pieces[0].Get<SVGRenderer>("jigsawRender").vectorGraphics);
         }
 
         [Fact]
         public void J21_TumblerShakesOnTapAndRestsInHand()
         {
-            var table = Item<ActionAreaAttach>("Table", 0f, 0f, null, 2f);
-            var tumbler = Item<MallPlayGroundTumblerItem>("Tumbler", 0f, 0f, table);
+            const string Idle = "PlayGroundTumblerIdle", Shake = "PlayGroundTumblerShake";
+            var tumbler = Item<MallPlayGroundTumblerItem>("Tumbler", 0f, 0f, Item<ActionAreaAttach>("Table", 0f, 0f, null, 2f));
             var animation = tumbler.gameObject.AddComponent<Animation>();
-            foreach (string clip in new[] { "PlayGroundTumblerIdle", "PlayGroundTumblerShake" })
+            foreach (string clip in new[] { Idle, Shake })
             {
                 animation.AddClip(new AnimationClip { name = clip, length = 1f, wrapMode = WrapMode.Loop }, clip);
             }
@@ -284,22 +284,22 @@ namespace DRATEREX.Town.Tests
             var animal = Item<Animal>("Animal", 5f, -3f);
             var hand = Item<ActionAreaAnimalHandSlot>("Hand", 5f, 0f, animal, 2f);
             Start();
-            Assert.True(animation.IsPlaying("PlayGroundTumblerIdle"));
+            Assert.True(animation.IsPlaying(Idle));
             Tap(Vector3.zero);
             Run(3f);
             Tap(Vector3.zero);
-            Assert.True(animation.IsPlaying("PlayGroundTumblerShake") && Sound("Playground_Tumblr"));
+            Assert.True(animation.IsPlaying(Shake) && Sound("Playground_Tumblr"));
             Run(4.5f);
-            Assert.True(animation.IsPlaying("PlayGroundTumblerShake"));
+            Assert.True(animation.IsPlaying(Shake));
             Run(0.6f);
-            Assert.True(animation.IsPlaying("PlayGroundTumblerIdle"));
+            Assert.True(animation.IsPlaying(Idle));
             Tap(Vector3.zero);
             tumbler.transform.localEulerAngles = new Vector3(0f, 0f, 20f);
             Move(0f, 0f, 5f, 0f);
             Assert.Contains(tumbler, hand.PossessedObjects);
             Assert.Equal(0f, tumbler.transform.eulerAngles.z);
             Run(6f);
-            Assert.False(animation.IsPlaying("PlayGroundTumblerShake"));
+            Assert.False(animation.IsPlaying(Shake));
         }
 
         [Fact]

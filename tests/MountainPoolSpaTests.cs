@@ -76,7 +76,7 @@ namespace DRATEREX.Town.Tests
             var foot = Put<ActionAreaAttach>("Foot", V(20, -6), 2);
             var area = Make<HolidayMountainSkiHalfWayArea>("HalfWay");
             Box(area.gameObject, 12, 4);
-            var clip = new AnimationClip { name = "Slope" };
+            var clip = new AnimationClip();
             clip.SetCurve("", typeof(Transform), "localPosition.x", AnimationCurve.Linear(0, 0, 4, 20));
             area.Set("startPoint", Go("Start").transform).Set("endPoint", Go("End", V(20, 0)).transform).Set("fallbackArea", foot)
                 .Set("animationClip", clip).Set("cameraTargetPoint", foot.transform).Set("cameraTweenerController", Comp<CameraTweenerController>("CamTween")).Set("soundName", "Ski");
@@ -134,7 +134,8 @@ namespace DRATEREX.Town.Tests
             var lh = animal.LeftHandArea;
             var hat = Item("Hat", P(animal.HatArea), animal.HatArea.transform);
             var big = Item("Big", P(lh), lh.transform, ItemDraggableSize.ItemBig);
-            var small = Item("Small", P(animal.RightHandArea), animal.RightHandArea.transform);
+            var rh = animal.RightHandArea;
+            var small = Item("Small", P(rh), rh.transform);
             var pet = Put<ItemPet>("Pet", V(0, 3), 1);
             var pt = pet.transform;
             var faces = new[] { Comp<SVGRenderer>("PF0", pt), Comp<SVGRenderer>("PF1", pt), Comp<SVGRenderer>("PF2", pt) };
@@ -146,7 +147,7 @@ namespace DRATEREX.Town.Tests
             Drop(animal, P(room));
             Contains(hat, floor.PossessedObjects);
             Contains(big, floor.PossessedObjects);
-            Contains(small, animal.RightHandArea.PossessedObjects);
+            Contains(small, rh.PossessedObjects);
             False(Hit(animal.HatArea));
             // The hand now refuses big items, takes small ones.
             Drop(big, P(lh));
@@ -192,10 +193,9 @@ namespace DRATEREX.Town.Tests
             var floor = Put<ActionAreaAttach>("Floor", V(4, -4), 2);
             var box = Item("Box", V(4, -4));
             var fishAnim = Anim("Fishing");
-            var fish = Comp<HolidayMountainFishingPoolFish>("Fish");
             int runs = 0;
             fishAnim.OnComplete.AddListener(a => runs++);
-            fishAnim.OnComplete.AddListener(fish.OnAnimationCompleted);
+            fishAnim.OnComplete.AddListener(Comp<HolidayMountainFishingPoolFish>("Fish").OnAnimationCompleted);
             Frames();
             True(snow.isPlaying());
 
@@ -290,7 +290,7 @@ namespace DRATEREX.Town.Tests
         {
             SceneManager();
             var slot = Put<ActionAreaAttachSlot>("Slot", V(0, 0), 1);
-            var floor = Put<ActionAreaAttach>("Floor", V(0, -4), 3);
+            Put<ActionAreaAttach>("Floor", V(0, -4), 3);
             var red = new ShakeButton { Category = ShakeCategory.Strawberry, TouchReceiver = Put<DPRaycastReceiver>("Red", V(3, 3), 1), ShakeColor = Color.red };
             var blue = new ShakeButton { Category = ShakeCategory.Blueberry, TouchReceiver = Put<DPRaycastReceiver>("Blue", V(5, 3), 1), ShakeColor = Color.blue };
             var fx = Effect("Fx");
@@ -300,7 +300,7 @@ namespace DRATEREX.Town.Tests
             glass.Set("contentRender", content);
             var cup = Put<SwimmingPoolShakeCup>("Cup", V(1, -4), 0.5f);
             var top = Comp<SVGRenderer>("Top", cup.transform);
-            cup.Set("contentRender", Comp<SVGRenderer>("CupContent", cup.transform)).Set("shakeRenderer", top);
+            cup.Set("contentRender", Comp<SVGRenderer>("CupContent", cup.transform)).Set("shakeRenderers", new[] { top });
             var group = cup.gameObject.AddComponent<SortingGroup>();
             Frames();
             Drop(glass, P(slot));

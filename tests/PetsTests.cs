@@ -104,8 +104,7 @@ namespace DRATEREX.Town.Tests
             var cupMold = Tool<PetsResortCupcakeMoldTool>("CupcakeMold", 4f, 0f, CakeToolTypeEnum.CupcakeMold);
             var cupArea = Item<ActionAreaAttach>("CupcakeArea", 4f, -3f, cupMold, 2f);
             cupArea.enabled = false;
-            var cupBatter = Off(cupMold, 1)[0];
-            cupMold.Set("noBakeCakeSVG", cupBatter).Set("cakeArea", cupArea);
+            cupMold.Set("noBakeCakeSVG", Off(cupMold, 1)[0]).Set("cakeArea", cupArea);
             cupMold.Set("moldHoverArea", Item<ActionAreaAttachHover>("MoldHoverArea", 4f, 0f, cupMold, 2f));
             var cake = Item<ItemConsumable>("Cake", -1f, -3f);
             var cupcake = (ItemConsumable)Go("Cupcake", new Vector3(1f, -3f)).AddComponent(typeof(PetResortBigCakeItem).Assembly.GetType("DRATEREX.Town.Pets.PetResortCookieItem"));
@@ -121,15 +120,13 @@ namespace DRATEREX.Town.Tests
             Assert.True(mold.CanBake && cupMold.CanBake && batter[1].enabled);
             mold.BakeTheCake();
             cupMold.BakeTheCake();
-            Assert.False(mold.CanBake || cupMold.CanBake);
-            Assert.True(cakeArea.gameObject.activeSelf && cupArea.enabled);
+            Assert.True(!mold.CanBake && !cupMold.CanBake && cakeArea.gameObject.activeSelf && cupArea.enabled);
             Move(-1f, -3f, -4f, -3f);
             Assert.Contains(cake, cakeArea.PossessedObjects);
             Move(-4f, -3f, 0f, -4f);
             Assert.False(cakeArea.gameObject.activeSelf);
             Move(1f, -3f, 4f, -3f);
-            Assert.Contains(cupcake, cupArea.PossessedObjects);
-            Assert.False(cupcake.GetComponent<Collider2D>().enabled);
+            Assert.True(cupArea.PossessedObjects.Contains(cupcake) && !cupcake.GetComponent<Collider2D>().enabled);
         }
 
         [Fact]
@@ -225,18 +222,17 @@ namespace DRATEREX.Town.Tests
             door.Set("doorAnimation", new[] { doorAnimation }).Set("tapOpenDoor", open).Set("tapCloseDoor", close).Set("area", new[] { bed });
             Start();
             Move(0f, -3f, 4f, 2f);
-            Assert.Equal(-1f, art.transform.localScale.x);
-            Assert.False(swing.isPlaying);
+            Assert.True(art.transform.localScale.x == -1f && !swing.isPlaying);
             Move(-2f, 0f, 4f, 2f);
             Assert.True(swing.isPlaying);
             Move(4f, 2f, -2f, 0f);
             Assert.False(swing.isPlaying);
-            Tap(new Vector3(-4f, -3f));
-            Assert.True(close.GetComponent<Collider2D>().enabled && !open.GetComponent<Collider2D>().enabled);
-            Tap(new Vector3(-4f, -3f));
-            Assert.False(bed.GetComponent<Collider2D>().enabled || doorAnimation.direction);
-            Tap(new Vector3(-4f, -3f));
-            Assert.True(bed.GetComponent<Collider2D>().enabled && doorAnimation.direction && doorAnimation.isPlaying);
+            foreach (bool opened in new[] { true, false, true })
+            {
+                Tap(new Vector3(-4f, -3f));
+                Assert.True(close.GetComponent<Collider2D>().enabled == opened && bed.GetComponent<Collider2D>().enabled == opened);
+                Assert.True(doorAnimation.direction == opened && doorAnimation.isPlaying);
+            }
         }
 
         [Fact]
@@ -253,8 +249,7 @@ namespace DRATEREX.Town.Tests
             Start();
             Move(-1f, -3f, 4f, 2f);
             Move(4f, 2f, 0f, 2f);
-            Assert.Empty(right.PossessedObjects);
-            Assert.Empty(cart.PossessedObjects);
+            Assert.True(right.PossessedObjects.Count + cart.PossessedObjects.Count == 0);
             Move(0f, 2f, -4f, 2f);
             Move(2f, -3f, -4f, 2f);
             Assert.Equal(new SaveableObject[] { room }, left.PossessedObjects);
@@ -290,8 +285,7 @@ namespace DRATEREX.Town.Tests
             Assert.Contains(toy, sides[1].PossessedObjects);
             Move(1f, 2f, -3f, -3f);
             Assert.Contains(wide, lobby.PossessedObjects);
-            Assert.Empty(sides[1].PossessedObjects);
-            Assert.False(sides[1].gameObject.activeSelf);
+            Assert.True(sides[1].PossessedObjects.Count == 0 && !sides[1].gameObject.activeSelf);
             Assert.Equal(Vector3.zero, slot.Get<Transform>("slotAttachPoint").localPosition);
         }
 
@@ -325,6 +319,7 @@ namespace DRATEREX.Town.Tests
             Assert.True(bag.Packed && parts[1].activeSelf);
             Assert.False(parts[0].activeSelf || poopArea.gameObject.activeSelf);
             bag.ResetData();
+            Assert.Empty(poopArea.PossessedObjects);
             Assert.False(bag.Packed || parts[1].activeSelf);
             Assert.True(parts[0].activeSelf && poopArea.gameObject.activeSelf);
         }

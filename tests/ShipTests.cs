@@ -33,7 +33,7 @@ namespace DRATEREX.Town.Tests
         private INavationLockUser Holder { get { return R.ControllerLock.CurrentUser; } }
         private static string Active { get { return Loader.GetActiveScene().name; } }
 
-        // The bridge: route Beach, Forest, Mountain; a wheel, a window with island taps, and the displays.
+        // Route Beach, Forest, Mountain; a wheel, a window with island taps, the displays.
         private void BuildShip()
         {
             SceneManager();
@@ -110,7 +110,7 @@ namespace DRATEREX.Town.Tests
             Run(1.2f);
             Assert.True(Holder == null && Mathf.Abs(P - 1 / 3f) < 1e-3f);
 
-            // The finger turns 56 degrees anticlockwise: the wheel turns a quarter of it, progress goes back.
+            // 56 degrees anticlockwise: the wheel turns a quarter of it, progress goes back.
             Drag(WheelAt + V(0.95f, -0.5f), WheelAt + V(0.95f, 0.5f), 10, false);
             Assert.InRange(wheel.transform.localEulerAngles.z, 12f, 16f);
             Assert.True(Playing("Ship_Wheel"));
@@ -153,7 +153,7 @@ namespace DRATEREX.Town.Tests
             Bridge();
             Tap(IslandTap(2));
             Run(0.4f);
-            // Half way down the leg Mountain -> Beach (the ring's end): no door is near.
+            // Mid leg Mountain -> Beach: no door is near.
             float p = P;
             Assert.InRange(p, 0.75f, 0.95f);
             Assert.Equal(Mathf.DeltaAngle(0, -p * 180), Mathf.DeltaAngle(0, dial.localEulerAngles.z), 2);
@@ -203,7 +203,7 @@ namespace DRATEREX.Town.Tests
         public void NavigationLock_OtherControllerIgnored()
         {
             Bridge();
-            // A finger resting on the window holds the lock: wheel taps and island taps change nothing.
+            // A finger resting on the window holds the lock: wheel and island taps do nothing.
             DPInput.Instance.Press(ToScreen(ViewAt), 1);
             Tap(WheelAt);
             Run(1.5f);
@@ -212,7 +212,7 @@ namespace DRATEREX.Town.Tests
             Run(0.5f);
             Assert.Null(Holder);
 
-            // The wheel's tap holds it: a swipe on the window and an island tap are ignored.
+            // The wheel's tap holds it: window swipes and island taps are ignored.
             Tap(WheelAt);
             Drag(ViewL, ViewR);
             Tap(IslandTap(2));
@@ -231,7 +231,7 @@ namespace DRATEREX.Town.Tests
             Run(1);
             Assert.Equal(0f, P, 3);
 
-            // Backwards from Beach: progress wraps to the ring's top and goes on to Mountain, not to Forest.
+            // Backwards from Beach: wraps past 1 on to Mountain, not Forest.
             Drag(ViewR, ViewL);
             Assert.InRange(P, 0.8f, 0.99f);
             Run(2);
@@ -295,18 +295,18 @@ namespace DRATEREX.Town.Tests
             Loader.LoadScene("Beach");
             Frames(1);
             var music = HolidayMusicPlayer.Instance;
-            var sounds = music.GetComponent<Core.Dependency.SoundPlayer>();
-            Assert.True(sounds.IsSoundPlaying("BGM_Beach_Day"));
+            System.Func<string, bool> on = music.GetComponent<Core.Dependency.SoundPlayer>().IsSoundPlaying;
+            Assert.True(on("BGM_Beach_Day"));
 
             music.SetPlayBackgroundSoundState(false);
             music.PlayBeachRadioSound();
             music.PlayBackgroundSound("Pool");
-            Assert.True(sounds.IsSoundPlaying("Beach_Lifeguard_Radio") && !sounds.IsSoundPlaying("BGM_Beach_Day"));
+            Assert.True(on("Beach_Lifeguard_Radio") && !on("BGM_Beach_Day"));
 
             music.SetPlayBackgroundSoundState(true);
             Make<DayNightController>("DayNight").Set("nightStartHour", 0).Set("nightEndHour", 24);
             music.PlayBackgroundSound("Pool");
-            Assert.True(sounds.IsSoundPlaying("BGM_Pool_Night") && !sounds.IsSoundPlaying("Beach_Lifeguard_Radio"));
+            Assert.True(on("BGM_Pool_Night") && !on("Beach_Lifeguard_Radio"));
         }
 
         [Fact]

@@ -145,11 +145,20 @@ namespace DRATEREX.Town.Core
         }
 
         /// <summary>
-        /// Back to the item's defaults: unwrapped, usable and visible.
+        /// Back to the item's defaults: unwrapped, usable, visible and with its own areas emptied (what
+        /// they held is taken out of play).
         /// </summary>
         public virtual void ResetData()
         {
             effectManager.Apply(false, true);
+            foreach (ActionAreaAttach area in GetSaveableAreas())
+            {
+                foreach (ItemDraggable item in area.PossessedObjects.ToArray())
+                {
+                    area.InterruptAction(item);
+                    LocalSceneManager.Instance.NotifyOrphanItem(item);
+                }
+            }
             Reset();
         }
 
