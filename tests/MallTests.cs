@@ -299,7 +299,7 @@ namespace DRATEREX.Town.Tests
             Assert.Contains(tumbler, hand.PossessedObjects);
             Assert.Equal(0f, tumbler.transform.eulerAngles.z);
             Run(6f);
-            Assert.False(animation.IsPlaying(Shake));
+            Assert.False(animation.isPlaying);
         }
 
         [Fact]

@@ -50,8 +50,9 @@ namespace DRATEREX.Town.Core
             {
                 OnItemAttached(this, item);
             }
-            item.OnAttachedToArea(this);
+            // Entering comes first, so what the item does on attaching (a toy resting in a hand) stands.
             item.OnItemTriggeredArea(this);
+            item.OnAttachedToArea(this);
             SaveableObject owner = Owner;
             if (owner != null)
             {
