@@ -303,5 +303,50 @@ namespace DRATEREX.Town.Tests
             Assert.Equal(0.5f, ship.Get<HolidayShipDestinationResolver>("resolver").CurrnetProgress, 3);
             Assert.False(TownLoader.IsLoading());
         }
+
+        [Fact]
+        public void SoundsStopByIdOrNameAndFadeOut()
+        {
+            var sounds = TestScene.SceneManager();
+            TestScene.Frames();
+            var player = LocalSceneManager.Instance.SoundPlayer;
+            int first = player.Play("Wave");
+            int second = player.Play("Wave", sounds.transform);
+            int bell = player.Play("Bell");
+            Assert.NotEqual(first, second);
+            player.Stop(first);
+            Assert.True(player.IsSoundPlaying("Wave"));
+            player.Stop("Wave");
+            Assert.False(player.IsSoundPlaying("Wave"));
+            player.Stop(bell, 0.5f);
+            TestScene.Run(0.25f);
+            Assert.True(player.IsSoundPlaying("Bell"));
+            TestScene.Run(0.4f);
+            Assert.False(player.IsSoundPlaying("Bell"));
+        }
+
+        [Fact]
+        public void AnimatorRunsBackwardsToItsFirstFrameAndInvokesCanBeCancelled()
+        {
+            var animator = TestScene.Make<StreetSVGAnimator>("Anim").Set("Frames", Assets(4)).Set("frameRate", 4f);
+            animator.gameObject.AddComponent<SVGRenderer>();
+            var frames = new System.Collections.Generic.List<int>();
+            int completed = 0;
+            animator.OnFrameChange.AddListener((a, frame) => frames.Add(frame));
+            animator.OnComplete.AddListener(a => completed++);
+            animator.direction = false;
+            animator.Restart();
+            TestScene.Run(1.2f);
+            Assert.Equal(new[] { 3, 2, 1, 0 }, frames);
+            Assert.Equal(1, completed);
+            Assert.False(animator.isPlaying);
+
+            int calls = 0;
+            InvokeHelper.Invoke(() => calls++, 0.5f);
+            var cancelled = InvokeHelper.Invoke(() => calls += 10, 0.5f);
+            InvokeHelper.CancelInvoke(cancelled);
+            TestScene.Run(0.6f);
+            Assert.Equal(1, calls);
+        }
     }
 }
