@@ -7,7 +7,6 @@ namespace UnityEngine
     public enum WrapMode
     {
         Default = 0,
-        Once = 1,
         Loop = 2,
         ClampForever = 8
     }
@@ -20,10 +19,6 @@ namespace UnityEngine
         public float value;
         public float inTangent;
         public float outTangent;
-
-        public Keyframe(float time, float value) : this(time, value, 0f, 0f)
-        {
-        }
 
         public Keyframe(float time, float value, float inTangent, float outTangent)
         {
@@ -174,18 +169,10 @@ namespace UnityEngine
         internal bool moved;
         private float stateTime;
 
-        public AnimationClip clip { get { return stateClip; } }
-        public string name { get { return stateName; } }
         public float length { get { return stateClip != null ? stateClip.length : 0f; } }
 
         public float speed { get; set; } = 1f;
         public WrapMode wrapMode { get; set; }
-
-        public bool enabled
-        {
-            get { return playing; }
-            set { playing = value; }
-        }
 
         public float time
         {
@@ -281,17 +268,6 @@ namespace UnityEngine
         public void Stop()
         {
             foreach (var state in states)
-            {
-                state.playing = false;
-                state.time = 0f;
-                state.moved = false;
-            }
-        }
-
-        public void Stop(string name)
-        {
-            var state = this[name];
-            if (state != null)
             {
                 state.playing = false;
                 state.time = 0f;

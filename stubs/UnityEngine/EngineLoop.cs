@@ -27,7 +27,6 @@ namespace UnityEngine
         private static readonly List<Coroutine> coroutines = new List<Coroutine>();
         private static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
         private static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
-        private static bool inFrame;
         private static string pendingScene;
         internal static string activeScene = "";
 
@@ -36,36 +35,28 @@ namespace UnityEngine
         {
             // A load asked for between frames happens as the next frame begins, as in Unity.
             LoadPendingScene();
-            inFrame = true;
-            try
+            Time.Advance(deltaTime);
+            foreach (var c in LiveComponents())
             {
-                Time.Advance(deltaTime);
-                foreach (var c in LiveComponents())
+                if (c is MonoBehaviour mb && !mb.started && mb.awoken && mb.isActiveAndEnabled)
                 {
-                    if (c is MonoBehaviour mb && !mb.started && mb.awoken && mb.isActiveAndEnabled)
-                    {
-                        mb.started = true;
-                        Send(mb, "Start");
-                    }
+                    mb.started = true;
+                    Send(mb, "Start");
                 }
-                SendToStarted("Update");
-                foreach (var c in LiveComponents())
-                {
-                    if (!c.destroyed && c.gameObject.activeInHierarchy && (!(c is Behaviour b) || b.enabled))
-                    {
-                        c.EngineTick(deltaTime);
-                    }
-                }
-                RunInvokes();
-                RunCoroutines();
-                DG.Tweening.DOTween.EngineUpdate(deltaTime);
-                SendToStarted("LateUpdate");
-                FlushDestroy();
             }
-            finally
+            SendToStarted("Update");
+            foreach (var c in LiveComponents())
             {
-                inFrame = false;
+                if (!c.destroyed && c.gameObject.activeInHierarchy && (!(c is Behaviour b) || b.enabled))
+                {
+                    c.EngineTick(deltaTime);
+                }
             }
+            RunInvokes();
+            RunCoroutines();
+            DG.Tweening.DOTween.EngineUpdate(deltaTime);
+            SendToStarted("LateUpdate");
+            FlushDestroy();
             LoadPendingScene();
         }
 
@@ -110,7 +101,6 @@ namespace UnityEngine
             Time.Reset();
             pendingScene = null;
             activeScene = "";
-            inFrame = false;
             DG.Tweening.DOTween.EngineReset();
         }
 
@@ -250,7 +240,7 @@ namespace UnityEngine
                         }
                         if (c is MonoBehaviour mb)
                         {
-                            StopCoroutines(mb, null);
+                            StopCoroutines(mb);
                         }
                     }
                     else if (go.activeInHierarchy && !c.destroyed)
@@ -280,11 +270,6 @@ namespace UnityEngine
         internal static void CancelInvokes(MonoBehaviour target, string method)
         {
             invokes.RemoveAll(i => ReferenceEquals(i.target, target) && (method == null || i.method == method));
-        }
-
-        internal static bool HasInvoke(MonoBehaviour target, string method)
-        {
-            return invokes.Exists(i => ReferenceEquals(i.target, target) && (method == null || i.method == method));
         }
 
         private static void RunInvokes()
@@ -327,18 +312,18 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            var co = new Coroutine { owner = owner, root = routine, startFrame = Time.frameCount };
+            var co = new Coroutine { owner = owner, startFrame = Time.frameCount };
             co.stack.Push(routine);
             coroutines.Add(co);
             Step(co);
             return co;
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner, IEnumerator routine)
+        internal static void StopCoroutines(MonoBehaviour owner)
         {
             foreach (var co in coroutines)
             {
-                if (ReferenceEquals(co.owner, owner) && (routine == null || ReferenceEquals(co.root, routine)))
+                if (ReferenceEquals(co.owner, owner))
                 {
                     co.done = true;
                 }
@@ -358,7 +343,7 @@ namespace UnityEngine
                     co.done = true;
                     continue;
                 }
-                if (Time.time + 1e-5f < co.resumeTime || (co.waitFor != null && !co.waitFor.done))
+                if (co.waitFor != null && !co.waitFor.done)
                 {
                     continue;
                 }
@@ -367,11 +352,10 @@ namespace UnityEngine
             coroutines.RemoveAll(co => co.done);
         }
 
-        /// <summary>Runs the coroutine to its next yield: null waits a frame, WaitForSeconds a time, an IEnumerator runs nested.</summary>
+        /// <summary>Runs the coroutine to its next yield: null waits a frame, a Coroutine waits for it to end, an IEnumerator runs nested.</summary>
         private static void Step(Coroutine co)
         {
             co.waitFor = null;
-            co.resumeTime = 0f;
             while (!co.done && co.stack.Count > 0)
             {
                 var top = co.stack.Peek();
@@ -385,9 +369,6 @@ namespace UnityEngine
                     case IEnumerator nested:
                         co.stack.Push(nested);
                         continue;
-                    case WaitForSeconds wait:
-                        co.resumeTime = Time.time + wait.seconds;
-                        return;
                     case Coroutine other:
                         co.waitFor = other;
                         return;
@@ -483,7 +464,7 @@ namespace UnityEngine
             c.destroyed = true;
             if (c is MonoBehaviour mb)
             {
-                StopCoroutines(mb, null);
+                StopCoroutines(mb);
                 CancelInvokes(mb, null);
             }
             if (alone)
@@ -521,7 +502,7 @@ namespace UnityEngine
         // ---- Instantiate ----
 
         /// <summary>Copies an object; for a GameObject or component, the whole hierarchy under its GameObject.</summary>
-        internal static Object Clone(Object original, Transform parent, Vector3? position, Quaternion? rotation, bool worldSpace)
+        internal static Object Clone(Object original, Transform parent)
         {
             if (original == null)
             {
@@ -552,16 +533,11 @@ namespace UnityEngine
                 parent.children.Add(t);
                 t.localPosition = srcRoot.transform.localPosition;
                 t.localRotation = srcRoot.transform.localRotation;
-                if (worldSpace)
-                {
-                    t.position = srcRoot.transform.position;
-                    t.rotation = srcRoot.transform.rotation;
-                }
             }
             else
             {
-                t.localPosition = position ?? srcRoot.transform.position;
-                t.localRotation = rotation ?? srcRoot.transform.rotation;
+                t.localPosition = srcRoot.transform.position;
+                t.localRotation = srcRoot.transform.rotation;
             }
             var tree = new List<GameObject>();
             Flatten(t, tree);

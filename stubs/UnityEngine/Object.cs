@@ -81,17 +81,12 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object
         {
-            return (T)EngineLoop.Clone(original, null, null, null, true);
+            return (T)EngineLoop.Clone(original, null);
         }
 
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
-            return (T)EngineLoop.Clone(original, parent, null, null, false);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            return (T)EngineLoop.Clone(original, null, position, rotation, true);
+            return (T)EngineLoop.Clone(original, parent);
         }
 
         /// <summary>Every component (or GameObject) of type T on active objects, in creation order.</summary>
@@ -147,11 +142,6 @@ namespace UnityEngine
         public T GetComponent<T>()
         {
             return owner.GetComponent<T>();
-        }
-
-        public Component GetComponent(Type type)
-        {
-            return owner.GetComponent(type);
         }
 
         public T[] GetComponents<T>()
@@ -237,37 +227,9 @@ namespace UnityEngine
             EngineLoop.CancelInvokes(this, methodName);
         }
 
-        public bool IsInvoking()
-        {
-            return EngineLoop.HasInvoke(this, null);
-        }
-
-        public bool IsInvoking(string methodName)
-        {
-            return EngineLoop.HasInvoke(this, methodName);
-        }
-
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             return EngineLoop.StartCoroutine(this, routine);
-        }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null)
-            {
-                routine.done = true;
-            }
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            EngineLoop.StopCoroutines(this, routine);
-        }
-
-        public void StopAllCoroutines()
-        {
-            EngineLoop.StopCoroutines(this, null);
         }
     }
 
@@ -357,12 +319,9 @@ namespace UnityEngine
         {
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (var needed in new[] { req.m_Type0, req.m_Type1 })
+                if (GetComponent(req.m_Type0) == null)
                 {
-                    if (needed != null && GetComponent(needed) == null)
-                    {
-                        AddComponent(needed);
-                    }
+                    AddComponent(req.m_Type0);
                 }
             }
             var c = AddRaw(type);
@@ -479,27 +438,9 @@ namespace UnityEngine
     public sealed class Coroutine
     {
         internal MonoBehaviour owner;
-        internal IEnumerator root;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
-        internal float resumeTime;
         internal Coroutine waitFor;
         internal int startFrame;
         internal bool done;
-    }
-
-    /// <summary>Base of the objects a coroutine may yield.</summary>
-    public class YieldInstruction
-    {
-    }
-
-    /// <summary>Suspends a coroutine for a number of seconds of game time.</summary>
-    public sealed class WaitForSeconds : YieldInstruction
-    {
-        internal readonly float seconds;
-
-        public WaitForSeconds(float seconds)
-        {
-            this.seconds = seconds;
-        }
     }
 }

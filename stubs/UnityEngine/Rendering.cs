@@ -6,8 +6,6 @@ namespace UnityEngine
 {
     public enum TextureFormat
     {
-        Alpha8 = 1,
-        RGB24 = 3,
         RGBA32 = 4,
         ARGB32 = 5
     }
@@ -42,15 +40,12 @@ namespace UnityEngine
         {
             this.width = width;
             this.height = height;
-            format = textureFormat;
             pixels = new Color[width * height];
             for (int i = 0; i < pixels.Length; i++)
             {
                 pixels[i] = Color.white;
             }
         }
-
-        public TextureFormat format { get; private set; }
 
         private int Index(int x, int y)
         {
@@ -87,7 +82,6 @@ namespace UnityEngine
     /// <summary>A rectangle of a texture placed in world units around a pivot.</summary>
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
 
         /// <summary>Pivot in pixels from the rect's bottom-left corner.</summary>
@@ -111,7 +105,6 @@ namespace UnityEngine
         {
             return new Sprite
             {
-                texture = texture,
                 rect = rect,
                 pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height),
                 pixelsPerUnit = pixelsPerUnit,
@@ -136,18 +129,15 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>A material: a shader and named textures.</summary>
+    /// <summary>A material named after its shader, with named textures.</summary>
     public class Material : Object
     {
         private readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
 
         public Material(Shader shader)
         {
-            this.shader = shader;
             name = shader != null ? shader.name : "";
         }
-
-        public Shader shader { get; set; }
 
         public void SetTexture(string name, Texture value)
         {
@@ -167,18 +157,11 @@ namespace UnityEngine
         public int sortingOrder { get; set; }
         public int sortingLayerID { get; set; }
         public Material sharedMaterial { get; set; }
-
-        public string sortingLayerName
-        {
-            get { return SortingLayer.IDToName(sortingLayerID); }
-            set { sortingLayerID = SortingLayer.NameToID(value); }
-        }
     }
 
     /// <summary>Draws a sprite in a colour.</summary>
     public class SpriteRenderer : Renderer
     {
-        public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
     }
 
@@ -188,21 +171,15 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// A particle effect: plays from Play until Stop, or until its duration ends when not looping.
-    /// Play, Stop and Clear also act on the particle systems below it.
+    /// A particle effect: plays from Play until Stop. Play and Stop also act on the particle systems below it.
     /// </summary>
     public class ParticleSystem : Component
     {
         private bool playing;
-        private float playTime;
         private Color startColorValue = Color.white;
-        private float durationValue = 5f;
-        private bool looping = true;
 
         public bool isPlaying { get { return playing; } }
 
-        /// <summary>Seconds since Play (wraps with the duration when looping).</summary>
-        public float time { get { return playTime; } }
         public MainModule main { get { return new MainModule(this); } }
 
         public void Play(bool withChildren = true)
@@ -221,39 +198,9 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Removes the emitted particles: the effect starts over from time 0.</summary>
-        public void Clear(bool withChildren = true)
-        {
-            foreach (var ps in Systems(withChildren))
-            {
-                ps.playTime = 0f;
-            }
-        }
-
         private ParticleSystem[] Systems(bool withChildren)
         {
             return withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this };
-        }
-
-        internal override void EngineTick(float deltaTime)
-        {
-            if (!playing)
-            {
-                return;
-            }
-            playTime += deltaTime;
-            if (playTime >= durationValue)
-            {
-                if (looping)
-                {
-                    playTime -= durationValue;
-                }
-                else
-                {
-                    playing = false;
-                    playTime = 0f;
-                }
-            }
         }
 
         /// <summary>Main settings; like Unity's, a copy still writes through to the system.</summary>
@@ -270,18 +217,6 @@ namespace UnityEngine
             {
                 get { return system.startColorValue; }
                 set { system.startColorValue = value.color; }
-            }
-
-            public float duration
-            {
-                get { return system.durationValue; }
-                set { system.durationValue = value; }
-            }
-
-            public bool loop
-            {
-                get { return system.looping; }
-                set { system.looping = value; }
             }
         }
 
@@ -306,7 +241,6 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float orthographicSize { get; set; } = 5f;
-        public bool orthographic { get; set; } = true;
 
         public float aspect { get { return Screen.width / (float)Screen.height; } }
 
@@ -367,7 +301,6 @@ namespace UnityEngine
 
         public int id { get; private set; }
         public string name { get; private set; }
-        public int value { get; private set; }
 
         public static SortingLayer[] layers
         {
@@ -376,7 +309,7 @@ namespace UnityEngine
                 var all = new SortingLayer[names.Length];
                 for (int i = 0; i < names.Length; i++)
                 {
-                    all[i] = new SortingLayer { id = IdOf(i), name = names[i], value = i };
+                    all[i] = new SortingLayer { id = IdOf(i), name = names[i] };
                 }
                 return all;
             }
@@ -400,18 +333,6 @@ namespace UnityEngine
             return -1;
         }
 
-        public static int NameToID(string name)
-        {
-            int i = Array.IndexOf(names, name);
-            return i < 0 ? 0 : IdOf(i);
-        }
-
-        public static string IDToName(int id)
-        {
-            int i = IndexOfId(id);
-            return i < 0 ? "" : names[i];
-        }
-
         public static int GetLayerValueFromName(string name)
         {
             return Array.IndexOf(names, name) < 0 ? GetLayerValueFromID(0) : Array.IndexOf(names, name);
@@ -429,40 +350,9 @@ namespace UnityEngine
     {
         private static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "Area" };
 
-        public int value;
-
         public static int NameToLayer(string layerName)
         {
             return string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(names, layerName);
-        }
-
-        public static string LayerToName(int layer)
-        {
-            return layer >= 0 && layer < names.Length ? names[layer] : "";
-        }
-
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            foreach (var n in layerNames)
-            {
-                int layer = NameToLayer(n);
-                if (layer >= 0)
-                {
-                    mask |= 1 << layer;
-                }
-            }
-            return mask;
-        }
-
-        public static implicit operator int(LayerMask mask)
-        {
-            return mask.value;
-        }
-
-        public static implicit operator LayerMask(int value)
-        {
-            return new LayerMask { value = value };
         }
     }
 }
@@ -472,13 +362,5 @@ namespace UnityEngine.Rendering
     /// <summary>Sorts a whole hierarchy of renderers as one, by its own layer and order.</summary>
     public class SortingGroup : Behaviour
     {
-        public int sortingOrder { get; set; }
-        public int sortingLayerID { get; set; }
-
-        public string sortingLayerName
-        {
-            get { return SortingLayer.IDToName(sortingLayerID); }
-            set { sortingLayerID = SortingLayer.NameToID(value); }
-        }
     }
 }
