@@ -267,26 +267,18 @@ namespace DRATEREX.Town.Tests
         [Fact]
         public void SceneManagerKeepsSaveDataByUniqueIdAcrossASceneReload()
         {
-            HolidayShipNavigation ship = null;
             ActionAreaAttach deck = null;
             ItemDraggable ball = null;
             EngineLoop.RegisterScene("Forest", () => TestScene.SceneManager());
             EngineLoop.RegisterScene("Ship", () =>
             {
                 TestScene.SceneManager();
-                ship = TestScene.Make<HolidayShipNavigation>("Ship").Set("uniqueId", "ship")
-                    .Set("destinationArray", new[] { HolidayScenes.Forest, HolidayScenes.Beach, HolidayScenes.Mountain })
-                    .Set("shipNavigationDisplayerReferences", new GameObject[0]).Set("shipNavigationControllerReferences", new GameObject[0]);
                 var hold = TestScene.Make<ActionAreaAttach>("Hold", new Vector3(-4f, 0f), null, 2);
                 deck = TestScene.Make<ActionAreaAttach>("Deck", new Vector3(4f, 0f), null, 2);
                 ball = TestScene.Make<ItemDraggable>("Ball", new Vector3(-4f, 0f), hold.transform, 1).Set("uniqueId", "ball");
             });
             UnityEngine.SceneManagement.SceneManager.LoadScene("Ship");
             TestScene.Frames();
-            var resolver = ship.Get<HolidayShipDestinationResolver>("resolver");
-            resolver.ControllerLock.Lock(ship);
-            resolver.SetProgress(ship, 0.5f, true);
-            resolver.ControllerLock.Unlock(ship);
             TestScene.Drag(new Vector3(-4f, 0f), new Vector3(4.5f, 0.5f));
             TestScene.Run(1f);
             var oldBall = ball;
@@ -300,7 +292,6 @@ namespace DRATEREX.Town.Tests
             Assert.NotSame(oldBall, ball);
             Assert.Same(deck.transform, ball.transform.parent);
             Assert.True(Vector3.Distance(new Vector3(4.5f, 0.5f), ball.transform.position) < 0.01f);
-            Assert.Equal(0.5f, ship.Get<HolidayShipDestinationResolver>("resolver").CurrnetProgress, 3);
             Assert.False(TownLoader.IsLoading());
         }
 

@@ -34,7 +34,7 @@ namespace DRATEREX.Town.Tests
         private static string Active { get { return Loader.GetActiveScene().name; } }
 
         // Route Beach, Forest, Mountain; a wheel, a window with island taps, the displays.
-        private void BuildShip()
+        private HolidayShipNavigation BuildShip()
         {
             SceneManager();
             wheel = Make<DPTapChecker>("Wheel", WheelAt, null, 2).gameObject.AddComponent<HolidayShipWheel>();
@@ -61,8 +61,9 @@ namespace DRATEREX.Town.Tests
                 .Set("leftLimitPoint", Go("L", default, sea).transform).Set("rightLimitPoint", Go("R", V(9, 0), sea).transform);
             var shown = new[] { wheel.gameObject, adv.gameObject, sea.gameObject, Make<HolidayShipMap>("Map").Set("marks", marks).Set("ship", marker = Go("Marker").transform).gameObject,
                 Make<HolidayShipDashboard>("Dash").Set("rotateTransform", dial = Go("Dial").transform).gameObject, Make<HolidayShipDoorManager>("Doors").Set("islands", doors).gameObject };
-            nav = Make<HolidayShipNavigation>("Nav").Set("uniqueId", "ship").Set("destinationArray", Route)
+            nav = Make<HolidayShipNavigation>("Nav").Set("destinationArray", Route)
                 .Set("shipNavigationDisplayerReferences", shown).Set("shipNavigationControllerReferences", new[] { wheel.gameObject, view.gameObject });
+            return nav;
         }
 
         private void Bridge()
@@ -174,10 +175,12 @@ namespace DRATEREX.Town.Tests
         [Fact]
         public void J34_ProgressRestoredFromIsland()
         {
-            EngineLoop.RegisterScene("Ship", BuildShip);
+            EngineLoop.RegisterScene("Ship", () => BuildShip().Set("uniqueId", "ship"));
             Scenes("Beach", "Start");
             Loader.LoadScene("Ship");
             Frames(1);
+            // A first visit starts at an island too, with its door open.
+            Assert.Contains(doors, d => d.CurrentState == ObjectState.Enabled);
             Tap(IslandTap(1));
             Run(1.5f);
             TownLoader.LoadSceneWithId(30500);

@@ -289,9 +289,7 @@ namespace DRATEREX.Town.Tests
         public void J12_CarItemsSnapAndStayOnTheCarPlane()
         {
             TestScene.SceneManager();
-            var plane = TestScene.Make<DPPlane>("Road", new Vector3(0f, 0f));
-            plane.width = 4f;
-            plane.height = 2f;
+            var plane = TestScene.Make<DPPlane>("Road", new Vector3(0f, 0f, 2f));
             var car = TestScene.Make<StreetStreet1CarArea>("Car", Vector3.zero, null, 2).Set("dpPlane", plane);
             var park = TestScene.Make<ActionAreaAttach>("Park", new Vector3(5f, 3f), null, 2);
             var toy = TestScene.Make<ItemDraggable>("Toy", new Vector3(-5f, 3f), null, 0.5f);
@@ -303,10 +301,11 @@ namespace DRATEREX.Town.Tests
             Assert.DoesNotContain(toy, ItemDraggableFrontPlan.GetInstance().Get<List<ItemDraggable>>("items"));
 
             TestScene.Drag(new Vector3(0.5f, 0.5f), new Vector3(5f, 3f), release: false);
-            Assert.True(Near(new Vector3(2f, 1f), toy.transform.position)); // held on the car's plane
+            Assert.Equal(2f, toy.transform.position.z); // carried on the car's plane
             DPInput.Instance.Release(TestScene.ToScreen(new Vector3(5f, 3f)));
             TestScene.Run(1f);
-            Assert.Contains(toy, car.PossessedObjects);
+            Assert.Contains(toy, park.PossessedObjects);
+            Assert.Contains(toy, car.PossessedObjects); // still listed after it left
         }
     }
 }

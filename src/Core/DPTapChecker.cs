@@ -60,19 +60,12 @@ namespace DRATEREX.Town.Core
     }
 
     /// <summary>
-    /// A width by height rectangle centred on the transform, that a drag or a swim stays inside.
+    /// A width by height plane centred on the transform: items dragged on it keep its depth, and
+    /// swimmers stay inside it.
     /// </summary>
     public class DPPlane : MonoBehaviour
     {
         public float width;
         public float height;
-
-        internal Vector3 Clamp(Vector3 point)
-        {
-            Vector3 center = transform.position;
-            point.x = Mathf.Clamp(point.x, center.x - width / 2f, center.x + width / 2f);
-            point.y = Mathf.Clamp(point.y, center.y - height / 2f, center.y + height / 2f);
-            return point;
-        }
     }
 }

@@ -362,7 +362,8 @@ namespace DRATEREX.Town.Core
         {
             if (dragPlane != null)
             {
-                transform.position = dragPlane.Clamp(transform.position);
+                // The finger carries the item on the plane: at the plane's depth.
+                transform.position = transform.position.CopyChangeZ(dragPlane.transform.position.z);
             }
             foreach (Collider2D hit in Physics2D.OverlapPointAll(transform.position))
             {

@@ -136,16 +136,15 @@ namespace DRATEREX.Town.Core
                 }
             }
 
+            // On a first visit each object gets the data it would save now, as from a new save.
             Dictionary<string, SaveData> kept;
-            if (TownLoader.Kept.SaveData.TryGetValue(sceneName, out kept))
+            TownLoader.Kept.SaveData.TryGetValue(sceneName, out kept);
+            foreach (SaveableObject saveable in saveables)
             {
-                foreach (SaveableObject saveable in saveables)
+                SaveData data;
+                if (saveable != null && !string.IsNullOrEmpty(saveable.UniqueId))
                 {
-                    SaveData data;
-                    if (saveable != null && !string.IsNullOrEmpty(saveable.UniqueId) && kept.TryGetValue(saveable.UniqueId, out data))
-                    {
-                        saveable.ApplySaveData(data);
-                    }
+                    saveable.ApplySaveData(kept != null && kept.TryGetValue(saveable.UniqueId, out data) ? data : saveable.GetSaveData());
                 }
             }
 
