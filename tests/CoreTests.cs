@@ -121,7 +121,7 @@ namespace DRATEREX.Town.Tests
             var letters = ScriptableObject.CreateInstance<LetterBoxManager>().Set("boxSVGs", Assets(26));
             EngineLoop.RegisterResource("Managers/LetterBoxManager", letters);
 
-            var pack = RoundTrip(() => { var p = TestScene.Make<ItemPackable>("Pack"); return p.Set("packedRender", R(p)).Set("unpackedRender", R(p)); }, p => p.Call("OnItemTap"));
+            var pack = RoundTrip(() => { var p = TestScene.Make<ItemPackable>("Pack", default, null, 1); return p.Set("packedRender", R(p)).Set("unpackedRender", R(p)); }, p => TestScene.Tap(p.transform.position));
             Assert.False(pack.Get<bool>("packed"));
             Assert.True(pack.Get<SVGRenderer>("unpackedRender").enabled && !pack.Get<SVGRenderer>("packedRender").enabled);
 
@@ -174,7 +174,6 @@ namespace DRATEREX.Town.Tests
             Assert.Equal("u", new ToyStoreTrainSaveData(item).UniqueId);
             var nest = new NestSaveData(item);
             Assert.Equal(("u", "home"), (nest.UniqueId, nest.DefaultLocationId));
-            Assert.NotNull(new TownPetsSaveData());
             foreach (ItemSaveData copy in new ItemSaveData[] { new HatchableEggSaveData(item), new CakeDecorationSaveData(new ConsumeableSaveData(item)) })
             {
                 Assert.Equal(("u", "home", "cake", "table"), (copy.UniqueId, copy.DefaultLocationId, copy.ItemId, copy.LocationId));

@@ -199,7 +199,7 @@ namespace DRATEREX.Town.Core
 
         public override bool TriggerAction(ItemDraggable item, bool useTween = false, Vector2? desiredPosition = null)
         {
-            return CanItemTriggerArea(item, true) && linkedArea.TriggerAction(item, useTween);
+            return CanItemTriggerArea(item, true) && linkedArea.TriggerAction(item, useTween, desiredPosition);
         }
     }
 }
