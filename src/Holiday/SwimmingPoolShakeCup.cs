@@ -11,9 +11,7 @@ namespace DRATEREX.Town.Holiday
     {
         None,
         Strawberry,
-        Banana,
-        Blueberry,
-        Kiwi
+        Blueberry
     }
 
     /// <summary>

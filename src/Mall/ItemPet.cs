@@ -15,25 +15,16 @@ namespace DRATEREX.Town.Mall
     public enum PetColor
     {
         None,
-        White,
-        Black,
-        Brown,
         Red,
-        Orange,
-        Yellow,
         Green,
-        Blue,
-        Purple,
-        Pink
+        Blue
     }
 
     public enum PetPattern
     {
         None,
-        Dots,
         Stripes,
-        Stars,
-        Hearts
+        Stars
     }
 
     /// <summary>
@@ -56,16 +47,9 @@ namespace DRATEREX.Town.Mall
         {
             switch (color)
             {
-                case PetColor.White: return new Color(0.97f, 0.96f, 0.93f);
-                case PetColor.Black: return new Color(0.2f, 0.2f, 0.22f);
-                case PetColor.Brown: return new Color(0.55f, 0.36f, 0.2f);
                 case PetColor.Red: return new Color(0.9f, 0.25f, 0.22f);
-                case PetColor.Orange: return new Color(0.97f, 0.58f, 0.2f);
-                case PetColor.Yellow: return new Color(0.98f, 0.85f, 0.3f);
                 case PetColor.Green: return new Color(0.45f, 0.78f, 0.33f);
                 case PetColor.Blue: return new Color(0.3f, 0.6f, 0.92f);
-                case PetColor.Purple: return new Color(0.62f, 0.42f, 0.85f);
-                case PetColor.Pink: return new Color(0.97f, 0.6f, 0.75f);
                 default: return Color.white;
             }
         }
