@@ -257,9 +257,9 @@ namespace DRATEREX.Town.Tests
             Assert.Contains(grass, right.PossessedObjects);
             Move(0f, 0f, 4f, 3f);
             Move(4f, 2f, -4f, -3f);
-            Assert.Empty(garden.PossessedObjects);
-            Move(-4f, -2f, 0f, 2f);
-            Move(-4f, -3f, -3.5f, -3f);
+            Assert.True(garden.PossessedObjects.Count == 0 && right.PossessedObjects.Contains(grass));
+            Move(4f, 3f, 0f, 2f);
+            Move(4f, 2f, -4f, -3f);
             Assert.Contains(grass, garden.PossessedObjects);
         }
 

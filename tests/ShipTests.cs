@@ -270,8 +270,7 @@ namespace DRATEREX.Town.Tests
                 portal = Portal("Portal", V(-3, 0), 30400);
                 portal.Set("animators", new[] { door = Make<StreetSVGAnimator>("DoorArt", default, portal.transform) });
                 Make<ActionAreaDoorPortal>("DoorArea", V(3, 0), portal.transform, 1);
-                var limbs = Make<AnimalLimpManager>("Cat", V(0, -3), null, 1);
-                limbs.gameObject.AddComponent<Animal>().Set("animalLimpManager", limbs.Set("animator", limbs.gameObject.AddComponent<Animator>()));
+                DeepSeaTests.MakeAnimal(V(0, -3));
             });
             Loader.LoadScene("Ship");
             Frames(1);

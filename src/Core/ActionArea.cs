@@ -81,7 +81,7 @@ namespace DRATEREX.Town.Core
 
         internal static ActionArea FindByLocationId(string locationId)
         {
-            foreach (ActionArea area in FindObjectsOfType<ActionArea>())
+            foreach (ActionArea area in FindObjectsOfType<ActionArea>(true))
             {
                 if (area.LocationId == locationId)
                 {

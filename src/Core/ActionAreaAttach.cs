@@ -40,6 +40,8 @@ namespace DRATEREX.Town.Core
                 return false;
             }
             item.EnterArea(this);
+            // The item shows and takes input as the area does.
+            item.ToggleObject(currentState, true);
             if (!possessedObjects.Contains(item))
             {
                 possessedObjects.Add(item);
@@ -276,6 +278,21 @@ namespace DRATEREX.Town.Core
         protected Transform slotAttachPoint;
 
         private readonly List<ItemDraggable> destroyingObjects = new List<ItemDraggable>();
+
+        public override bool CanItemTriggerArea(ItemDraggable item, bool ignoreActiveStatus = false)
+        {
+            return base.CanItemTriggerArea(item, ignoreActiveStatus) && item.CanDestroy;
+        }
+
+        protected override void OnActionTriggered(ItemDraggable itemDraggable)
+        {
+            base.OnActionTriggered(itemDraggable);
+            // An item on its way to be destroyed takes no input.
+            if (destroyingObjects.Contains(itemDraggable))
+            {
+                itemDraggable.ToggleObject(ObjectState.InActive);
+            }
+        }
 
         protected void RecordDestroyingObject(ItemDraggable itemDraggable)
         {

@@ -21,8 +21,8 @@ namespace DRATEREX.Town.Core
         [SerializeField]
         private bool canDestroy = true;
         /// <summary>
-        /// Where a drop over no area sends the item; when not set, back to the area it came from, else
-        /// to the area it started in (its default location).
+        /// Where a drop over no area sends the item; when not set, back to the area the finger took it
+        /// from, else to the area it started in (its default location).
         /// </summary>
         [SerializeField]
         private ActionArea fallbackArea;
@@ -210,7 +210,7 @@ namespace DRATEREX.Town.Core
             ActionArea fallback = fallbackArea != null ? fallbackArea : lastArea != null ? lastArea
                 : string.IsNullOrEmpty(defaultLocationId) ? null : ActionArea.FindByLocationId(defaultLocationId);
             if (fallback != null && fallback != area && (ignoreArea == null || !ignoreArea.Contains(fallback.GetType()))
-                && CanAttachArea(fallback) && fallback.CanItemTriggerArea(this))
+                && fallback.CanItemTriggerArea(this))
             {
                 fallback.TriggerAction(this, useTween);
             }
@@ -327,7 +327,6 @@ namespace DRATEREX.Town.Core
         {
             if (currentArea == area)
             {
-                lastArea = area;
                 currentArea = null;
                 parent = null;
             }
@@ -349,11 +348,13 @@ namespace DRATEREX.Town.Core
         private void HandleOnDragStart(DPDrag dpDrag)
         {
             draggedThisTouch = true;
+            lastArea = currentArea;
+            // Out of its parent first, so what the area does on letting go does not move it.
+            transform.SetParent(null);
             if (currentArea != null)
             {
                 currentArea.InterruptAction(this);
             }
-            transform.SetParent(null);
             ItemDraggableFrontPlan.GetInstance().RegisterItemDraggable(this);
             HandleOnDragStartSpecificActions();
         }

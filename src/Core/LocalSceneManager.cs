@@ -25,7 +25,7 @@ namespace DRATEREX.Town.Core
         private readonly HashSet<string> removedIds = new HashSet<string>();
         private string sceneName;
         /// <summary>
-        /// Items the scene put under an area, placed once every saveable object is initialised;
+        /// Items the scene put under an area, placed once every object is initialised;
         /// null outside the scene's start.
         /// </summary>
         private List<ItemDraggable> pendingPlacements;
@@ -56,7 +56,7 @@ namespace DRATEREX.Town.Core
             get
             {
                 activeItems.Clear();
-                foreach (ItemDraggable item in FindObjectsOfType<ItemDraggable>())
+                foreach (ItemDraggable item in FindObjectsOfType<ItemDraggable>(true))
                 {
                     if (!orphanItems.Contains(item))
                     {
@@ -88,7 +88,7 @@ namespace DRATEREX.Town.Core
                 removedIds.UnionWith(removed);
             }
 
-            foreach (SaveableObject saveable in FindObjectsOfType<SaveableObject>())
+            foreach (SaveableObject saveable in FindObjectsOfType<SaveableObject>(true))
             {
                 if (!string.IsNullOrEmpty(saveable.UniqueId) && removedIds.Contains(saveable.UniqueId))
                 {
@@ -99,14 +99,14 @@ namespace DRATEREX.Town.Core
 
             // Areas first, so items that place themselves in Initialize find them ready.
             HashSet<object> initialized = new HashSet<object>();
-            foreach (ActionArea area in FindObjectsOfType<ActionArea>())
+            foreach (ActionArea area in FindObjectsOfType<ActionArea>(true))
             {
                 if (initialized.Add(area))
                 {
                     area.Initialize();
                 }
             }
-            saveables.AddRange(FindObjectsOfType<SaveableObject>());
+            saveables.AddRange(FindObjectsOfType<SaveableObject>(true));
             pendingPlacements = new List<ItemDraggable>();
             foreach (SaveableObject saveable in saveables)
             {
@@ -115,25 +115,25 @@ namespace DRATEREX.Town.Core
                     saveable.Initialize();
                 }
             }
-            List<ItemDraggable> placements = pendingPlacements;
-            pendingPlacements = null;
-            foreach (ItemDraggable item in placements)
-            {
-                item.PlaceInSceneArea();
-            }
-            foreach (IInitializeable initializeable in FindObjectsOfType<IInitializeable>())
+            foreach (IInitializeable initializeable in FindObjectsOfType<IInitializeable>(true))
             {
                 if (initialized.Add(initializeable))
                 {
                     initializeable.Initialize();
                 }
             }
-            foreach (ObjectInitializer initializer in FindObjectsOfType<ObjectInitializer>())
+            foreach (ObjectInitializer initializer in FindObjectsOfType<ObjectInitializer>(true))
             {
                 if (initialized.Add(initializer))
                 {
                     initializer.Initialize();
                 }
+            }
+            List<ItemDraggable> placements = pendingPlacements;
+            pendingPlacements = null;
+            foreach (ItemDraggable item in placements)
+            {
+                item.PlaceInSceneArea();
             }
 
             // On a first visit each object gets the data it would save now, as from a new save.
@@ -200,7 +200,7 @@ namespace DRATEREX.Town.Core
         /// </summary>
         internal void KeepSaveData()
         {
-            HashSet<SaveableObject> all = new HashSet<SaveableObject>(FindObjectsOfType<SaveableObject>());
+            HashSet<SaveableObject> all = new HashSet<SaveableObject>(FindObjectsOfType<SaveableObject>(true));
             all.UnionWith(saveables);
 
             Dictionary<string, SaveData> data = new Dictionary<string, SaveData>();

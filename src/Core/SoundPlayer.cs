@@ -20,6 +20,14 @@ namespace DRATEREX.Town.Core.Dependency
             public float FadeSpeed;
         }
 
+        /// <summary>
+        /// The sounds that loop until the game stops them.
+        /// </summary>
+        private static readonly HashSet<string> loopingSounds = new HashSet<string>
+        {
+            "Ship_Wheel", "SwimmingPool_ShakeMachine", "Spa_HotTub_Drain", "StartScene_Loop", "CoffeeMachine"
+        };
+
         private readonly Dictionary<int, Sound> sounds = new Dictionary<int, Sound>();
         private readonly Dictionary<string, AudioClip> clips = new Dictionary<string, AudioClip>();
         private readonly List<int> finished = new List<int>();
@@ -43,7 +51,7 @@ namespace DRATEREX.Town.Core.Dependency
 
             AudioSource source = soundObject.AddComponent<AudioSource>();
             source.clip = GetClip(name);
-            source.loop = loop;
+            source.loop = loop || loopingSounds.Contains(name);
             source.Play();
 
             lastId++;

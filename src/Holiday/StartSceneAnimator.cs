@@ -35,6 +35,7 @@ namespace DRATEREX.Town.Holiday
         public override void Initialize()
         {
             base.Initialize();
+            cameraController.Initialize();
             ResetAnimation();
         }
         

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using DG.Tweening;
 using DRATEREX.Town.Core;
 using SVGImporter;
 using UnityEngine;
@@ -75,6 +76,12 @@ namespace DRATEREX.Town.Mall
             }
             // Never back into a jigsaw slot: the piece returns to its start.
             TryToAttach(new List<Type> { typeof(PlayGroundJigsawAreaSlot) }, startPosition, true);
+            if (CurrentArea == null)
+            {
+                // A piece that started in no area goes back there on its own.
+                transform.SetParent(null);
+                transform.DOMove(startPosition, ItemTweener.GetMoveTime(transform.position, startPosition));
+            }
         }
     }
 

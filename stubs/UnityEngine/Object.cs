@@ -92,10 +92,16 @@ namespace UnityEngine
         /// <summary>Every component (or GameObject) of type T on active objects, in creation order.</summary>
         public static T[] FindObjectsOfType<T>()
         {
+            return FindObjectsOfType<T>(false);
+        }
+
+        /// <summary>The same, with includeInactive on inactive objects too.</summary>
+        public static T[] FindObjectsOfType<T>(bool includeInactive)
+        {
             var found = new List<T>();
             foreach (var go in EngineLoop.Objects())
             {
-                if (!go.activeInHierarchy)
+                if (!includeInactive && !go.activeInHierarchy)
                 {
                     continue;
                 }
