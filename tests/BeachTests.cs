@@ -137,6 +137,7 @@ namespace DRATEREX.Town.Tests
                 .Set("openEffect", Fx("OpenFx")).Set("keyEffect", Fx("KeyFx"));
             var key = Item<ItemDraggable>("Key", V(-5, -3));
             Frames(1);
+            Assert.Equal(ObjectState.InActiveAndHiding, coin.CurrentState); // buried with the box
 
             // Rubbing the sand row by row digs out the box.
             Press(V(-0.75f, -0.75f));

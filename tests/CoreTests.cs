@@ -264,10 +264,11 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void SceneManagerKeepsSaveDataByUniqueIdAcrossASceneReload()
+        public void J03_SceneKeepsSaveDataByUniqueIdAcrossAReload()
         {
             ActionAreaAttach deck = null;
-            ItemDraggable ball = null;
+            ItemDraggable ball = null, poop = null;
+            PetResortPoopBagItem bag = null;
             EngineLoop.RegisterScene("Forest", () => TestScene.SceneManager());
             EngineLoop.RegisterScene("Ship", () =>
             {
@@ -275,10 +276,15 @@ namespace DRATEREX.Town.Tests
                 var hold = TestScene.Make<ActionAreaAttach>("Hold", new Vector3(-4f, 0f), null, 2);
                 deck = TestScene.Make<ActionAreaAttach>("Deck", new Vector3(4f, 0f), null, 2);
                 ball = TestScene.Make<ItemDraggable>("Ball", new Vector3(-4f, 0f), hold.transform, 1).Set("uniqueId", "ball");
+                bag = TestScene.Make<PetResortPoopBagItem>("Bag", new Vector3(0f, 3f), null, 1).Set("uniqueId", "bag");
+                bag.Set("unpackObject", TestScene.Go("Open", default, bag.transform)).Set("packObject", TestScene.Go("Packed", default, bag.transform))
+                    .Set("poopArea", TestScene.Make<ActionAreaAttach>("PoopArea", new Vector3(0f, 3f), bag.transform, 1));
+                poop = TestScene.Make<ItemDraggable>("Poop", new Vector3(0f, -3f), null, 1).Set("uniqueId", "poop");
             });
             UnityEngine.SceneManagement.SceneManager.LoadScene("Ship");
             TestScene.Frames();
             TestScene.Drag(new Vector3(-4f, 0f), new Vector3(4.5f, 0.5f));
+            TestScene.Drag(new Vector3(0f, -3f), new Vector3(0f, 3f));
             TestScene.Run(1f);
             var oldBall = ball;
 
@@ -292,6 +298,8 @@ namespace DRATEREX.Town.Tests
             Assert.Same(deck.transform, ball.transform.parent);
             Assert.True(Vector3.Distance(new Vector3(4.5f, 0.5f), ball.transform.position) < 0.01f);
             Assert.False(TownLoader.IsLoading());
+            Assert.True(bag.Packed && !poop.gameObject.activeInHierarchy); // the packed bag still holds it, out of sight
+            Assert.Contains(poop, bag.Get<ActionAreaAttach>("poopArea").PossessedObjects);
         }
 
         [Fact]

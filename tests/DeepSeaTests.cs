@@ -220,7 +220,7 @@ namespace DRATEREX.Town.Tests
             }
             statue.Set("statuePart", parts).Set("currentAnimation", anim);
             var seabed = Put<ActionAreaAttach>("Seabed", V(0, -4), 2);
-            var ball = Item("Ball", V(5, -3)).Set("fallbackArea", seabed);
+            var ball = Item("Ball", V(0, -4), seabed.transform); // no fallback of its own: fired, it drops back to the seabed
             var slot = Put<DeepSeaCannonButtleAttachSlot>("Slot", V(5, 0), 1);
             var cannon = Put<DeepSeaCannon>("Cannon", V(7, 0), 1);
             var cannonAnim = cannon.gameObject.AddComponent<Animation>();
@@ -259,6 +259,7 @@ namespace DRATEREX.Town.Tests
                 .Set("dropItemsOnAnimal", Comp<DropItemsOnAnimal>("Drop").Set("dropArea", floor));
             var animal = MakeAnimal(V(0, 0));
             animal.transform.SetParent(shell.transform);
+            var star = Item("Star", V(0.6f, 0), animal.RightHandArea.transform);
             var rudder = Go("Rudder").transform;
             var stand = Put<DeepSeaShipStandArea>("Stand", V(6, 0), 1.5f).Set("rudderTransform", rudder);
             var box = Item("Box", V(6, -3));
@@ -268,6 +269,7 @@ namespace DRATEREX.Town.Tests
             Run(0.6f);
             Contains(animal, shell.PossessedObjects);
             Equal(ObjectState.InActiveAndHiding, animal.CurrentState);
+            True(floor.PossessedObjects.Contains(star) && star.CurrentState == ObjectState.Active); // dropped where it can be picked up
             var face = animal.AnimalVisual.Get<SVGRenderer[]>("faceRenderers")[2];
             False(Hit(animal) || face.enabled);
             NotEqual(Vector3.one, coral.transform.localScale);

@@ -249,11 +249,11 @@ namespace DRATEREX.Town.Tests
             var pieces = new MallPlayGroundJigsawItem[2];
             for (int i = 0; i < 2; i++)
             {
-                pieces[i] = Item<MallPlayGroundJigsawItem>("Piece" + i, i * 2f - 1f, -3f, table).Set("jigsawIndex", 1).Set("jigsawAssets", art);
+                pieces[i] = Item<MallPlayGroundJigsawItem>("Piece" + i, i * 2f - 1f, i * 3f - 6f, i == 1 ? table : null).Set("jigsawIndex", 1).Set("jigsawAssets", art);
                 pieces[i].Set("jigsawRender", Child<SVGRenderer>(pieces[i], "Art"));
             }
             Start();
-            Move(-1f, -3f, -4f, 2f, 0.7f);
+            Move(-1f, -6f, -4f, 2f, 0.7f); // the first piece lies free, in no area
             // Placed right / takes input.
             Func<ItemDraggable, string> state = piece => piece.Get<bool>("isRightPosition") + "/" + piece.GetComponent<Collider2D>().enabled;
             Assert.True(completed == 1 && Sound("Playground_Puzzle_Insert"));
@@ -264,8 +264,7 @@ namespace DRATEREX.Town.Tests
             slots[0].Call("RestJigsawItem", 3);
             Run(1f);
             Assert.Empty(slots[0].PossessedObjects);
-            Assert.Contains(pieces[0], table.PossessedObjects);
-            Assert.Equal(new Vector3(-1f, -3f), pieces[0].transform.position);
+            Assert.True(pieces[0].transform.parent == null && pieces[0].transform.position == new Vector3(-1f, -6f));
             Assert.Equal("False/True", state(pieces[0]));
             Assert.Same(art[3], pieces[0].Get<SVGRenderer>("jigsawRender").vectorGraphics);
         }

@@ -105,10 +105,11 @@ namespace DRATEREX.Town.Tests
             zip.Set("cameraController", cam).Set("block", block).Set("slotAttachPoint", Go("Hook", left + Vector3.down, zip.transform).transform).Set("fallbackArea", ground);
             var animal = MakeAnimal(left + V(4, -6));
             var hand = animal.RightHandArea;
-            var toy = Item("Toy", P(hand), hand.transform).Set("fallbackArea", ground);
+            var toy = Item("Toy", P(ground), ground.transform);
             Frames();
+            Drop(toy, P(hand)); // taken into the hand from the ground
             Drop(animal, left, 1f);
-            Contains(toy, ground.PossessedObjects);
+            True(ground.PossessedObjects.Contains(toy) && toy.CurrentState == ObjectState.Active);
             False(hand.CanBeForceAttachItem || Hit(hand) || animal.Drag.enabled);
             True(block.activeSelf);
             float x = cam.GetCameraTarget().position.x;

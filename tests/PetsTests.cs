@@ -106,7 +106,7 @@ namespace DRATEREX.Town.Tests
             cupArea.enabled = false;
             cupMold.Set("noBakeCakeSVG", Off(cupMold, 1)[0]).Set("cakeArea", cupArea);
             cupMold.Set("moldHoverArea", Item<ActionAreaAttachHover>("MoldHoverArea", 4f, 0f, cupMold, 2f));
-            var cake = Item<ItemConsumable>("Cake", -1f, -3f);
+            var cake = Item<ItemConsumable>("Cake", -4f, -3f, cakeArea); // baked on an earlier visit, in the closed area
             var cupcake = (ItemConsumable)Go("Cupcake", new Vector3(1f, -3f)).AddComponent(typeof(PetResortBigCakeItem).Assembly.GetType("DRATEREX.Town.Pets.PetResortCookieItem"));
             Box(cupcake.gameObject, 1f);
             cupcake.Set("foodType", FoodItemTypes.Cupcake);
@@ -121,8 +121,6 @@ namespace DRATEREX.Town.Tests
             mold.BakeTheCake();
             cupMold.BakeTheCake();
             Assert.True(!mold.CanBake && !cupMold.CanBake && cakeArea.gameObject.activeSelf && cupArea.enabled);
-            Move(-1f, -3f, -4f, -3f);
-            Assert.Contains(cake, cakeArea.PossessedObjects);
             Move(-4f, -3f, 0f, -4f);
             Assert.False(cakeArea.gameObject.activeSelf);
             Move(1f, -3f, 4f, -3f);

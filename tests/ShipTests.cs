@@ -128,6 +128,15 @@ namespace DRATEREX.Town.Tests
             float angle = art.localEulerAngles.z;
             Run(0.5f);
             Assert.NotEqual(angle, art.localEulerAngles.z);
+
+            // Turned round for 1.5 s: the sound lasts as long as the turning.
+            DPInput.Instance.Press(ToScreen(WheelAt + V(1, 0)));
+            for (int i = 1; i <= 90; i++)
+            {
+                DPInput.Instance.Move(ToScreen(WheelAt + V(Mathf.Cos(i * 0.1f), Mathf.Sin(i * 0.1f))));
+                Frames(1);
+            }
+            Assert.True(Playing("Ship_Wheel"));
         }
 
         [Fact]
@@ -323,8 +332,10 @@ namespace DRATEREX.Town.Tests
                 main = Make<Camera>("Main Camera", V(0, 0, -10));
                 var end = Make<Camera>("End", V(1, 2, -10));
                 end.orthographicSize = 2;
-                end.enabled = false;
-                var cams = Make<StartSceneCameraController>("Cams").Set("mainCamera", main).Set("startCameraReference", main).Set("endCameraReference", end);
+                var start = Make<Camera>("StartView", V(1, 1, -10));
+                start.orthographicSize = 6;
+                end.enabled = start.enabled = false;
+                var cams = Make<StartSceneCameraController>("Cams").Set("mainCamera", main).Set("startCameraReference", start).Set("endCameraReference", end);
                 play = Make<DPRaycastReceiver>("Play", V(1, 1), null, 0.5f);
                 var flash = Make<SpriteRenderer>("Flash");
                 var splash = Make<StartSceneAnimator>("Splash").Set("animator", animator = Make<Animator>("Anim"))
@@ -337,6 +348,7 @@ namespace DRATEREX.Town.Tests
             Loader.LoadScene("Start");
             Frames(1);
             Assert.True(animator.speed == 0 && animator.GetCurrentAnimatorStateInfo(0).IsName("Holiday_SplashScreen_Animation") && !logo.activeSelf);
+            Assert.True(main.orthographicSize == 6 && main.transform.position == V(1, 1, -10)); // at the start view
             Run(0.6f);
             Assert.Equal(1f, animator.speed);
             Run(2.6f);

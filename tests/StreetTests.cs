@@ -170,23 +170,22 @@ namespace DRATEREX.Town.Tests
             var plays = 0;
             animation.OnComplete.AddListener(anim => plays++);
             var junk = TestScene.Make<ItemDraggable>("Junk", new Vector3(-3f, 0f), null, 1);
-            var kept = TestScene.Make<ItemDraggable>("Kept", new Vector3(-3f, 3f), null, 1);
+            var kept = TestScene.Make<ItemDraggable>("Kept", new Vector3(-3f, 3f), null, 1).Set("canDestroy", false);
             TestScene.Frames();
 
             TestScene.Drag(new Vector3(-3f, 0f), new Vector3(3f, 0f));
-            Assert.Equal(ObjectState.InActive, junk.CurrentState);
+            TestScene.Run(1.2f); // in the bin, still shrinking
+            Assert.True(junk.transform.localScale.x > 0.3f && junk.CurrentState == ObjectState.InActive);
             for (int i = 0; i < 180 && junk != null; i++) TestScene.Frames();
             Assert.True(junk == null);
             Assert.True(Sounding("Trashcan"));
             TestScene.Run(0.5f);
             Assert.Equal(1, plays);
 
-            bin.ToggleArea(ObjectState.InActive);
-            Assert.False(bin.TriggerAction(kept, true));
+            TestScene.Drag(new Vector3(-3f, 3f), new Vector3(3f, 0.8f)); // cannot be destroyed: refused
             TestScene.Run(2f);
             Assert.True(kept != null && kept.CurrentState == ObjectState.Active);
 
-            bin.ToggleArea(ObjectState.Active);
             TestScene.Tap(new Vector3(3f, -0.5f));
             TestScene.Run(0.5f);
             Assert.Equal(2, plays);
