@@ -20,7 +20,7 @@ namespace DRATEREX.Town.Core
         /// </summary>
         public ItemDraggableSize AcceptedItemSizes
         {
-            get { return overriddenItemSizes ?? acceptedItemSizes; }
+            get { return overriddenItemSizes.HasValue ? overriddenItemSizes.Value : acceptedItemSizes; }
             set { overriddenItemSizes = value; }
         }
 

@@ -254,7 +254,7 @@ namespace DRATEREX.Town.Core
         {
             base.Refresh();
             bool shown = IsShown;
-            AnimalCostumeType costume = wornCostume ?? costumeType;
+            AnimalCostumeType costume = wornCostume.HasValue ? wornCostume.Value : costumeType;
             for (int i = 0; i < costumeRenderers.Length; i++)
             {
                 costumeRenderers[i].Renderer.enabled = shown && costumeRenderers[i].Costume == costume;

@@ -196,7 +196,10 @@ namespace DRATEREX.Town.Core
             {
                 if (IsOwnPart(r.transform, transform))
                 {
-                    if (orders.Count == 0) layerId = r.sortingLayerID;
+                    if (orders.Count == 0)
+                    {
+                        layerId = r.sortingLayerID;
+                    }
                     orders[r] = r.sortingOrder;
                 }
             }
@@ -204,7 +207,10 @@ namespace DRATEREX.Town.Core
             {
                 if (IsOwnPart(r.transform, transform))
                 {
-                    if (orders.Count == 0) layerId = r.sortingLayerID;
+                    if (orders.Count == 0)
+                    {
+                        layerId = r.sortingLayerID;
+                    }
                     orders[r] = r.sortingOrder;
                 }
             }
@@ -273,8 +279,14 @@ namespace DRATEREX.Town.Core
             {
                 foreach (Component r in hidden)
                 {
-                    if (r is Renderer) ((Renderer)r).enabled = true;
-                    else if (r != null) ((Behaviour)r).enabled = true;
+                    if (r is Renderer)
+                    {
+                        ((Renderer)r).enabled = true;
+                    }
+                    else if (r != null)
+                    {
+                        ((Behaviour)r).enabled = true;
+                    }
                 }
                 hidden.Clear();
                 return;
