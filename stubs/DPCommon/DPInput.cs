@@ -223,7 +223,8 @@ namespace DPCommon
         }
 
         /// <summary>
-        /// The front-most collider's GameObject that carries an enabled receiver or drag.
+        /// The front-most collider's GameObject that carries an enabled receiver, or an enabled drag and no receiver
+        /// (an object whose receivers are switched off takes no touch and no drag).
         /// </summary>
         private static GameObject HitTarget(Vector2 screenPosition)
         {
@@ -238,7 +239,7 @@ namespace DPCommon
                 }
                 foreach (var drag in collider.GetComponents<DPDrag>())
                 {
-                    if (drag.enabled)
+                    if (drag.enabled && collider.GetComponent<DPRaycastReceiver>() == null)
                     {
                         return collider.gameObject;
                     }
