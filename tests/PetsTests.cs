@@ -66,7 +66,9 @@ namespace DRATEREX.Town.Tests
         [Fact]
         public void J23_CakeTakesOneDecorationAndCandiesOneByOne()
         {
-            var cake = Item<PetResortBigCakeItem>("Cake", 0f, -3f);
+            var old = Tool<PetsResortCakePastryBag>("OldBag", -6f, -3f, CakeToolTypeEnum.PastryBag);
+            old.Set("pastryBagSVG", Child<SVGRenderer>(old, "Art")).Set("pastryBagAsset", Art(4));
+            var cake = Item<PetResortBigCakeItem>("Cake", 0f, -3f, null, 8f);
             var decorations = Off(cake, 4);
             var candies = Off(cake, 5);
             cake.Set("cakeDecoration", decorations).Set("candySVG", candies);
@@ -90,6 +92,10 @@ namespace DRATEREX.Town.Tests
             Assert.True(cake.HaveNotDecoration);
             Hover(0.6f, 0f, 0.6f, -0.5f, 0.2f);
             Assert.True(decorations[2].enabled && Shown(decorations) == 1);
+            // A bag made before the cake, lying on it: the finger carries the bag.
+            Hover(-6f, -3f, -0.6f, -0.6f, 0.2f);
+            Hover(-0.6f, -0.8f, -6f, -3f, 0.2f);
+            Assert.True(cake.transform.position == new Vector3(0f, -3f) && old.transform.position.x < -5f);
         }
 
         [Fact]
@@ -213,8 +219,8 @@ namespace DRATEREX.Town.Tests
             hang.Set("roomType", SpecialRoomTypeEnum.HangSide).Set("specialSVG", art.transform).Set("roomAnimation", swing);
             hang.Set("petSlotArea", Item<ActionAreaAttachSlot>("PetSlot", 0f, -3f, hang));
             Item<ActionAreaAttach>("Lobby", -2f, 0f, null, 2f);
-            Item<ItemDraggable>("Pet", -2f, 0f);
-            var door = Item<PetResortHotelRoomHaveAnimation>("DoorRoom", -4f, -3f);
+            var pet = Item<ItemDraggable>("Pet", -2f, 0f);
+            var door = Item<PetResortHotelRoomHaveAnimation>("DoorRoom", -4f, -3f, null, 4f);
             var open = Item<DPRaycastReceiver>("Open", -4f, -3f, door);
             var close = Item<DPRaycastReceiver>("Close", -4f, -3f, door);
             var doorAnimation = Child<StreetSVGAnimator>(door, "Door").Set("Frames", Art(3));
@@ -233,6 +239,10 @@ namespace DRATEREX.Town.Tests
                 Assert.True(close.GetComponent<Collider2D>().enabled == opened && bed.GetComponent<Collider2D>().enabled == opened);
                 Assert.True(doorAnimation.direction == opened && doorAnimation.isPlaying);
             }
+            // The pet, made before the room, lies in the open room's bed: the finger carries the pet.
+            Move(-2f, 0f, -4f, -1.5f);
+            Move(-4f, -1.5f, -2f, 0f);
+            Assert.True(door.transform.position == new Vector3(-4f, -3f) && pet.transform.position == new Vector3(-2f, 0f));
         }
 
         [Fact]

@@ -224,28 +224,34 @@ namespace DPCommon
 
         /// <summary>
         /// The front-most collider's GameObject that carries an enabled receiver, or an enabled drag and no receiver
-        /// (an object whose receivers are switched off takes no touch and no drag).
+        /// (an object whose receivers are switched off takes no touch and no drag). A hit lying under another hit's
+        /// object (an item placed in an area) is in front of it; otherwise the order of OverlapPointAll holds.
         /// </summary>
         private static GameObject HitTarget(Vector2 screenPosition)
         {
+            GameObject front = null;
             foreach (var collider in Physics2D.OverlapPointAll(ToWorld(null, screenPosition)))
             {
+                if (front != null && !collider.transform.IsChildOf(front.transform))
+                {
+                    continue;
+                }
                 foreach (var receiver in collider.GetComponents<DPRaycastReceiver>())
                 {
                     if (receiver.enabled)
                     {
-                        return collider.gameObject;
+                        front = collider.gameObject;
                     }
                 }
                 foreach (var drag in collider.GetComponents<DPDrag>())
                 {
                     if (drag.enabled && collider.GetComponent<DPRaycastReceiver>() == null)
                     {
-                        return collider.gameObject;
+                        front = collider.gameObject;
                     }
                 }
             }
-            return null;
+            return front;
         }
 
         /// <summary>

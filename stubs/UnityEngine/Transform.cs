@@ -55,6 +55,12 @@ namespace UnityEngine
 
         public Transform root { get { return parentTransform == null ? this : parentTransform.root; } }
 
+        /// <summary>True when this transform is parent or lies under it.</summary>
+        public bool IsChildOf(Transform parent)
+        {
+            return this == parent || (parentTransform != null && parentTransform.IsChildOf(parent));
+        }
+
         public Transform GetChild(int index)
         {
             return children[index];
