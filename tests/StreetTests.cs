@@ -203,8 +203,10 @@ namespace DRATEREX.Town.Tests
             var boat = TestScene.Make<StreetParkBoat>("Boat", new Vector3(0f, -2f), root.transform);
             var seat = TestScene.Make<ActionAreaAttachSlot>("Seat", new Vector3(1f, -2f), boat.transform, 1);
             var splash = Fx<EffectController>("Splash", boat.transform);
-            boat.Set("seats", new[] { seat }).Set("splash", splash).Set("drag", drag);
+            var seat2 = TestScene.Make<ActionAreaAttachSlot>("Seat2", new Vector3(0f, -1.2f), boat.transform, 1);
+            boat.Set("seats", new[] { seat, seat2 }).Set("splash", splash).Set("drag", drag);
             var rider = TestScene.Make<ItemDraggable>("Rider", new Vector3(-5f, 3f), null, 1);
+            TestScene.Make<ItemDraggable>("Rider2", new Vector3(5f, 3f), null, 1);
             TestScene.Run(1f);
             Assert.InRange(boat.transform.localPosition.y, -0.1f, -0.01f); // bobbing
 
@@ -222,6 +224,18 @@ namespace DRATEREX.Town.Tests
             DPInput.Instance.Release(TestScene.ToScreen(new Vector3(-3f, -2f)));
             TestScene.Frames();
             Assert.Empty(targets);
+
+            // Two riders; the finger slides 3 units left, then trembles a pixel for 1 s while the camera follows.
+            TestScene.Drag(new Vector3(5f, 3f), seat2.transform.position);
+            Vector3 p = root.transform.position;
+            Vector2 at = TestScene.ToScreen(p + new Vector3(-1.5f, -0.5f)), left = TestScene.ToScreen(Vector3.left * 3f) - TestScene.ToScreen(Vector3.zero);
+            DPInput.Instance.Press(at);
+            for (int i = 1; i <= 70; i++)
+            {
+                DPInput.Instance.Move(at + left * Mathf.Min(1f, i / 10f) + new Vector2(i % 2, 0f));
+                TestScene.Frames();
+            }
+            Assert.True(targets.Count == 2 && Near(root.transform.position, p + Vector3.left * 3f));
         }
 
         [Fact]

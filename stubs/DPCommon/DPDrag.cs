@@ -47,7 +47,7 @@ namespace DPCommon
 
         private DPTouch finger;
         private Vector3 pressPoint;
-        private Vector3 lastPoint;
+        private Vector2 lastScreen;
 
         public DragSettings Settings { get { return settings; } }
         public DragState State { get; private set; }
@@ -75,7 +75,8 @@ namespace DPCommon
                 return false;
             }
             finger = touch;
-            pressPoint = lastPoint = DPInput.ToWorld(settings.raycastCamera, touch.position);
+            pressPoint = DPInput.ToWorld(settings.raycastCamera, touch.position);
+            lastScreen = touch.position;
             return true;
         }
 
@@ -90,11 +91,10 @@ namespace DPCommon
                 }
                 State = DragState.Dragging;
                 Raise(OnDragStart);
-                // Grabbed after the start handlers, which may stop tweens or re-parent the transform.
-                Grab(pressPoint);
             }
-            Carry(lastPoint, point);
-            lastPoint = point;
+            // Both ends through the current camera, so a camera following the carried object does not push it on.
+            Carry(DPInput.ToWorld(settings.raycastCamera, lastScreen), point);
+            lastScreen = touch.position;
             Raise(OnDragging);
         }
 
@@ -136,29 +136,17 @@ namespace DPCommon
         }
 
         /// <summary>
-        /// Remembers where the transform sits relative to the finger's world point at drag start.
-        /// </summary>
-        protected abstract void Grab(Vector3 point);
-
-        /// <summary>
         /// Moves or turns the transform for a finger going from one world point to another.
         /// </summary>
         protected abstract void Carry(Vector3 from, Vector3 to);
     }
 
     /// <summary>
-    /// A drag in the x/y plane: carries the transform with the finger, keeping the grab offset and its z,
-    /// or turns it around the z axis through its pivot.
+    /// A drag in the x/y plane: carries the transform by the finger's moves, keeping its z, or turns it around
+    /// the z axis through its pivot.
     /// </summary>
     public class DPDrag2D : DPDrag
     {
-        private Vector2 grabOffset;
-
-        protected override void Grab(Vector3 point)
-        {
-            grabOffset = transform.position - point;
-        }
-
         protected override void Carry(Vector3 from, Vector3 to)
         {
             if (Settings.rotationSpeed > 0f)
@@ -170,7 +158,7 @@ namespace DPCommon
             }
             else
             {
-                transform.position = new Vector3(to.x + grabOffset.x, to.y + grabOffset.y, transform.position.z);
+                transform.position += new Vector3(to.x - from.x, to.y - from.y, 0f);
             }
         }
 
