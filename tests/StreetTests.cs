@@ -224,11 +224,10 @@ namespace DRATEREX.Town.Tests
             DPInput.Instance.Release(TestScene.ToScreen(new Vector3(-3f, -2f)));
             TestScene.Frames();
             Assert.Empty(targets);
-
-            // Two riders; the finger slides 3 units left, then trembles a pixel for 1 s while the camera follows.
+            // Two riders; the finger slides 3 units left, then trembles a pixel for 1 s: the boat stays 3 units left.
             TestScene.Drag(new Vector3(5f, 3f), seat2.transform.position);
             Vector3 p = root.transform.position;
-            Vector2 at = TestScene.ToScreen(p + new Vector3(-1.5f, -0.5f)), left = TestScene.ToScreen(Vector3.left * 3f) - TestScene.ToScreen(Vector3.zero);
+            Vector2 at = TestScene.ToScreen(p + Vector3.left), left = at - TestScene.ToScreen(p + Vector3.right * 2f);
             DPInput.Instance.Press(at);
             for (int i = 1; i <= 70; i++)
             {
