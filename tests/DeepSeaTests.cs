@@ -297,8 +297,9 @@ namespace DRATEREX.Town.Tests
             absolute.Set("slotAttachPoint", Go("Low", V(-4, -0.9f)).transform);
             var toy = Item("Toy", V(-4, 3));
             Frames();
-            Drop(ball, P(slot));
+            Drop(ball, V(0.3f, 0.3f));
             Equal(Vector3.one * 0.7f, ball.transform.localScale);
+            Equal(P(slot), P(ball));
             slot.RedirectCurrentItem();
             Run(0.5f);
             Empty(slot.PossessedObjects);

@@ -135,7 +135,8 @@ namespace DG.Tweening
 
         private static List<Tween> WithTarget(object target)
         {
-            return tweens.FindAll(t => t.active && t.target != null && ReferenceEquals(t.target, target));
+            // As in DOTween, a tween nested in a sequence is controlled only through its sequence.
+            return tweens.FindAll(t => t.active && t.owner == null && t.target != null && ReferenceEquals(t.target, target));
         }
 
         /// <summary>
