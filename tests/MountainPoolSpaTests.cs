@@ -235,7 +235,12 @@ namespace DRATEREX.Town.Tests
         {
             SceneManager();
             var fx = Comp<HolidaySplashEffect>("Splash");
-            fx.Set("effectPrefab", Comp<ParticleSystem>("Drop").gameObject).Set("poolSize", 1);
+            var drop = Comp<ParticleSystem>("Drop");
+            var main = drop.main;
+            main.loop = false;
+            main.duration = 1f;
+            fx.Set("effectPrefab", drop.gameObject).Set("poolSize", 2);
+            var balls = new[] { Item("B0", V(3, -4)), Item("B1", V(4, -4)), Item("B2", V(5, -4)), Item("B3", V(6, -4)) };
             var water = Put<HolidayPoolWaterArea>("Water", V(6, 0), 3).Set("effect", fx).Set("playSplashHeight", Go("Height", Vector3.up).transform);
             var slide = Put<HolidayPoolPlayAnimationSlot>("Slide", V(0, 0), 1);
             var mover = Comp<Animation>("Mover", slide.transform);
@@ -283,6 +288,11 @@ namespace DRATEREX.Town.Tests
             Tap(P(octopus));
             Run(0.2f);
             True(!jet.isPlaying() && idle.GetComponent<SVGRenderer>().enabled);
+            for (int i = 0; i < 4; i++)
+            {
+                Drop(balls[i], V(5 + i * 0.7f, 0), 0.6f);
+                True(Playing("SwimmingPool_WaterSplash")); // each splashes: one-shot systems end and are reused
+            }
         }
 
         [Fact]

@@ -171,11 +171,15 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// A particle effect: plays from Play until Stop. Play and Stop also act on the particle systems below it.
+    /// A particle effect: plays from Play until Stop, or for its duration when it does not loop. Play and Stop also
+    /// act on the particle systems below it.
     /// </summary>
     public class ParticleSystem : Component
     {
         private bool playing;
+        private float playTime;
+        private bool looping = true;
+        private float length = 5f;
         private Color startColorValue = Color.white;
 
         public bool isPlaying { get { return playing; } }
@@ -195,6 +199,15 @@ namespace UnityEngine
             foreach (var ps in Systems(withChildren))
             {
                 ps.playing = false;
+                ps.playTime = 0f;
+            }
+        }
+
+        internal override void EngineTick(float deltaTime)
+        {
+            if (playing && !looping && (playTime += deltaTime) >= length)
+            {
+                Stop(false);
             }
         }
 
@@ -211,6 +224,19 @@ namespace UnityEngine
             internal MainModule(ParticleSystem system)
             {
                 this.system = system;
+            }
+
+            public bool loop
+            {
+                get { return system.looping; }
+                set { system.looping = value; }
+            }
+
+            /// <summary>Seconds a system that does not loop plays.</summary>
+            public float duration
+            {
+                get { return system.length; }
+                set { system.length = value; }
             }
 
             public MinMaxGradient startColor
