@@ -206,12 +206,14 @@ namespace DRATEREX.Town.Tests
             SceneManager();
             var statue = Make<DeepSeaStoneStatue>("Statue");
             var anim = statue.gameObject.AddComponent<Animation>();
-            anim.AddClip(new AnimationClip { length = 1 }, "StatueAnimation");
+            var clip = new AnimationClip { length = 1 };
+            anim.AddClip(clip, "StatueAnimation");
             var parts = Array.CreateInstance(Hidden("DeepSeaStoneStatuePart"), 3);
             var drags = new Transform[3];
             for (int i = 0; i < 3; i++)
             {
-                var go = Put<DPDrag2D>("Part" + i, V(-6 + 2 * i, -3), 1).gameObject;
+                var go = Make<DPDrag2D>("Part" + i, V(-6 + 2 * i, -3), statue.transform, 1).gameObject;
+                clip.SetCurve(go.name, typeof(BoxCollider2D), "m_Enabled", AnimationCurve.Linear(0, 1, 1, 1));
                 var part = go.AddComponent(parts.GetType().GetElementType()).Set("targetPoint", Go("Target" + i, V(0, i)).transform)
                     .Set("backupFallingPoint", Go("Fall", V(0, -4)).transform).Set("statuePartType", (DeepSeaStoneStatue.StatuePartEnum)(1 << i))
                     .Set("tipsStatue", Go("Tips"));
@@ -245,6 +247,15 @@ namespace DRATEREX.Town.Tests
                 Drop(drags[i], V(0.5f, i + 0.5f));
                 Equal(i, drags[i].position.y, 3);
                 False(Hit(drags[i]));
+            }
+            Equal(DeepSeaStoneStatue.StatueState.Full, statue.CurrentStatueState);
+            // Fire again and rebuild: the break clip switched the parts' colliders back on.
+            Drop(ball, P(slot));
+            Tap(P(cannon));
+            Run(0.5f);
+            for (int i = 0; i < 3; i++)
+            {
+                Drop(drags[i], V(0.5f, i + 0.5f));
             }
             Equal(DeepSeaStoneStatue.StatueState.Full, statue.CurrentStatueState);
         }

@@ -88,30 +88,32 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// A clip of a length; its curves (set with SetCurve) drive transform properties of the animated object or a child path.
+    /// A clip of a length; its curves (set with SetCurve) drive transform properties, or switch behaviours on and off,
+    /// on the animated object or a child path.
     /// </summary>
     public class AnimationClip : Object
     {
-        private readonly List<(string path, string property, AnimationCurve curve)> curves = new List<(string, string, AnimationCurve)>();
+        private readonly List<(string path, Type type, string property, AnimationCurve curve)> curves = new List<(string, Type, string, AnimationCurve)>();
 
         public float length { get; set; }
         public WrapMode wrapMode { get; set; }
 
         /// <summary>
         /// Animates a Transform property ("localPosition.x", "localScale.y", "localEulerAngles.z", Unity's "m_LocalPosition.x"
-        /// forms too) of the object at relativePath ("" = the animated object); the clip lasts at least to the last key.
+        /// forms too), or the "m_Enabled" of a Behaviour type (on above 0.5), of the object at relativePath ("" = the animated
+        /// object); the clip lasts at least to the last key.
         /// </summary>
         public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve)
         {
-            if (type != typeof(Transform))
+            if (type != typeof(Transform) && !(propertyName == "m_Enabled" && typeof(Behaviour).IsAssignableFrom(type)))
             {
-                Debug.LogWarning("AnimationClip.SetCurve: only Transform properties are animated, not " + type.Name);
+                Debug.LogWarning("AnimationClip.SetCurve: only Transform properties and m_Enabled are animated, not " + type.Name);
                 return;
             }
             var property = propertyName.StartsWith("m_") ? char.ToLowerInvariant(propertyName[2]) + propertyName.Substring(3) : propertyName;
             property = property.Replace("localEulerAnglesRaw", "localEulerAngles");
-            curves.RemoveAll(c => c.path == relativePath && c.property == property);
-            curves.Add((relativePath, property, curve));
+            curves.RemoveAll(c => c.path == relativePath && c.type == type && c.property == property);
+            curves.Add((relativePath, type, property, curve));
             var keys = curve.keys;
             if (keys.Length > 0)
             {
@@ -122,7 +124,7 @@ namespace UnityEngine
         /// <summary>Applies the clip's curves at time to the hierarchy under root.</summary>
         public void SampleAnimation(GameObject root, float time)
         {
-            foreach (var (path, property, curve) in curves)
+            foreach (var (path, type, property, curve) in curves)
             {
                 var target = path == "" ? root.transform : root.transform.Find(path);
                 if (target == null)
@@ -130,6 +132,14 @@ namespace UnityEngine
                     continue;
                 }
                 float v = curve.Evaluate(time);
+                if (property == "enabled")
+                {
+                    if (target.gameObject.GetComponent(type) is Behaviour behaviour)
+                    {
+                        behaviour.enabled = v > 0.5f;
+                    }
+                    continue;
+                }
                 int dot = property.LastIndexOf('.');
                 string member = property.Substring(0, dot), axis = property.Substring(dot + 1);
                 switch (member)
