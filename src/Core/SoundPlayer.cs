@@ -144,11 +144,6 @@ namespace DRATEREX.Town.Core.Dependency
             if (!clips.TryGetValue(name, out clip) || clip == null)
             {
                 clip = Resources.Load<AudioClip>("Sounds/" + name);
-                if (clip == null)
-                {
-                    // One second of silence at 44.1 kHz stands in for a clip that is not shipped.
-                    clip = AudioClip.Create(name, 44100, 1, 44100, false);
-                }
                 clips[name] = clip;
             }
             return clip;

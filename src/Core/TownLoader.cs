@@ -11,8 +11,8 @@ namespace DRATEREX.Town.Core
     public static class TownLoader
     {
         /// <summary>
-        /// What the loader remembers lives on an object kept across scene loads, so it goes away
-        /// with everything else when the engine is reset.
+        /// What the loader remembers lives on an object kept across scene loads, so it lasts as
+        /// long as the game runs.
         /// </summary>
         internal class Memory : MonoBehaviour
         {

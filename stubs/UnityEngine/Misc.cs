@@ -67,7 +67,10 @@ namespace UnityEngine
         public static void DeleteAll() { values.Clear(); }
     }
 
-    /// <summary>Assets by path: what the host registered with EngineLoop.RegisterResource, else null.</summary>
+    /// <summary>
+    /// Assets by path: what the host registered with EngineLoop.RegisterResource. Load&lt;T&gt; gives the host's placeholder
+    /// for anything else: a blank T named after the path, for a sound one second of silence.
+    /// </summary>
     public static class Resources
     {
         internal static readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
@@ -79,7 +82,15 @@ namespace UnityEngine
 
         public static T Load<T>(string path) where T : Object
         {
-            return Load(path) as T;
+            T asset = Load(path) as T;
+            if (asset == null)
+            {
+                string name = path.Substring(path.LastIndexOf('/') + 1);
+                asset = typeof(T) == typeof(AudioClip) ? (T)(Object)AudioClip.Create(name, 44100, 1, 44100, false)
+                    : (T)Activator.CreateInstance(typeof(T), true);
+                asset.name = name;
+            }
+            return asset;
         }
     }
 
@@ -279,7 +290,7 @@ namespace UnityEngine.SceneManagement
     /// <summary>Loads the scenes the host registered with EngineLoop.RegisterScene.</summary>
     public static class SceneManager
     {
-        /// <summary>Replaces the scene at the end of the current frame (at once outside a frame).</summary>
+        /// <summary>Replaces the scene when the current frame ends; asked for between frames, as the next frame begins.</summary>
         public static void LoadScene(string sceneName)
         {
             EngineLoop.RequestScene(sceneName);
