@@ -268,6 +268,10 @@ namespace DRATEREX.Town.Tests
             Run(1.7f);
             Contains(ring, water.PossessedObjects);
             True(Playing("SwimmingPool_WaterSplash"));
+            Drop(ring, P(slide), 0.9f);
+            Drag(P(ring), V(2, -3), 10, false); // grabbed 0.8 s into a ride, it stays under the finger
+            True(Vector3.Distance(P(ring), V(2, -3)) < 0.1f);
+            DPInput.Instance.Release(ToScreen(V(2, -3)));
 
             Drop(animal, P(pool));
             Equal(animal.AnimalVisual.HatPosition, P(spray));

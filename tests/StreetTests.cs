@@ -205,24 +205,28 @@ namespace DRATEREX.Town.Tests
             var seat2 = TestScene.Make<ActionAreaAttachSlot>("Seat2", new Vector3(0f, -1.2f), boat.transform, 1);
             boat.Set("seats", new[] { seat, seat2 }).Set("splash", splash).Set("drag", drag);
             var rider = TestScene.Make<ItemDraggable>("Rider", new Vector3(-5f, 3f), null, 1);
-            TestScene.Make<ItemDraggable>("Rider2", new Vector3(5f, 3f), null, 1);
+            TestScene.Make<ActionAreaAttach>("Bank", new Vector3(5f, 3f), null, 2);
+            var rider2 = TestScene.Make<ItemDraggable>("Rider2", seat2.transform.position, seat2.transform, 1); // seated by the scene
             TestScene.Run(1f);
             Assert.InRange(boat.transform.localPosition.y, -0.1f, -0.01f); // bobbing
 
-            TestScene.Drag(new Vector3(-1f, -2f), new Vector3(-3f, -2f));
-            Assert.Equal(0f, root.transform.position.x);
-
-            TestScene.Drag(new Vector3(-5f, 3f), seat.transform.position);
-            TestScene.Run(1f);
-            Assert.Contains(rider, seat.PossessedObjects);
             var targets = cameraController.Get<List<ItemDraggable>>("dynamicTargets");
             TestScene.Drag(new Vector3(-1f, -2f), new Vector3(-3f, -2f), release: false);
             Assert.True(root.transform.position.x < -1f);
-            Assert.Contains(rider, targets);
+            Assert.Contains(rider2, targets);
             Assert.True(splash.isPlaying() && Sounding("PedalBoat"));
             DPInput.Instance.Release(TestScene.ToScreen(new Vector3(-3f, -2f)));
             TestScene.Frames();
             Assert.Empty(targets);
+
+            TestScene.Drag(rider2.transform.position, new Vector3(5f, 3f));
+            var x = root.transform.position.x;
+            TestScene.Drag(new Vector3(x - 1f, -2f), new Vector3(x - 3f, -2f));
+            Assert.Equal(x, root.transform.position.x); // no rider: no drag
+
+            TestScene.Drag(new Vector3(-5f, 3f), seat.transform.position);
+            TestScene.Run(1f);
+            Assert.Contains(rider, seat.PossessedObjects);
             // Two riders; the finger slides 3 units left, then trembles a pixel for 1 s: the boat stays 3 units left.
             TestScene.Drag(new Vector3(5f, 3f), seat2.transform.position);
             Vector3 p = root.transform.position;
