@@ -6,7 +6,6 @@ using DRATEREX.Town.Holiday;
 using SVGImporter;
 using UnityEngine;
 using Xunit;
-using static DRATEREX.Town.Tests.ShipTests;
 using static DRATEREX.Town.Tests.TestScene;
 
 namespace DRATEREX.Town.Tests
@@ -38,12 +37,7 @@ namespace DRATEREX.Town.Tests
         private static StreetSVGAnimator Anim(string name, Transform parent = null, bool still = false)
         {
             var a = Make<SVGRenderer>(name, default, parent).gameObject.AddComponent<StreetSVGAnimator>();
-            return still ? a : a.Set("Frames", Assets(4));
-        }
-
-        private static SVGAsset[] Assets(int count)
-        {
-            return Enumerable.Range(0, count).Select(i => ScriptableObject.CreateInstance<SVGAsset>()).ToArray();
+            return still ? a : a.Set("Frames", Art(4));
         }
 
         private static int[] Completions(StreetSVGAnimator a)
@@ -51,13 +45,6 @@ namespace DRATEREX.Town.Tests
             var count = new int[1];
             a.OnComplete.AddListener(x => count[0]++);
             return count;
-        }
-
-        private static EffectController Fx(string name, Transform parent = null)
-        {
-            var fx = Make<EffectController>(name, default, parent);
-            Make<ParticleSystem>(name + "Particles", default, fx.transform);
-            return fx;
         }
 
         private static void Press(Vector3 at)
@@ -88,7 +75,7 @@ namespace DRATEREX.Town.Tests
             Make<BeachGetSandArea>("SandPit", V(-3, -3), null, 2);
             var castle = Make<SandCastlesMgr>("Castle", V(3, 2));
             var art = Svg("CastleArt", castle.transform);
-            var kinds = Assets(3);
+            var kinds = Art(3);
             var grow = art.gameObject.AddComponent<SandCastlesGrowLogic>().Set("sandSVG", art).Set("sandKinds", kinds);
             Make<MakeSandCastlesArea>("Build", V(3, -3), null, 2).Set("mSandCastles", castle);
             var pool = Make<ActionAreaAttach>("Pool", V(8, 4), null, 1);
@@ -134,7 +121,7 @@ namespace DRATEREX.Town.Tests
                 .Set("linkArea", Make<ActionAreaLink>("Link", default, c, 1).Set("linkedArea", inside))
                 .Set("unLockArea", Make<ActionAreaAttach>("Lock", V(0, -0.8f), c, 0.6f)).Set("chestArea", inside)
                 .Set("coverFrontOpened", opened).Set("coverFrontSvg", front).Set("NeedDigTheBox", true)
-                .Set("openEffect", Fx("OpenFx")).Set("keyEffect", Fx("KeyFx"));
+                .Set("openEffect", Effect<EffectController>("OpenFx")).Set("keyEffect", Effect<EffectController>("KeyFx"));
             var key = Item<ItemDraggable>("Key", V(-5, -3));
             Frames(1);
             Assert.Equal(ObjectState.InActiveAndHiding, coin.CurrentState); // buried with the box
@@ -192,7 +179,7 @@ namespace DRATEREX.Town.Tests
             var art = Make<SVGRenderer>("BottleArt", V(0, -2), b);
             var slot = Make<BeachDriftBottleAreaSlot>("Slot", V(0, -2), b, 1);
             var shade = Go("Shade", default, b);
-            var bubbles = Fx("Bubbles", b);
+            var bubbles = Effect<EffectController>("Bubbles", b);
             bottle.Set("waveShade", shade).Set("bottleTransform", art.transform).Set("driftBottleAreaSlot", slot).Set("driftBottleEffect", bubbles)
                 .Set("tranparencySVGRenderer", new[] { art }).Set("bubbleSound", "Bubble").Set("surfaceSound", "Surface").Set("sinkSound", "Sink");
             var worms = new[] { Mover("Worm1", V(-4, 2), false), Mover("Worm2", V(4, 2), false) };
@@ -274,7 +261,7 @@ namespace DRATEREX.Town.Tests
             Make<HolidayMusicPlayer>("Music");
             var radio = Make<DPRaycastReceiver>("Radio", default, null, 1).gameObject.AddComponent<BeachRadio>();
             var model = Go("Model", default, radio.transform).transform;
-            var notes = Fx("Notes", radio.transform);
+            var notes = Effect<EffectController>("Notes", radio.transform);
             radio.Set("receiver", radio.GetComponent<DPRaycastReceiver>()).Set("model", model);
             Frames(2);
             System.Func<string, bool> on = HolidayMusicPlayer.Instance.GetComponent<Core.Dependency.SoundPlayer>().IsSoundPlaying;
@@ -294,7 +281,7 @@ namespace DRATEREX.Town.Tests
         {
             var sea = Make<SeaWaterArea>("Sea", V(5, 0), null, 4);
             var conch = Item<BeachConchItem>("Conch", V(-5, 3));
-            var splash = Fx("Splash", conch.transform);
+            var splash = Effect<EffectController>("Splash", conch.transform);
             conch.Set("waterEffect", splash).Set("waterSoundName", "Conch_Water");
             var castle = Item<BeachSandCastlesItem>("Castle", V(-5, 0));
             var kept = Item<BeachSandCastlesItem>("Kept", V(-5, -3));

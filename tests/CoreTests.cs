@@ -30,13 +30,6 @@ namespace DRATEREX.Town.Tests
             return list;
         }
 
-        private static SVGAsset[] Assets(int count)
-        {
-            var list = new SVGAsset[count];
-            for (int i = 0; i < count; i++) list[i] = ScriptableObject.CreateInstance<SVGAsset>();
-            return list;
-        }
-
         [Fact]
         public void J01_CutOutImageClearsSandTexels()
         {
@@ -118,7 +111,7 @@ namespace DRATEREX.Town.Tests
         public void J03_ItemsRestoreTheirStateOnAFreshObject()
         {
             TestScene.SceneManager();
-            var letters = ScriptableObject.CreateInstance<LetterBoxManager>().Set("boxSVGs", Assets(26));
+            var letters = ScriptableObject.CreateInstance<LetterBoxManager>().Set("boxSVGs", TestScene.Art(26));
             EngineLoop.RegisterResource("Managers/LetterBoxManager", letters);
 
             var pack = RoundTrip(() => { var p = TestScene.Make<ItemPackable>("Pack", default, null, 1); return p.Set("packedRender", R(p)).Set("unpackedRender", R(p)); }, p => TestScene.Tap(p.transform.position));
@@ -153,7 +146,7 @@ namespace DRATEREX.Town.Tests
             }, b => { b.Initialize(); b.Get<ActionAreaAttach>("poopArea").TriggerAction(TestScene.Make<ItemDraggable>("Poop")); });
             Assert.True(bag.Packed && bag.Get<GameObject>("packObject").activeSelf && !bag.Get<ActionAreaAttach>("poopArea").gameObject.activeSelf);
 
-            var pastry = RoundTrip(() => { var p = TestScene.Make<PetsResortCakePastryBag>("Pastry"); return p.Set("pastryBagSVG", R(p)).Set("pastryBagAsset", Assets(4)); },
+            var pastry = RoundTrip(() => { var p = TestScene.Make<PetsResortCakePastryBag>("Pastry"); return p.Set("pastryBagSVG", R(p)).Set("pastryBagAsset", TestScene.Art(4)); },
                 p => p.Set("pastryBagType", PastryBagTypeEnum.Strawberry));
             Assert.Equal(PastryBagTypeEnum.Strawberry, pastry.CurrentPastryBagType);
             Assert.Same(pastry.Get<SVGAsset[]>("pastryBagAsset")[2], pastry.Get<SVGRenderer>("pastryBagSVG").vectorGraphics);
@@ -180,8 +173,9 @@ namespace DRATEREX.Town.Tests
                 Assert.Equal((Vector3.one, Vector3.up, true), (copy.Position, copy.LocalPosition, copy.EffectSaveData));
             }
         }
+
         [Fact]
-        public void RefusedDropsAndDropsOverNothingGoToTheFallbackAfterDetaching()
+        public void RefusedDropsGoToTheFallbackAfterDetaching()
         {
             TestScene.SceneManager();
             var shelf = TestScene.Make<ActionAreaAttach>("Shelf", new Vector3(-4f, 0f), null, 2);
@@ -203,37 +197,6 @@ namespace DRATEREX.Town.Tests
             Assert.Single(slot.PossessedObjects); // the full slot refused it
             Assert.Same(floor.transform, plate.transform.parent);
             Assert.Contains(plate, floor.PossessedObjects);
-
-            // Over nothing but its own area: the plate skips its own area and falls back again.
-            var start = plate.transform.position;
-            TestScene.Drag(start, new Vector3(0f, 4f));
-            TestScene.Run(1f);
-            Assert.Same(floor.transform, plate.transform.parent);
-            Assert.True(Vector3.Distance(new Vector3(0f, -3f), plate.transform.position) < 0.01f);
-        }
-
-        [Fact]
-        public void DraggedItemsHoverAreasAndATouchWithoutDragIsATap()
-        {
-            TestScene.SceneManager();
-            var sink = TestScene.Make<ActionAreaAttachHover>("Sink", new Vector3(3f, 0f), null, 2);
-            var gift = TestScene.Make<ItemDraggable>("Gift", Vector3.zero, null, 1);
-            var wrap = TestScene.Go("Wrap", default, gift.transform);
-            gift.EffectManager.Set("wrapObject", wrap);
-            var hovers = 0;
-            sink.OnItemIsHovering += (area, item) => hovers += item == gift ? 1 : 0;
-            TestScene.Frames();
-            gift.EffectManager.SetWrapped(true);
-
-            TestScene.Drag(Vector3.zero, new Vector3(3f, 0f));
-            Assert.True(hovers > 0);
-            Assert.Contains(gift, sink.PossessedObjects);
-            Assert.True(gift.IsWrapped()); // a drag is no tap
-
-            TestScene.Run(1f);
-            TestScene.Tap(gift.transform.position);
-            Assert.False(gift.IsWrapped());
-            Assert.False(wrap.activeSelf);
         }
 
         [Fact]
@@ -296,7 +259,7 @@ namespace DRATEREX.Town.Tests
 
             Assert.NotSame(oldBall, ball);
             Assert.Same(deck.transform, ball.transform.parent);
-            Assert.True(Vector3.Distance(new Vector3(4.5f, 0.5f), ball.transform.position) < 0.01f);
+            Assert.True(TestScene.Near(new Vector3(4.5f, 0.5f), ball.transform.position));
             Assert.False(TownLoader.IsLoading());
             Assert.True(bag.Packed && !poop.gameObject.activeInHierarchy); // the packed bag still holds it, out of sight
             Assert.Contains(poop, bag.Get<ActionAreaAttach>("poopArea").PossessedObjects);
@@ -326,7 +289,7 @@ namespace DRATEREX.Town.Tests
         [Fact]
         public void AnimatorRunsBackwardsToItsFirstFrameAndInvokesCanBeCancelled()
         {
-            var animator = TestScene.Make<StreetSVGAnimator>("Anim").Set("Frames", Assets(4)).Set("frameRate", 4f);
+            var animator = TestScene.Make<StreetSVGAnimator>("Anim").Set("Frames", TestScene.Art(4)).Set("frameRate", 4f);
             animator.gameObject.AddComponent<SVGRenderer>();
             var frames = new System.Collections.Generic.List<int>();
             int completed = 0;

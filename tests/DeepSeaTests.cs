@@ -7,7 +7,6 @@ using DRATEREX.Town.Holiday;
 using SVGImporter;
 using UnityEngine;
 using Xunit;
-using static Xunit.Assert;
 using static DRATEREX.Town.Holiday.DeepSeaFish;
 using static DRATEREX.Town.Tests.TestScene;
 using UObj = UnityEngine.Object;
@@ -22,11 +21,6 @@ namespace DRATEREX.Town.Tests
         public DeepSeaTests()
         {
             TestScene.Reset();
-        }
-
-        internal static Vector3 V(float x, float y)
-        {
-            return new Vector3(x, y);
         }
 
         internal static Vector3 P(Component c)
@@ -44,18 +38,13 @@ namespace DRATEREX.Town.Tests
             return Make<T>(name, p, null, size);
         }
 
-        internal static bool Playing(string sound)
-        {
-            return LocalSceneManager.Instance.SoundPlayer.IsSoundPlaying(sound);
-        }
-
         /// <summary>An animal with 3 faces, hat point, face mask, mud, 2 costumes, limbs, hat, hands and clothes.</summary>
         internal static Animal MakeAnimal(Vector3 p)
         {
             var a = Put<Animal>("Animal", p, 1.5f);
             var t = a.transform;
             var vis = a.gameObject.AddComponent<AnimalVisual>().Set("faceRenderers", new[] { Comp<SVGRenderer>("F0", t), Comp<SVGRenderer>("F1", t), Comp<SVGRenderer>("F2", t) })
-                .Set("hatPoint", Go("HatPoint", p + Vector3.up, t).transform).Set("faceMaskRenderer", Comp<SVGRenderer>("Mask", t)).Set("mudEffect", Effect("Mud", t))
+                .Set("hatPoint", Go("HatPoint", p + Vector3.up, t).transform).Set("faceMaskRenderer", Comp<SVGRenderer>("Mask", t)).Set("mudEffect", Effect<EffectController>("Mud", t))
                 .Set("costumeRenderers", new[] { new AnimalVisual.CostumeRenderer { Renderer = Comp<SVGRenderer>("Suit", t) }, new AnimalVisual.CostumeRenderer { Costume = AnimalCostumeType.Costume66, Renderer = Comp<SVGRenderer>("Suit66", t) } });
             var limp = a.gameObject.AddComponent<AnimalLimpManager>().Set("animator", a.gameObject.AddComponent<Animator>()).Set("body", Go("Body", p, t).transform);
             return a.Set("animalVisual", vis).Set("animalLimpManager", limp)
@@ -75,13 +64,6 @@ namespace DRATEREX.Town.Tests
         {
             Drag(P(item), to);
             Run(settle);
-        }
-
-        internal static EffectController Effect(string name, Transform parent = null)
-        {
-            var e = Make<EffectController>(name, default, parent);
-            Make<ParticleSystem>(name + "Ps", default, e.transform);
-            return e;
         }
 
         internal static T Comp<T>(string name, Transform parent = null) where T : Component
@@ -125,28 +107,28 @@ namespace DRATEREX.Town.Tests
             Frames();
             Tap(P(coral));
             var bubble = UObj.FindObjectOfType<DeepSeaBubble>();
-            Equal("Create", bubble.transform.parent.name);
+            Assert.Equal("Create", bubble.transform.parent.name);
             Run(1f);
-            True(P(bubble).y > -2.9f);
+            Assert.True(P(bubble).y > -2.9f);
 
             Tap(P(bubble));
-            True(Playing("DeepSea_Bubbles_Pop"));
+            Assert.True(Playing("DeepSea_Bubbles_Pop"));
             Run(1.1f);
-            Equal(pool, bubble.transform.parent);
+            Assert.Equal(pool, bubble.transform.parent);
 
             Tap(P(coral));
-            Single(UObj.FindObjectsOfType<DeepSeaBubble>());
+            Assert.Single(UObj.FindObjectsOfType<DeepSeaBubble>());
             small.transform.position = P(bubble) + Vector3.right;
             Run(0.3f);
-            True(small.HaveBubble);
-            Equal(small.transform, bubble.transform.parent);
+            Assert.True(small.HaveBubble);
+            Assert.Equal(small.transform, bubble.transform.parent);
 
             // The pool is empty: a new bubble is made; the group fish pops it.
             Tap(P(coral));
             var second = Array.Find(UObj.FindObjectsOfType<DeepSeaBubble>(), b => b != bubble);
             group.transform.position = P(second);
             Run(1.2f);
-            Equal(pool, second.transform.parent);
+            Assert.Equal(pool, second.transform.parent);
         }
 
         [Fact]
@@ -165,14 +147,14 @@ namespace DRATEREX.Town.Tests
                 Frames();
                 if (Mathf.Abs(P(fish).x - x) > 1e-4f)
                 {
-                    Equal(P(fish).x < x ? 1f : -1f, fish.transform.localScale.x);
+                    Assert.Equal(P(fish).x < x ? 1f : -1f, fish.transform.localScale.x);
                 }
             }
-            True(Vector3.Distance(V(0, 0), P(fish)) > 1);
+            Assert.True(Vector3.Distance(V(0, 0), P(fish)) > 1);
             // Each group member is sent to the group's target plus one diagonal offset.
-            NotEqual(V(0, 0), target.position);
+            Assert.NotEqual(V(0, 0), target.position);
             var offset = member.Get<Vector2>("currentTartgetPosition") - grp.Get<Vector2>("targetPos");
-            True(Mathf.Abs(offset.x - offset.y) < 1e-3f && offset.x >= 0.5f && offset.x <= 3f);
+            Assert.True(Mathf.Abs(offset.x - offset.y) < 1e-3f && offset.x >= 0.5f && offset.x <= 3f);
 
             Drag(P(fish), P(fish) + Vector3.up, 5);
             var from = P(fish);
@@ -182,17 +164,17 @@ namespace DRATEREX.Town.Tests
             {
                 Frames();
             }
-            True(Time.time - t <= Vector2.Distance(from, goal) / 2.5f + 0.35f);
+            Assert.True(Time.time - t <= Vector2.Distance(from, goal) / 2.5f + 0.35f);
 
             Tap(P(coral));
             var bubble = UObj.FindObjectOfType<DeepSeaBubble>();
             small.transform.position = P(bubble);
             Run(0.3f);
-            True(small.HaveBubble);
+            Assert.True(small.HaveBubble);
             Drag(P(small), P(small) + Vector3.right, 2);
-            False(small.HaveBubble);
+            Assert.False(small.HaveBubble);
             Run(1.1f);
-            Equal(pool, bubble.transform.parent);
+            Assert.Equal(pool, bubble.transform.parent);
         }
 
         private static Type Hidden(string name)
@@ -235,20 +217,20 @@ namespace DRATEREX.Town.Tests
             Drop(ball, P(slot));
             Tap(P(cannon));
             Run(0.5f);
-            Equal(DeepSeaStoneStatue.StatueState.Destroyed, statue.CurrentStatueState);
-            True(anim.IsPlaying("StatueAnimation"));
-            Contains(ball, seabed.PossessedObjects);
+            Assert.Equal(DeepSeaStoneStatue.StatueState.Destroyed, statue.CurrentStatueState);
+            Assert.True(anim.IsPlaying("StatueAnimation"));
+            Assert.Contains(ball, seabed.PossessedObjects);
 
             // The head before the foot falls; then foot, body and head snap in and make the statue whole.
             Drop(drags[2], V(0, 2.5f), 1.5f);
-            Equal(-4f, drags[2].position.y, 2);
+            Assert.Equal(-4f, drags[2].position.y, 2);
             for (int i = 0; i < 3; i++)
             {
                 Drop(drags[i], V(0.5f, i + 0.5f));
-                Equal(i, drags[i].position.y, 3);
-                False(Hit(drags[i]));
+                Assert.Equal(i, drags[i].position.y, 3);
+                Assert.False(Hit(drags[i]));
             }
-            Equal(DeepSeaStoneStatue.StatueState.Full, statue.CurrentStatueState);
+            Assert.Equal(DeepSeaStoneStatue.StatueState.Full, statue.CurrentStatueState);
             // Fire again and rebuild: the break clip switched the parts' colliders back on.
             Drop(ball, P(slot));
             Tap(P(cannon));
@@ -257,7 +239,7 @@ namespace DRATEREX.Town.Tests
             {
                 Drop(drags[i], V(0.5f, i + 0.5f));
             }
-            Equal(DeepSeaStoneStatue.StatueState.Full, statue.CurrentStatueState);
+            Assert.Equal(DeepSeaStoneStatue.StatueState.Full, statue.CurrentStatueState);
         }
 
         [Fact]
@@ -278,26 +260,26 @@ namespace DRATEREX.Town.Tests
             var portal = Go("Portal").AddComponent(Hidden("DeepSeaPortalToBeachRadio"));
             Frames();
             Run(0.6f);
-            Contains(animal, shell.PossessedObjects);
-            Equal(ObjectState.InActiveAndHiding, animal.CurrentState);
-            True(floor.PossessedObjects.Contains(star) && star.CurrentState == ObjectState.Active); // dropped where it can be picked up
+            Assert.Contains(animal, shell.PossessedObjects);
+            Assert.Equal(ObjectState.InActiveAndHiding, animal.CurrentState);
+            Assert.True(floor.PossessedObjects.Contains(star) && star.CurrentState == ObjectState.Active); // dropped where it can be picked up
             var face = animal.AnimalVisual.Get<SVGRenderer[]>("faceRenderers")[2];
-            False(Hit(animal) || face.enabled);
-            NotEqual(Vector3.one, coral.transform.localScale);
-            NotEqual(Vector3.one, portal.transform.localScale);
+            Assert.False(Hit(animal) || face.enabled);
+            Assert.NotEqual(Vector3.one, coral.transform.localScale);
+            Assert.NotEqual(Vector3.one, portal.transform.localScale);
 
             shell.ToggleShellArea(0);
-            True(animal.AnimalLimpManager.IsSleeping && face.enabled);
-            False(Hit(animal.HatArea) || animal.LeftHandArea.CanBeForceAttachItem);
+            Assert.True(animal.AnimalLimpManager.IsSleeping && face.enabled);
+            Assert.False(Hit(animal.HatArea) || animal.LeftHandArea.CanBeForceAttachItem);
 
             Drop(box, P(stand));
             float angle = rudder.eulerAngles.z;
             Run(0.5f);
-            NotEqual(angle, rudder.eulerAngles.z);
+            Assert.NotEqual(angle, rudder.eulerAngles.z);
             Drop(box, P(floor));
             angle = rudder.eulerAngles.z;
             Run(0.5f);
-            Equal(angle, rudder.eulerAngles.z);
+            Assert.Equal(angle, rudder.eulerAngles.z);
         }
 
         [Fact]
@@ -311,16 +293,16 @@ namespace DRATEREX.Town.Tests
             var toy = Item("Toy", V(-4, 3));
             Frames();
             Drop(ball, V(0.3f, 0.3f));
-            Equal(Vector3.one * 0.7f, ball.transform.localScale);
-            Equal(P(slot), P(ball));
+            Assert.Equal(Vector3.one * 0.7f, ball.transform.localScale);
+            Assert.Equal(P(slot), P(ball));
             slot.RedirectCurrentItem();
             Run(0.5f);
-            Empty(slot.PossessedObjects);
-            Equal(Vector3.one, ball.transform.localScale);
+            Assert.Empty(slot.PossessedObjects);
+            Assert.Equal(Vector3.one, ball.transform.localScale);
 
             Drop(toy, P(absolute));
-            Equal(-0.9f, P(toy).y, 3);
-            Equal(absolute.GetOrderInLayer() + 1, toy.GetOrderInLayer());
+            Assert.Equal(-0.9f, P(toy).y, 3);
+            Assert.Equal(absolute.GetOrderInLayer() + 1, toy.GetOrderInLayer());
         }
     }
 }

@@ -34,16 +34,6 @@ namespace DRATEREX.Town.Tests
             return Make<T>(name, parent.transform.position, parent.transform);
         }
 
-        internal static SVGAsset[] Art(int count)
-        {
-            var art = new SVGAsset[count];
-            for (int i = 0; i < count; i++)
-            {
-                art[i] = ScriptableObject.CreateInstance<SVGAsset>();
-            }
-            return art;
-        }
-
         internal static void Start()
         {
             SceneManager();
@@ -57,11 +47,6 @@ namespace DRATEREX.Town.Tests
             Run(settle);
         }
 
-        internal static bool Sound(string name)
-        {
-            return LocalSceneManager.Instance.SoundPlayer.IsSoundPlaying(name);
-        }
-
         [Fact]
         public void J13_RejectWrappedItemAreaRefusesOrLocksWrapping()
         {
@@ -71,7 +56,7 @@ namespace DRATEREX.Town.Tests
             Start();
             toy.EffectManager.SetWrapped(true);
             Move(0f, 0f, -4f, 0f);
-            Assert.Empty(giftTable.PossessedObjects);
+            Assert.True(giftTable.PossessedObjects.Count == 0 && toy.IsWrapped()); // refused, and a drag is no tap
             Tap(new Vector3(-4f, 0f));
             Assert.False(toy.IsWrapped());
             Move(-4f, 0f, 4f, 0f);
@@ -148,10 +133,10 @@ namespace DRATEREX.Town.Tests
             Assert.Same(letters[(int)LetterID.M], cubes[2].Get<SVGRenderer>("svgRenderer").vectorGraphics);
             Move(-2f, 0f, -4f, 1f);
             Assert.Equal(cubes[0], cubes[1].Parent);
-            Assert.False(Sound("Fame") || faces[1].enabled);
+            Assert.False(Playing("Fame") || faces[1].enabled);
             Move(0f, 0f, -4f, 2f);
             Assert.Equal(cubes[1], cubes[2].Parent);
-            Assert.True(Sound("Fame"));
+            Assert.True(Playing("Fame"));
             Assert.True(faces[1].enabled && !faces[0].enabled);
         }
 
@@ -256,7 +241,7 @@ namespace DRATEREX.Town.Tests
             Move(-1f, -6f, -4f, 2f, 0.7f); // the first piece lies free, in no area
             // Placed right / takes input.
             Func<ItemDraggable, string> state = piece => piece.Get<bool>("isRightPosition") + "/" + piece.GetComponent<Collider2D>().enabled;
-            Assert.True(completed == 1 && Sound("Playground_Puzzle_Insert"));
+            Assert.True(completed == 1 && Playing("Playground_Puzzle_Insert"));
             Assert.Equal("True/False", state(pieces[0]));
             Move(1f, -3f, 4f, 2f);
             Assert.Contains(pieces[1], slots[1].PossessedObjects);
@@ -287,7 +272,7 @@ namespace DRATEREX.Town.Tests
             Tap(Vector3.zero);
             Run(3f);
             Tap(Vector3.zero);
-            Assert.True(animation.IsPlaying(Shake) && Sound("Playground_Tumblr"));
+            Assert.True(animation.IsPlaying(Shake) && Playing("Playground_Tumblr"));
             Run(4.5f);
             Assert.True(animation.IsPlaying(Shake));
             Run(0.6f);

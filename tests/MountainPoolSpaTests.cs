@@ -7,7 +7,6 @@ using SVGImporter;
 using UnityEngine;
 using UnityEngine.Rendering;
 using Xunit;
-using static Xunit.Assert;
 using static DRATEREX.Town.Tests.DeepSeaTests;
 using static DRATEREX.Town.Tests.TestScene;
 
@@ -59,14 +58,14 @@ namespace DRATEREX.Town.Tests
             var animal = MakeAnimal(start + Vector3.down * 3);
             Frames();
             Drop(animal, start, 1f);
-            False(animal.Drag.enabled);
-            True(On("On0") && On("Off1") && !On("On1"));
-            NotEqual(0f, gos["Wheel0"].transform.localEulerAngles.z);
+            Assert.False(animal.Drag.enabled);
+            Assert.True(On("On0") && On("Off1") && !On("On1"));
+            Assert.NotEqual(0f, gos["Wheel0"].transform.localEulerAngles.z);
             Run(3.2f);
             var end = V(60.11179f, 8.703561f);
-            True(Vector3.Distance(end, P(animal)) < 0.01f);
-            Equal(end.x, P(Camera.main).x, 2);
-            True(animal.Drag.enabled);
+            Assert.True(Near(end, P(animal)));
+            Assert.Equal(end.x, P(Camera.main).x, 2);
+            Assert.True(animal.Drag.enabled);
         }
 
         [Fact]
@@ -83,12 +82,12 @@ namespace DRATEREX.Town.Tests
             var animal = MakeAnimal(V(5, -4));
             Frames();
             Drop(animal, V(5, 0), 0.6f);
-            False(Hit(animal));
-            InRange(P(animal).x, 7, 8);
-            True(P(Camera.main).x > 2 && Playing("Ski"));
+            Assert.False(Hit(animal));
+            Assert.InRange(P(animal).x, 7, 8);
+            Assert.True(P(Camera.main).x > 2 && Playing("Ski"));
             Run(2.6f);
-            True(foot.PossessedObjects.Contains(animal) && Hit(animal));
-            Equal(20f, P(Camera.main).x, 1);
+            Assert.True(foot.PossessedObjects.Contains(animal) && Hit(animal));
+            Assert.Equal(20f, P(Camera.main).x, 1);
         }
 
         [Fact]
@@ -109,19 +108,19 @@ namespace DRATEREX.Town.Tests
             Frames();
             Drop(toy, P(hand)); // taken into the hand from the ground
             Drop(animal, left, 1f);
-            True(ground.PossessedObjects.Contains(toy) && toy.CurrentState == ObjectState.Active);
-            False(hand.CanBeForceAttachItem || Hit(hand) || animal.Drag.enabled);
-            True(block.activeSelf);
+            Assert.True(ground.PossessedObjects.Contains(toy) && toy.CurrentState == ObjectState.Active);
+            Assert.False(hand.CanBeForceAttachItem || Hit(hand) || animal.Drag.enabled);
+            Assert.True(block.activeSelf);
             float x = cam.GetCameraTarget().position.x;
-            True(x > left.x);
+            Assert.True(x > left.x);
             zip.OnBlockTouch();
             Run(0.5f);
-            Equal(x, cam.GetCameraTarget().position.x, 3);
-            False(block.activeSelf);
+            Assert.Equal(x, cam.GetCameraTarget().position.x, 3);
+            Assert.False(block.activeSelf);
             Run(4f);
-            True(Vector3.Distance(P(zip), right) < 0.01f && animal.Drag.enabled);
+            Assert.True(Near(P(zip), right) && animal.Drag.enabled);
             Drop(animal, P(far));
-            True(hand.CanBeForceAttachItem && Hit(hand));
+            Assert.True(hand.CanBeForceAttachItem && Hit(hand));
         }
 
         [Fact]
@@ -146,25 +145,25 @@ namespace DRATEREX.Town.Tests
                 .Set("hatArea", petHat);
             Frames();
             Drop(animal, P(room));
-            Contains(hat, floor.PossessedObjects);
-            Contains(big, floor.PossessedObjects);
-            Contains(small, rh.PossessedObjects);
-            False(Hit(animal.HatArea));
+            Assert.Contains(hat, floor.PossessedObjects);
+            Assert.Contains(big, floor.PossessedObjects);
+            Assert.Contains(small, rh.PossessedObjects);
+            Assert.False(Hit(animal.HatArea));
             // The hand now refuses big items, takes small ones.
             Drop(big, P(lh));
-            Empty(lh.PossessedObjects);
+            Assert.Empty(lh.PossessedObjects);
             Drop(hat, P(lh));
-            Contains(hat, lh.PossessedObjects);
+            Assert.Contains(hat, lh.PossessedObjects);
             Drop(animal, V(1, -4));
-            True(Hit(animal.HatArea));
-            Equal(ItemDraggableSize.ItemHuge, lh.AcceptedItemSizes);
+            Assert.True(Hit(animal.HatArea));
+            Assert.Equal(ItemDraggableSize.ItemHuge, lh.AcceptedItemSizes);
 
             Drop(pet, P(petRoom));
-            True(faces[2].enabled && !faces[0].enabled);
-            Contains(cap, floor.PossessedObjects);
-            False(Hit(petHat));
+            Assert.True(faces[2].enabled && !faces[0].enabled);
+            Assert.Contains(cap, floor.PossessedObjects);
+            Assert.False(Hit(petHat));
             Drop(pet, V(-1, -4));
-            True(Hit(petHat));
+            Assert.True(Hit(petHat));
         }
 
         [Fact]
@@ -188,7 +187,7 @@ namespace DRATEREX.Town.Tests
             var l0 = Comp<HolidayMountainSlopeLight>("L0").Set("lightManager", lights).Set("on", G("Lit0"));
             var l1 = Comp<HolidayMountainSlopeLight>("L1").Set("lightManager", lights).Set("on", G("Lit1"));
             lights.Set("lightList", new List<HolidayMountainSlopeLight> { l0, l1 });
-            var snow = Effect("Snow");
+            var snow = Effect<EffectController>("Snow");
             Comp<HolidayMountainSnowEffect>("SnowFx").Set("effect", snow).Set("minInterval", 1f).Set("maxInterval", 1f).Set("minDuration", 2f).Set("maxDuration", 2f);
             var ufo = Put<HolidayMountainUFOSlot>("Ufo", V(4, 0), 1).Set("light", G("UfoLight"));
             var floor = Put<ActionAreaAttach>("Floor", V(4, -4), 2);
@@ -198,37 +197,37 @@ namespace DRATEREX.Town.Tests
             fishAnim.OnComplete.AddListener(a => runs++);
             fishAnim.OnComplete.AddListener(Comp<HolidayMountainFishingPoolFish>("Fish").OnAnimationCompleted);
             Frames();
-            True(snow.isPlaying());
+            Assert.True(snow.isPlaying());
 
             balloons[0].OnTouch();
             Run(0.2f);
             balloons[0].OnTouch();
-            True(balloons[0].IsBroken && !balloons[1].IsBroken && !On("Idle0") && !On("Grow0"));
+            Assert.True(balloons[0].IsBroken && !balloons[1].IsBroken && !On("Idle0") && !On("Grow0"));
             balloons[1].OnTouch();
             Run(0.4f);
-            True(!balloons[0].IsBroken && On("Idle0") && On("Idle1") && !On("Grow0"));
+            Assert.True(!balloons[0].IsBroken && On("Idle0") && On("Idle1") && !On("Grow0"));
 
             l0.OnTouch();
-            True(!On("Lit0") && On("OnMask") && !On("OffMask"));
+            Assert.True(!On("Lit0") && On("OnMask") && !On("OffMask"));
             l1.OnTouch();
-            True(!On("OnMask") && On("OffMask") && Playing("General_Light_Off"));
+            Assert.True(!On("OnMask") && On("OffMask") && Playing("General_Light_Off"));
             l1.OnTouch();
-            True(On("OnMask") && !On("OffMask"));
+            Assert.True(On("OnMask") && !On("OffMask"));
             Run(1.5f);
-            False(snow.isPlaying());
+            Assert.False(snow.isPlaying());
             Run(1f);
-            True(snow.isPlaying());
+            Assert.True(snow.isPlaying());
 
             Drop(box, P(ufo));
-            True(On("UfoLight"));
+            Assert.True(On("UfoLight"));
             Drop(box, P(floor));
-            False(On("UfoLight"));
+            Assert.False(On("UfoLight"));
 
             fishAnim.Restart();
             Run(1f);
-            Equal(1, runs);
+            Assert.Equal(1, runs);
             Run(4.2f);
-            Equal(2, runs);
+            Assert.Equal(2, runs);
         }
 
         [Fact]
@@ -259,44 +258,44 @@ namespace DRATEREX.Town.Tests
             var animal = MakeAnimal(V(-6, -4));
             var octopus = Put<HolidayPoolOctopus>("Octopus", V(0, 4), 1);
             StreetSVGAnimator idle = Anim("OIdle", octopus.transform, true), tap = Anim("OTap", octopus.transform), loop = Anim("OLoop", octopus.transform, true);
-            var jet = Effect("Jet");
+            var jet = Effect<EffectController>("Jet");
             octopus.Set("idleAnimator", idle).Set("tapAnimator", tap).Set("splashAniamtor", Anim("OSplash")).Set("tapLoopAnimator", loop)
                 .Set("receiver", octopus.gameObject.AddComponent<DPRaycastReceiver>()).Set("water", jet);
             Frames();
             Drop(ring, P(slide), 0.5f);
-            True(P(ring).x > 0.5f);
+            Assert.True(P(ring).x > 0.5f);
             Run(1.7f);
-            Contains(ring, water.PossessedObjects);
-            True(Playing("SwimmingPool_WaterSplash"));
+            Assert.Contains(ring, water.PossessedObjects);
+            Assert.True(Playing("SwimmingPool_WaterSplash"));
             Drop(ring, P(slide), 0.9f);
             Drag(P(ring), V(2, -3), 10, false); // grabbed 0.8 s into a ride, it stays under the finger
-            True(Vector3.Distance(P(ring), V(2, -3)) < 0.1f);
+            Assert.True(Vector3.Distance(P(ring), V(2, -3)) < 0.1f);
             DPInput.Instance.Release(ToScreen(V(2, -3)));
 
             Drop(animal, P(pool));
-            Equal(animal.AnimalVisual.HatPosition, P(spray));
+            Assert.Equal(animal.AnimalVisual.HatPosition, P(spray));
             Drag(P(animal), P(seat));
-            Equal(V(0, 0), P(spray));
+            Assert.Equal(V(0, 0), P(spray));
             float low = 9;
             for (int i = 0; i < 60; i++)
             {
                 Frames();
                 low = Mathf.Min(low, P(board).y);
             }
-            True(low < 3.5f && Playing("SwimmingPool_SwimmingRing"));
-            Equal(4f, P(board).y, 3);
-            NotEqual(0f, bob.localPosition.y);
+            Assert.True(low < 3.5f && Playing("SwimmingPool_SwimmingRing"));
+            Assert.Equal(4f, P(board).y, 3);
+            Assert.NotEqual(0f, bob.localPosition.y);
 
             Tap(P(octopus));
             Run(0.2f);
-            True(jet.isPlaying() && loop.GetComponent<SVGRenderer>().enabled && !tap.GetComponent<SVGRenderer>().enabled);
+            Assert.True(jet.isPlaying() && loop.GetComponent<SVGRenderer>().enabled && !tap.GetComponent<SVGRenderer>().enabled);
             Tap(P(octopus));
             Run(0.2f);
-            True(!jet.isPlaying() && idle.GetComponent<SVGRenderer>().enabled);
+            Assert.True(!jet.isPlaying() && idle.GetComponent<SVGRenderer>().enabled);
             for (int i = 0; i < 4; i++)
             {
                 Drop(balls[i], V(5 + i * 0.7f, 0), 0.6f);
-                True(Playing("SwimmingPool_WaterSplash")); // each splashes: one-shot systems end and are reused
+                Assert.True(Playing("SwimmingPool_WaterSplash")); // each splashes: one-shot systems end and are reused
             }
         }
 
@@ -308,7 +307,7 @@ namespace DRATEREX.Town.Tests
             Put<ActionAreaAttach>("Floor", V(0, -4), 3);
             var red = new ShakeButton { Category = ShakeCategory.Strawberry, TouchReceiver = Put<DPRaycastReceiver>("Red", V(3, 3), 1), ShakeColor = Color.red };
             var blue = new ShakeButton { Category = ShakeCategory.Blueberry, TouchReceiver = Put<DPRaycastReceiver>("Blue", V(5, 3), 1), ShakeColor = Color.blue };
-            var fx = Effect("Fx");
+            var fx = Effect<EffectController>("Fx");
             Comp<HolidayPoolShakeMachine>("Machine").Set("buttons", new[] { red, blue }).Set("drinkSlot", slot).Set("effect", fx);
             var glass = Put<ItemDrinkable>("Glass", V(-1, -4), 0.5f);
             var content = Comp<SVGRenderer>("Content", glass.transform);
@@ -320,21 +319,21 @@ namespace DRATEREX.Town.Tests
             Frames();
             Drop(glass, P(slot));
             Tap(P(red.TouchReceiver));
-            True(fx.isPlaying() && Playing("SwimmingPool_ShakeMachine"));
-            Equal(Color.red, fx.GetComponentInChildren<ParticleSystem>().main.startColor.color);
+            Assert.True(fx.isPlaying() && Playing("SwimmingPool_ShakeMachine"));
+            Assert.Equal(Color.red, fx.GetComponentInChildren<ParticleSystem>().main.startColor.color);
             Run(0.6f);
-            Equal(Color.red, content.color);
+            Assert.Equal(Color.red, content.color);
             Tap(P(red.TouchReceiver));
-            False(fx.isPlaying() || Playing("SwimmingPool_ShakeMachine"));
+            Assert.False(fx.isPlaying() || Playing("SwimmingPool_ShakeMachine"));
 
             Drop(glass, V(-1, -4));
             Drop(cup, P(slot));
-            False(group.enabled);
+            Assert.False(group.enabled);
             Tap(P(blue.TouchReceiver));
             Run(0.6f);
-            True(top.enabled && !cup.IsEmpty);
+            Assert.True(top.enabled && !cup.IsEmpty);
             Drop(cup, V(1, -4));
-            True(group.enabled);
+            Assert.True(group.enabled);
         }
 
         [Fact]
@@ -345,7 +344,7 @@ namespace DRATEREX.Town.Tests
             var water = Go("Water").transform;
             var start = Anim("DrainStart");
             Comp<HolidaySpaBathWater>("Bath").Set("maskArea", tub).Set("tap", Put<DPRaycastReceiver>("Tap", V(5, 3), 1))
-                .Set("plug", Put<DPRaycastReceiver>("Plug", V(5, 1), 1)).Set("waterTransform", water).Set("tapWater", Effect("TapWater"))
+                .Set("plug", Put<DPRaycastReceiver>("Plug", V(5, 1), 1)).Set("waterTransform", water).Set("tapWater", Effect<EffectController>("TapWater"))
                 .Set("plugRender", Comp<SVGRenderer>("PlugArt")).Set("plugWaterStart", start).Set("plugWaterLoop", Anim("DrainLoop", null, true));
             var shower = Put<HolidaySpaShowerArea>("Shower", V(-6, 0), 3).Set("receiver", Put<DPRaycastReceiver>("Head", V(-6, 4), 1));
             var mask = Put<DPDrag2D>("FaceMask", V(6, -3), 1).gameObject.AddComponent<HolidaySpaFacialMask>();
@@ -363,28 +362,28 @@ namespace DRATEREX.Town.Tests
             var mud = vis.Get<EffectController>("mudEffect");
             Frames();
             Drop(animal, P(tub));
-            True(face.color == Color.green && face.enabled && mud.isPlaying());
+            Assert.True(face.color == Color.green && face.enabled && mud.isPlaying());
             Drop(mask, P(mouth));
-            True(face.color == Color.blue && !mud.isPlaying() && P(mask) == V(6, -3));
+            Assert.True(face.color == Color.blue && !mud.isPlaying() && P(mask) == V(6, -3));
 
             Tap(V(5, 1));
-            True(start.isPlaying && Playing("Spa_HotTub_Drain"));
+            Assert.True(start.isPlaying && Playing("Spa_HotTub_Drain"));
             Run(1.5f);
-            False(tub.FunctionEnabled);
-            InRange(water.localScale.y, 0.2f, 0.3f);
+            Assert.False(tub.FunctionEnabled);
+            Assert.InRange(water.localScale.y, 0.2f, 0.3f);
             Tap(V(5, 1));
             Tap(V(5, 3));
             Run(2.2f);
-            True(tub.FunctionEnabled && water.localScale.y == 1 && face.color == Color.green);
+            Assert.True(tub.FunctionEnabled && water.localScale.y == 1 && face.color == Color.green);
 
             Drop(animal, P(shower));
-            True(suits[1].Renderer.enabled && !Hit(animal.ClothesArea));
+            Assert.True(suits[1].Renderer.enabled && !Hit(animal.ClothesArea));
             Tap(V(-6, 4));
-            False(face.enabled);
+            Assert.False(face.enabled);
             Drop(animal, P(tub));
-            True(suits[0].Renderer.enabled && Hit(animal.ClothesArea));
+            Assert.True(suits[0].Renderer.enabled && Hit(animal.ClothesArea));
             Run(10f);
-            True(runs >= 2);
+            Assert.True(runs >= 2);
         }
     }
 }

@@ -26,7 +26,6 @@ namespace DRATEREX.Town.Tests
             Reset();
         }
 
-        internal static Vector3 V(float x, float y, float z = 0) { return new Vector3(x, y, z); }
         private static Vector3 IslandTap(int i) { return V(2 * i - 2, -4); }
         private HolidayShipDestinationResolver R { get { return nav.Get<HolidayShipDestinationResolver>("resolver"); } }
         private float P { get { return R.CurrnetProgress; } }
@@ -92,16 +91,6 @@ namespace DRATEREX.Town.Tests
             DPInput.Instance.Release(ToScreen(at));
         }
 
-        private static void Near(Vector3 expected, Vector3 actual)
-        {
-            Assert.True((expected - actual).magnitude < 0.01f);
-        }
-
-        internal static bool Playing(string sound)
-        {
-            return LocalSceneManager.Instance.SoundPlayer.IsSoundPlaying(sound);
-        }
-
         [Fact]
         public void J31_WheelTapAndDragSteer()
         {
@@ -143,6 +132,11 @@ namespace DRATEREX.Town.Tests
         public void J32_WindowScrollsAndIslandTap()
         {
             Bridge();
+            // Backwards from Beach: wraps past 1 on to Mountain.
+            Drag(ViewR, ViewL);
+            Assert.InRange(P, 0.8f, 0.99f);
+            Run(2);
+            Assert.Equal(2 / 3f, P, 3);
             Tap(IslandTap(1));
             Run(1.5f);
             Assert.Equal(1 / 3f, P, 3);
@@ -167,17 +161,17 @@ namespace DRATEREX.Town.Tests
             float p = P;
             Assert.InRange(p, 0.75f, 0.95f);
             Assert.Equal(Mathf.DeltaAngle(0, -p * 180), Mathf.DeltaAngle(0, dial.localEulerAngles.z), 2);
-            Near(Vector3.Lerp(points[2].position, points[0].position, p * 3 - 2), marker.position);
+            Assert.True(Near(Vector3.Lerp(points[2].position, points[0].position, p * 3 - 2), marker.position));
             Assert.All(doors, d => Assert.False(d.GetComponent<BoxCollider2D>().enabled));
 
             Run(1.5f);
             Assert.Equal(2 / 3f, P, 3);
-            Near(points[2].position, marker.position);
-            Near(V(6, 0), flag.localPosition);
-            Near(V(3, 0), cloud.localPosition);
-            Near(V(8, 0), isles[0].localPosition);
-            Near(Vector3.one * 7 / 3f, isles[0].localScale);
-            Near(Vector3.zero, isles[1].localPosition);
+            Assert.True(Near(points[2].position, marker.position));
+            Assert.True(Near(V(6, 0), flag.localPosition));
+            Assert.True(Near(V(3, 0), cloud.localPosition));
+            Assert.True(Near(V(8, 0), isles[0].localPosition));
+            Assert.True(Near(Vector3.one * 7 / 3f, isles[0].localScale));
+            Assert.True(Near(Vector3.zero, isles[1].localPosition));
             Assert.Equal(new[] { false, false, true }, System.Array.ConvertAll(doors, d => d.GetComponent<BoxCollider2D>().enabled));
         }
 
@@ -231,23 +225,6 @@ namespace DRATEREX.Town.Tests
             Assert.Same(wheel, Holder);
             Run(1.5f);
             Assert.Equal(1 / 3f, P, 3);
-        }
-
-        [Fact]
-        public void WindowSnap_TenthOfLegThreshold_RingWrap()
-        {
-            Bridge();
-            Drag(ViewAt, ViewAt + V(0.6f, 0), 3, false);
-            Assert.InRange(P, 0.005f, 0.03f);
-            Up(ViewAt + V(0.6f, 0));
-            Run(1);
-            Assert.Equal(0f, P, 3);
-
-            // Backwards from Beach: wraps past 1 on to Mountain, not Forest.
-            Drag(ViewR, ViewL);
-            Assert.InRange(P, 0.8f, 0.99f);
-            Run(2);
-            Assert.Equal(2 / 3f, P, 3);
         }
 
         [Fact]

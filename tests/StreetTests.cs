@@ -15,30 +15,11 @@ namespace DRATEREX.Town.Tests
             TestScene.Reset();
         }
 
-        private static T Fx<T>(string name, Transform parent) where T : EffectController
-        {
-            var fx = TestScene.Make<T>(name, parent != null ? parent.position : default, parent);
-            fx.gameObject.AddComponent<ParticleSystem>();
-            return fx;
-        }
-
         private static StreetSVGAnimator Anim(string name, Transform parent, int frames)
         {
             var go = TestScene.Go(name, default, parent);
             go.AddComponent<SVGRenderer>();
-            var list = new SVGAsset[frames];
-            for (int i = 0; i < frames; i++) list[i] = ScriptableObject.CreateInstance<SVGAsset>();
-            return go.AddComponent<StreetSVGAnimator>().Set("Frames", list);
-        }
-
-        private static bool Near(Vector3 a, Vector3 b)
-        {
-            return Vector3.Distance(a, b) < 0.01f;
-        }
-
-        private static bool Sounding(string name)
-        {
-            return LocalSceneManager.Instance.SoundPlayer.IsSoundPlaying(name);
+            return go.AddComponent<StreetSVGAnimator>().Set("Frames", TestScene.Art(frames));
         }
 
         [Fact]
@@ -102,8 +83,8 @@ namespace DRATEREX.Town.Tests
             TestScene.SceneManager();
             var machine = TestScene.Go("Machine");
             var area = TestScene.Make<CoffeMachineArea>("Slot", new Vector3(0f, 0f), machine.transform, 2);
-            var water = Fx<SimpleParticlePlayer>("Water", area.transform);
-            var steam = Fx<SimpleParticlePlayer>("Steam", area.transform);
+            var water = TestScene.Effect<SimpleParticlePlayer>("Water", area.transform);
+            var steam = TestScene.Effect<SimpleParticlePlayer>("Steam", area.transform);
             area.Set("particleWater", water).Set("particleSteam", steam).Set("fillColor", Color.red);
             ItemDrinkable Cup(string name, Vector3 at, Transform parent)
             {
@@ -115,7 +96,7 @@ namespace DRATEREX.Town.Tests
             TestScene.Frames();
 
             area.Toggle();
-            Assert.True(water.isPlaying() && steam.isPlaying() && Sounding("CoffeeMachine"));
+            Assert.True(water.isPlaying() && steam.isPlaying() && TestScene.Playing("CoffeeMachine"));
             Assert.False(inSlot.IsEmpty);
             TestScene.Frames(3);
             Assert.NotEqual(Vector3.one, machine.transform.localScale);
@@ -128,7 +109,7 @@ namespace DRATEREX.Town.Tests
             TestScene.Frames();
 
             area.Toggle();
-            Assert.False(water.isPlaying() || steam.isPlaying() || Sounding("CoffeeMachine"));
+            Assert.False(water.isPlaying() || steam.isPlaying() || TestScene.Playing("CoffeeMachine"));
             Assert.Equal(Vector3.one, machine.transform.localScale);
         }
 
@@ -178,7 +159,7 @@ namespace DRATEREX.Town.Tests
             Assert.True(junk.transform.localScale.x > 0.3f && junk.CurrentState == ObjectState.InActive);
             for (int i = 0; i < 180 && junk != null; i++) TestScene.Frames();
             Assert.True(junk == null);
-            Assert.True(Sounding("Trashcan"));
+            Assert.True(TestScene.Playing("Trashcan"));
             TestScene.Run(0.5f);
             Assert.Equal(1, plays);
 
@@ -201,7 +182,7 @@ namespace DRATEREX.Town.Tests
             var drag = root.AddComponent<DPDrag2D>().Set("mode", DPDragModeType.Idle);
             var boat = TestScene.Make<StreetParkBoat>("Boat", new Vector3(0f, -2f), root.transform);
             var seat = TestScene.Make<ActionAreaAttachSlot>("Seat", new Vector3(1f, -2f), boat.transform, 1);
-            var splash = Fx<EffectController>("Splash", boat.transform);
+            var splash = TestScene.Effect<EffectController>("Splash", boat.transform);
             var seat2 = TestScene.Make<ActionAreaAttachSlot>("Seat2", new Vector3(0f, -1.2f), boat.transform, 1);
             boat.Set("seats", new[] { seat, seat2 }).Set("splash", splash).Set("drag", drag);
             var rider = TestScene.Make<ItemDraggable>("Rider", new Vector3(-5f, 3f), null, 1);
@@ -214,7 +195,7 @@ namespace DRATEREX.Town.Tests
             TestScene.Drag(new Vector3(-1f, -2f), new Vector3(-3f, -2f), release: false);
             Assert.True(root.transform.position.x < -1f);
             Assert.Contains(rider2, targets);
-            Assert.True(splash.isPlaying() && Sounding("PedalBoat"));
+            Assert.True(splash.isPlaying() && TestScene.Playing("PedalBoat"));
             DPInput.Instance.Release(TestScene.ToScreen(new Vector3(-3f, -2f)));
             TestScene.Frames();
             Assert.Empty(targets);
@@ -237,7 +218,7 @@ namespace DRATEREX.Town.Tests
                 DPInput.Instance.Move(at + left * Mathf.Min(1f, i / 10f) + new Vector2(i % 2, 0f));
                 TestScene.Frames();
             }
-            Assert.True(targets.Count == 2 && Near(root.transform.position, p + Vector3.left * 3f));
+            Assert.True(targets.Count == 2 && TestScene.Near(root.transform.position, p + Vector3.left * 3f));
         }
 
         [Fact]
@@ -262,7 +243,7 @@ namespace DRATEREX.Town.Tests
             TestScene.Frames(3);
             var progress = click.progress;
             frog.PlayClickAnimation();
-            Assert.True(click.gameObject.activeSelf && !look.gameObject.activeSelf && Sounding("Frog"));
+            Assert.True(click.gameObject.activeSelf && !look.gameObject.activeSelf && TestScene.Playing("Frog"));
             Assert.Equal(progress, click.progress);
             Assert.Single(LocalSceneManager.Instance.GetComponentsInChildren<AudioSource>());
         }
@@ -284,11 +265,11 @@ namespace DRATEREX.Town.Tests
                 TestScene.Run(1f);
             }
             Assert.Equal(new SaveableObject[] { items[0], items[1] }, machine.PossessedObjects);
-            Assert.True(Near(new Vector3(-1f, 1f), items[0].transform.position) && Near(new Vector3(1f, 1f), items[1].transform.position));
+            Assert.True(TestScene.Near(new Vector3(-1f, 1f), items[0].transform.position) && TestScene.Near(new Vector3(1f, 1f), items[1].transform.position));
             Assert.Equal(ObjectState.InActive, items[1].CurrentState);
 
             machine.DropItem();
-            Assert.True(Sounding("VendingMachine"));
+            Assert.True(TestScene.Playing("VendingMachine"));
             TestScene.Run(2f);
             Assert.Contains(items[0], tray.PossessedObjects);
             Assert.Equal(ObjectState.Active, items[0].CurrentState);
@@ -297,7 +278,7 @@ namespace DRATEREX.Town.Tests
             machine.DropItem();
             TestScene.Run(2f);
             machine.DropItem(); // empty now
-            Assert.False(Sounding("VendingMachine"));
+            Assert.False(TestScene.Playing("VendingMachine"));
             Assert.Equal(2, tray.PossessedObjects.Count);
         }
 
@@ -313,7 +294,7 @@ namespace DRATEREX.Town.Tests
 
             TestScene.Drag(new Vector3(-5f, 3f), new Vector3(0.5f, 0.5f));
             Assert.Same(car.transform, toy.transform.parent);
-            Assert.True(Near(new Vector3(0.5f, 0.5f), toy.transform.position)); // no tween
+            Assert.True(TestScene.Near(new Vector3(0.5f, 0.5f), toy.transform.position)); // no tween
             Assert.DoesNotContain(toy, ItemDraggableFrontPlan.GetInstance().Get<List<ItemDraggable>>("items"));
 
             TestScene.Drag(new Vector3(0.5f, 0.5f), new Vector3(5f, 3f), release: false);
