@@ -112,7 +112,7 @@ namespace DRATEREX.Town.Tests
             cupArea.enabled = false;
             cupMold.Set("noBakeCakeSVG", Off(cupMold, 1)[0]).Set("cakeArea", cupArea);
             cupMold.Set("moldHoverArea", Item<ActionAreaAttachHover>("MoldHoverArea", 4f, 0f, cupMold, 2f));
-            var cake = Item<ItemConsumable>("Cake", -4f, -3f, cakeArea); // baked on an earlier visit, in the closed area
+            var cake = Item<ItemConsumable>("Cake", -4f, -3f, cakeArea).Set("uniqueId", "cake"); // baked on an earlier visit, in the closed area
             var cupcake = (ItemConsumable)Go("Cupcake", new Vector3(1f, -3f)).AddComponent(typeof(PetResortBigCakeItem).Assembly.GetType("DRATEREX.Town.Pets.PetResortCookieItem"));
             Box(cupcake.gameObject, 1f);
             cupcake.Set("foodType", FoodItemTypes.Cupcake);

@@ -49,6 +49,10 @@ namespace DRATEREX.Town.Core
 
         private void Awake()
         {
+            if (effectManager != null)
+            {
+                return;
+            }
             drag = GetComponent<DPDrag>();
             if (drag == null)
             {
@@ -73,6 +77,8 @@ namespace DRATEREX.Town.Core
 
         public override void Initialize()
         {
+            // An item the scene holds inactive (in a closed area) is initialised before the engine wakes it.
+            Awake();
             base.Initialize();
             // At the scene's start the placement waits until every object has done its own set-up.
             if (LocalSceneManager.Instance == null || !LocalSceneManager.Instance.DeferPlacement(this))
