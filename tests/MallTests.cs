@@ -117,10 +117,16 @@ namespace DRATEREX.Town.Tests
             var letters = Art(26);
             EngineLoop.RegisterResource("Managers/LetterBoxManager", ScriptableObject.CreateInstance<LetterBoxManager>().Set("boxSVGs", letters));
             typeof(LetterBoxManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            var animal = Item<Animal>("Animal", 6f);
-            var visual = Child<AnimalVisual>(animal, "Visual");
-            var faces = new[] { Child<SVGRenderer>(visual, "Normal"), Child<SVGRenderer>(visual, "Happy") };
-            animal.Set("animalVisual", visual.Set("faceRenderers", faces).Set("costumeRenderers", new AnimalVisual.CostumeRenderer[0]));
+            var faces = new List<SVGRenderer[]>();
+            foreach (float x in new[] { 6f, 8f })
+            {
+                var animal = Item<Animal>("Animal" + x, x);
+                var visual = Child<AnimalVisual>(animal, "Visual");
+                faces.Add(new[] { Child<SVGRenderer>(visual, "Normal"), Child<SVGRenderer>(visual, "Happy") });
+                animal.Set("animalVisual", visual.Set("faceRenderers", faces[faces.Count - 1]).Set("costumeRenderers", new AnimalVisual.CostumeRenderer[0]));
+                faces[faces.Count - 1][1].enabled = false;
+                animal.gameObject.SetActive(x == 6f); // the switched-off animal is left as it is
+            }
             var cubes = new List<ToyStoreLetterCube>();
             foreach (var letter in new[] { LetterID.T, LetterID.A, LetterID.M })
             {
@@ -133,11 +139,11 @@ namespace DRATEREX.Town.Tests
             Assert.Same(letters[(int)LetterID.M], cubes[2].Get<SVGRenderer>("svgRenderer").vectorGraphics);
             Move(-2f, 0f, -4f, 1f);
             Assert.Equal(cubes[0], cubes[1].Parent);
-            Assert.False(Playing("Fame") || faces[1].enabled);
+            Assert.False(Playing("Fame") || faces[0][1].enabled);
             Move(0f, 0f, -4f, 2f);
             Assert.Equal(cubes[1], cubes[2].Parent);
             Assert.True(Playing("Fame"));
-            Assert.True(faces[1].enabled && !faces[0].enabled);
+            Assert.True(faces[0][1].enabled && !faces[0][0].enabled && !faces[1][1].enabled);
         }
 
         [Fact]

@@ -250,7 +250,7 @@ namespace DRATEREX.Town.Tests
             slide.Set("moveAnimation", mover).Set("soundName", "Slide");
             var ring = Item("Ring", V(0, -3));
             var spray = Comp<SVGRenderer>("Spray");
-            var pool = Put<HolidayPoolSmallPoolArea>("SmallPool", V(-6, 0), 2).Set("sparyTransform", spray.transform).Set("sprayRender", spray);
+            var pool = Put<HolidayPoolSmallPoolArea>("SmallPool", V(-6, 0), 2).Set("sparyTransform", spray.transform).Set("sprayRender", spray).Set("playSound", true);
             var board = Make<HolidaySwimmingBoard>("Board", V(-6, 4));
             var seat = Make<ActionAreaAttach>("Seat", P(board), board.transform, 2);
             var bob = Go("Float", P(board), board.transform).transform;
@@ -297,6 +297,7 @@ namespace DRATEREX.Town.Tests
                 Drop(balls[i], V(5 + i * 0.7f, 0), 0.6f);
                 Assert.True(Playing("SwimmingPool_WaterSplash")); // each splashes: one-shot systems end and are reused
             }
+            Assert.True(Playing("SwimmingPool_Fountain"));
         }
 
         [Fact]

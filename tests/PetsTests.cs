@@ -167,7 +167,7 @@ namespace DRATEREX.Town.Tests
         {
             var nest = Make<SaveableObjectStatic>("Nest", new Vector3(0f, -3f));
             var nestArea = Item<ActionAreaAttach>("NestArea", 0f, -3f, nest, 4f);
-            var egg = Item<HatchableEgg>("Egg", 0f, -3f, nestArea);
+            var egg = Item<HatchableEgg>("Egg", 0f, -3f, nestArea).Set("uniqueId", "egg");
             var looks = new[] { Child<SVGRenderer>(egg, "Base"), Child<SVGRenderer>(egg, "Pattern") };
             var effect = Child<ParticleSystem>(egg, "Hatch");
             var stars = Art(1)[0];
@@ -180,6 +180,7 @@ namespace DRATEREX.Town.Tests
             var patterns = Off(visual, 4);
             pet.Set("petVisual", visual.Set("faceRenderers", new SVGRenderer[0]).Set("bodyRenderers", new[] { body }).Set("patternRenderers", patterns));
             Start();
+            Assert.True(looks[0].enabled && egg.GetComponent<Collider2D>().enabled); // placed before its pet, the egg still shows
             egg.SetColor(PetColor.Red);
             egg.SetColor(PetColor.Blue);
             egg.SetColor(PetColor.Green);

@@ -41,7 +41,10 @@ namespace DRATEREX.Town.Core
             }
             item.EnterArea(this);
             // The item shows and takes input as the area does.
-            item.ToggleObject(currentState, true);
+            if (item.CurrentState != currentState)
+            {
+                item.ToggleObject(currentState, true);
+            }
             if (!possessedObjects.Contains(item))
             {
                 possessedObjects.Add(item);

@@ -56,7 +56,7 @@ namespace DRATEREX.Town.Core
             get
             {
                 activeItems.Clear();
-                foreach (ItemDraggable item in FindObjectsOfType<ItemDraggable>(true))
+                foreach (ItemDraggable item in FindObjectsOfType<ItemDraggable>())
                 {
                     if (!orphanItems.Contains(item))
                     {

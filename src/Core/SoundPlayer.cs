@@ -25,7 +25,8 @@ namespace DRATEREX.Town.Core.Dependency
         /// </summary>
         private static readonly HashSet<string> loopingSounds = new HashSet<string>
         {
-            "Ship_Wheel", "SwimmingPool_ShakeMachine", "Spa_HotTub_Drain", "StartScene_Loop", "CoffeeMachine"
+            "Ship_Wheel", "SwimmingPool_ShakeMachine", "Spa_HotTub_Drain", "StartScene_Loop", "CoffeeMachine",
+            "SwimmingPool_Fountain"
         };
 
         private readonly Dictionary<int, Sound> sounds = new Dictionary<int, Sound>();
