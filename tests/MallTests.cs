@@ -122,9 +122,10 @@ namespace DRATEREX.Town.Tests
             {
                 var animal = Item<Animal>("Animal" + x, x);
                 var visual = Child<AnimalVisual>(animal, "Visual");
-                faces.Add(new[] { Child<SVGRenderer>(visual, "Normal"), Child<SVGRenderer>(visual, "Happy") });
-                animal.Set("animalVisual", visual.Set("faceRenderers", faces[faces.Count - 1]).Set("costumeRenderers", new AnimalVisual.CostumeRenderer[0]));
-                faces[faces.Count - 1][1].enabled = false;
+                var face = new[] { Child<SVGRenderer>(visual, "Normal"), Child<SVGRenderer>(visual, "Happy") };
+                animal.Set("animalVisual", visual.Set("faceRenderers", face).Set("costumeRenderers", new AnimalVisual.CostumeRenderer[0]));
+                face[1].enabled = false;
+                faces.Add(face);
                 animal.gameObject.SetActive(x == 6f); // the switched-off animal is left as it is
             }
             var cubes = new List<ToyStoreLetterCube>();
