@@ -221,6 +221,12 @@ namespace DRATEREX.Town.Tests
             Assert.True(mover.transform.position == V(2, 1) && events.SequenceEqual(new[] { true }) && Playing("Up"));
             Run(4.2f);
             Assert.True(mover.transform.position == V(2, 2) && events.SequenceEqual(new[] { true, false }));
+            // Touched again on its way back, it goes out again and says so.
+            mover.OnAnimatorMove();
+            Run(2);
+            mover.OnAnimatorMove();
+            Run(0.3f);
+            Assert.True(mover.IsDown() && events[events.Count - 1]);
 
             crab.OnAnimatorMove();
             Run(1.1f);

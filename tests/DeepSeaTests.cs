@@ -116,6 +116,14 @@ namespace DRATEREX.Town.Tests
             Run(1.1f);
             Assert.Equal(pool, bubble.transform.parent);
 
+            // Tapped on its way to a small fish, it pops and leaves the fish free for the next one.
+            Tap(P(coral));
+            small.transform.position = P(bubble) + Vector3.right;
+            Frames();
+            Tap(P(bubble));
+            Run(1.1f);
+            Assert.False(small.HaveBubble);
+
             Tap(P(coral));
             Assert.Single(UObj.FindObjectsOfType<DeepSeaBubble>());
             small.transform.position = P(bubble) + Vector3.right;

@@ -66,6 +66,14 @@ namespace DRATEREX.Town.Tests
             Assert.True(Near(end, P(animal)));
             Assert.Equal(end.x, P(Camera.main).x, 2);
             Assert.True(animal.Drag.enabled);
+
+            // A toy rides back and is taken off the seat.
+            var ground = Put<ActionAreaAttach>("Ground", end + V(0, -4), 2);
+            Drag(P(animal), P(ground));
+            var toy = Item("Toy", end + V(2, -4));
+            Drop(toy, end, 4.5f);
+            Drag(P(toy), P(ground));
+            Assert.Same(ground.transform, toy.transform.parent);
         }
 
         [Fact]
@@ -274,6 +282,7 @@ namespace DRATEREX.Town.Tests
 
             Drop(animal, P(pool));
             Assert.Equal(animal.AnimalVisual.HatPosition, P(spray));
+            board.transform.position = V(-5, 4); // where a drag or the save put it
             Drag(P(animal), P(seat));
             Assert.Equal(V(0, 0), P(spray));
             float low = 9;
@@ -283,7 +292,7 @@ namespace DRATEREX.Town.Tests
                 low = Mathf.Min(low, P(board).y);
             }
             Assert.True(low < 3.5f && Playing("SwimmingPool_SwimmingRing"));
-            Assert.Equal(4f, P(board).y, 3);
+            Assert.True(Near(V(-5, 4), P(board)));
             Assert.NotEqual(0f, bob.localPosition.y);
 
             Tap(P(octopus));

@@ -126,6 +126,19 @@ namespace DRATEREX.Town.Tests
                 Frames(1);
             }
             Assert.True(Playing("Ship_Wheel"));
+
+            // A drag begun while the wheel eases back, or within a second of a tap, keeps the lock.
+            Up(WheelAt);
+            Run(0.1f);
+            Drag(WheelAt + V(0.95f, -0.5f), WheelAt + V(0.95f, 0.5f), 10, false);
+            Run(0.5f);
+            Assert.Same(wheel, Holder);
+            Up(WheelAt);
+            Run(1);
+            Tap(WheelAt);
+            Drag(WheelAt + V(0.95f, -0.5f), WheelAt + V(0.95f, 0.5f), 10, false);
+            Run(1);
+            Assert.Same(wheel, Holder);
         }
 
         [Fact]
@@ -173,6 +186,10 @@ namespace DRATEREX.Town.Tests
             Assert.True(Near(Vector3.one * 7 / 3f, isles[0].localScale));
             Assert.True(Near(Vector3.zero, isles[1].localPosition));
             Assert.Equal(new[] { false, false, true }, System.Array.ConvertAll(doors, d => d.GetComponent<BoxCollider2D>().enabled));
+            // The curve maps a position on or near it back to its progress, in the second segment and in the first.
+            var curve = isles[0].parent.GetComponent<HolidayShipSeaAdvanced>().Get<IIslandMoveCurve>("moveCurve");
+            Assert.Equal(2 / 3f, curve.GetProgressByPosition(V(8, 0.2f)), 3);
+            Assert.Equal(0.25f, curve.GetProgressByPosition(V(3, 0)), 3);
         }
 
         [Fact]

@@ -34,6 +34,7 @@ namespace DRATEREX.Town.Holiday
                 model = model == null ? transform : model;
                 // ApplySaveData only sets the flag. The music, particles and scale follow it once
                 // the scene is ready.
+                LocalSceneManager.Instance.OnSceneInitialized -= UpdateRadioState;
                 LocalSceneManager.Instance.OnSceneInitialized += UpdateRadioState;
             }
         }

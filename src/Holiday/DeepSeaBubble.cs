@@ -107,6 +107,11 @@ namespace DRATEREX.Town.Holiday
         public override void Reset()
         {
             base.Reset();
+            // The fish it stuck to can catch a bubble again.
+            if (currentDeepSeaFish)
+            {
+                currentDeepSeaFish.HaveBubble = false;
+            }
             currentDeepSeaFish = null;
             transform.DOKill();
             currentCollider.enabled = true;

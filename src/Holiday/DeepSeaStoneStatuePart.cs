@@ -131,7 +131,7 @@ namespace DRATEREX.Town.Holiday
             // for the landing spot first and falls at half the usual item speed.
             Vector3 destination = transform.position.CopyChangeY(backupFallingPoint.position.y);
             UpdateLayer(destination);
-            float time = ItemTweener.GetMoveTime(transform.localPosition, destination);
+            float time = ItemTweener.GetMoveTime(transform.position, destination);
             transform.DOMove(destination, time * 2f);
         }
 

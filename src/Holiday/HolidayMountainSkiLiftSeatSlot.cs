@@ -95,10 +95,13 @@ namespace DRATEREX.Town.Holiday
         public override void InterruptAction(ItemDraggable item)
         {
             base.InterruptAction(item);
-            // The item must be an Animal, because the as cast yields null for any other type.
+            // Only an animal has hands to switch back on.
             var animal = item as Animal;
-            animal.LeftHandArea.ToggleArea(ObjectState.Active, true);
-            animal.RightHandArea.ToggleArea(ObjectState.Active, true);
+            if (animal != null)
+            {
+                animal.LeftHandArea.ToggleArea(ObjectState.Active, true);
+                animal.RightHandArea.ToggleArea(ObjectState.Active, true);
+            }
         }
 
         private void InitReverseWaypoints()

@@ -54,6 +54,13 @@ namespace DRATEREX.Town.Holiday
 
         private void HandleOnDragStart(DPDrag drag)
         {
+            // The drag holds the lock until it ends: a tap's timed release and the last drag's
+            // ease back are called off.
+            CancelInvoke("ReleaseLock");
+            if (rotateTweener != null)
+            {
+                rotateTweener.Kill();
+            }
             Lock();
         }
 

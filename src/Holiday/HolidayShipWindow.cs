@@ -170,6 +170,12 @@ namespace DRATEREX.Town.Holiday
             }
         }
 
+        private void OnDestroy()
+        {
+            // A finger still down on the window leaves this handler on the input singleton.
+            DPInput.Instance.OnTouchUp -= HandleOnTouchUp;
+        }
+
         private bool ShouldReleaseLock()
         {
             return Mathf.Abs(currentOffset) < RELEASE_DELTA_OFFSET;

@@ -37,7 +37,7 @@ namespace DRATEREX.Town.Holiday
             floatBehaviour = new SwimmingPoolFloatBehaviour();
             floatBehaviour.SetTransform(floatTransform);
 
-            // World position used to reset the board before each bob.
+            // World position used to reset the board when a bob is cut off.
             originalPosition = transform.position;
         }
 
@@ -81,9 +81,13 @@ namespace DRATEREX.Town.Holiday
 
         private void PlayShakeEffect()
         {
-            // Kills a running bob and resets the position so repeated landings do not drift.
-            transform.DOKill();
-            transform.position = originalPosition;
+            // Kills a running bob and resets the position so repeated landings do not drift. With
+            // no bob running, the board bobs where it was dragged or restored to.
+            if (transform.DOKill() > 0)
+            {
+                transform.position = originalPosition;
+            }
+            originalPosition = transform.position;
 
             // Dips 1 unit down and back up, 0.3 s each way, about 0.6 s in total.
             transform.DOLocalMoveY(transform.localPosition.y - 1, 0.3f).SetEase(Ease.OutBack).SetLoops(2, LoopType.Yoyo);

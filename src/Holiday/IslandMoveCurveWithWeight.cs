@@ -23,7 +23,7 @@ namespace DRATEREX.Town.Holiday
             Vector3 ab = referenceArray[startIndex + 1].Position - referenceArray[startIndex].Position;
             float reasult = Vector3.Dot(ap, ab);
             float absLength = ab.magnitude;
-            return Mathf.Lerp(referenceArray[startIndex].Progress, referenceArray[startIndex + 1].Progress, reasult / absLength);
+            return Mathf.Lerp(referenceArray[startIndex].Progress, referenceArray[startIndex + 1].Progress, reasult / (absLength * absLength));
         }
 
         /// <summary>
@@ -52,8 +52,9 @@ namespace DRATEREX.Town.Holiday
             {
                 Vector3 ap = position - referenceArray[i].Position;
                 Vector3 ab = referenceArray[i + 1].Position - referenceArray[i].Position;
-                float currentDistance = ap.magnitude * Mathf.Cos(Vector3.Angle(ap, ab));
-                if (currentDistance < nearestDistance)
+                // How far along the segment the position lies; segments that start past it do not count.
+                float currentDistance = ap.magnitude * Mathf.Cos(Vector3.Angle(ap, ab) * Mathf.Deg2Rad);
+                if (currentDistance >= 0 && currentDistance < nearestDistance)
                 {
                     nearestDistance = currentDistance;
                     index = i;

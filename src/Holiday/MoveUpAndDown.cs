@@ -61,6 +61,8 @@ namespace DRATEREX.Town.Holiday
         {
             // While disabled, for example by an empty coconut pool, touches do nothing.
             if (!canPlayAnimation) return;
+            // The move away starts from the rest value, also when a move back to rest is cut off.
+            moveDown = !isUp;
             DOTween.Kill(targetObj.transform);
             Vector3 target = GetTargetPosition(isUp).position;
             // The move away from rest is timed by moveUpTime and plays downSound.

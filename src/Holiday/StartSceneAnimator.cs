@@ -108,6 +108,8 @@ namespace DRATEREX.Town.Holiday
             // The stop fade of -1 and the stop of 1.0 in StopLoopSound are passed to the sound
             // player as they stand.
             StartSceneSoundHelper.Instance.SoundPlayer.Stop(animationSoundId, -1f);
+            // A skip after the zoom began plays the end again: the first loop is stopped.
+            StartSceneSoundHelper.Instance.SoundPlayer.Stop(loopSoundId, -1f);
             loopSoundId = StartSceneSoundHelper.Instance.SoundPlayer.Play("StartScene_Loop", transform);
         }
 
