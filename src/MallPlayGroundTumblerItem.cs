@@ -59,6 +59,7 @@ namespace DRATEREX.Town
                 {
                     InvokeHelper.CancelInvoke(cacheEnumerator);
                 }
+                ItemSoundManager.Instance.StopCustomItemSound(soundId);
             }
 
             public override void OnDetachedFromArea(ActionArea area)
@@ -70,6 +71,7 @@ namespace DRATEREX.Town
                     InvokeHelper.CancelInvoke(cacheEnumerator);
                 }
                 currentAnimation.Stop();
+                ItemSoundManager.Instance.StopCustomItemSound(soundId);
                 isTapItem = false;
                 // Shaking may leave it tilted; clear the rotation so it sits upright when dropped.
                 transform.localEulerAngles = UnityEngine.Vector3.zero;
@@ -99,6 +101,8 @@ namespace DRATEREX.Town
                     () =>
                     {
                         currentAnimation.Play(idleAnimationName);
+                        ItemSoundManager.Instance.StopCustomItemSound(soundId);
+                        isTapItem = false;
                     }, 
                     5f
                 );

@@ -28,7 +28,10 @@ public class TSingleton<T> where T : class, new()
     {
         if (s_instance != null)
         {
-            (s_instance as TSingleton<T>).Dispose();
+            if (s_instance is TSingleton<T>)
+            {
+                (s_instance as TSingleton<T>).Dispose();
+            }
             s_instance = null;
         }
     }

@@ -81,6 +81,9 @@ namespace DRATEREX.Town.Tests
             Assert.NotSame(first, Counted.GetInstance());
             Assert.Equal(2, Counted.Inits);
             Counted.DestroyInstance();
+            TSingleton<object>.GetInstance(); // a plain class as T
+            TSingleton<object>.DestroyInstance();
+            Assert.False(TSingleton<object>.HasInstance());
 
             var calls = new int[1];
             var weak = MakeWeak(calls);

@@ -283,14 +283,14 @@ namespace DRATEREX.Town.Tests
             Run(4.5f);
             Assert.True(animation.IsPlaying(Shake));
             Run(0.6f);
-            Assert.True(animation.IsPlaying(Idle));
+            Assert.True(animation.IsPlaying(Idle) && !Playing("Playground_Tumblr"));
             Tap(Vector3.zero);
             tumbler.transform.localEulerAngles = new Vector3(0f, 0f, 20f);
             Move(0f, 0f, 5f, 0f);
             Assert.Contains(tumbler, hand.PossessedObjects);
             Assert.Equal(0f, tumbler.transform.eulerAngles.z);
             Run(6f);
-            Assert.False(animation.isPlaying);
+            Assert.False(animation.isPlaying || Playing("Playground_Tumblr"));
         }
 
         [Fact]

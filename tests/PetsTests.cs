@@ -89,7 +89,7 @@ namespace DRATEREX.Town.Tests
             Hover(0f, 0.6f, 0f, 0.5f, 2f);
             Assert.Equal(4, Shown(candies));
             cake.Reset();
-            Assert.True(cake.HaveNotDecoration);
+            Assert.True(cake.HaveNotDecoration && Shown(decorations) == 0);
             Hover(0.6f, 0f, 0.6f, -0.5f, 0.2f);
             Assert.True(decorations[2].enabled && Shown(decorations) == 1);
             // A bag made before the cake, lying on it: the finger carries the bag.
@@ -218,6 +218,7 @@ namespace DRATEREX.Town.Tests
             hang.Set("roomType", SpecialRoomTypeEnum.HangSide).Set("specialSVG", art.transform).Set("roomAnimation", swing);
             hang.Set("petSlotArea", Item<ActionAreaAttachSlot>("PetSlot", 0f, -3f, hang));
             Item<ActionAreaAttach>("Lobby", -2f, 0f, null, 2f);
+            var hall = Item<PetResortHotelRoomArea>("Hall", 2f, -3f, null, 2f);
             var pet = Item<ItemDraggable>("Pet", -2f, 0f);
             var door = Item<PetResortHotelRoomHaveAnimation>("DoorRoom", -4f, -3f, null, 4f);
             var open = Item<DPRaycastReceiver>("Open", -4f, -3f, door);
@@ -232,6 +233,8 @@ namespace DRATEREX.Town.Tests
             Assert.True(swing.isPlaying);
             Move(4f, 2f, -2f, 0f);
             Assert.False(swing.isPlaying);
+            Move(4f, 2f, 2f, -3f); // a plain room area has no side: the art stays flipped
+            Assert.True(hall.PossessedObjects.Contains(hang) && art.transform.localScale.x == -1f);
             foreach (bool opened in new[] { true, false, true })
             {
                 Tap(new Vector3(-4f, -3f));

@@ -49,7 +49,7 @@ namespace DRATEREX.Town.Pets
         {
             base.Reset();
             // Only the decoration is cleared; the candy count is kept.
-            this.decorateIndex = -1;
+            this.SetCakeDecoration(-1);
         }
 
         public void SetCakeDecoration(int index)

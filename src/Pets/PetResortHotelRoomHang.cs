@@ -105,8 +105,8 @@ namespace DRATEREX.Town.Pets
                 return;
             }
 
-            // Reached for a PetResortHotelRoomArea too, where areaSlot is null; HangSideRoom then
-            // reads a null slot and throws.
+            // Reached for a PetResortHotelRoomArea too, where areaSlot is null; a side hanger then
+            // keeps its art as it is.
             isAttachOtherRooom = true;
             switch(roomType)
             {
@@ -114,7 +114,10 @@ namespace DRATEREX.Town.Pets
                     HangTopRoom(areaSlot);
                     break;
                 case SpecialRoomTypeEnum.HangSide:
-                    HangSideRoom(areaSlot);
+                    if(areaSlot != null)
+                    {
+                        HangSideRoom(areaSlot);
+                    }
                     break;
             }
 

@@ -39,7 +39,7 @@ namespace DRATEREX.Town.Street
 		{
 			foreach(var star in this.transform)
 			{
-				(star as Transform).DOPause();
+				(star as Transform).DOPlay();
 			}
 		}
 
@@ -47,7 +47,7 @@ namespace DRATEREX.Town.Street
 		{
 			foreach(var star in this.transform)
 			{
-				(star as Transform).DOPlay();
+				(star as Transform).DOPause();
 			}
 		}
 
