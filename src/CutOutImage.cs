@@ -47,10 +47,10 @@ public class CutOutImage : MonoBehaviour
     {
         maskTex = new Texture2D(maskSize, maskSize, TextureFormat.ARGB32, false);
 
-        // Integer division truncates the ratio: a 100-wide texture over 32 gives 3, so only
-        // columns 0..93 are sampled.
-        xRatio = mainTex.width / maskTex.width;
-        yRatio = mainTex.height / maskTex.height;
+        // The ratio keeps its fraction: a 100-wide texture over 32 gives 3.125, so columns 0..96
+        // are sampled.
+        xRatio = (float)mainTex.width / maskTex.width;
+        yRatio = (float)mainTex.height / maskTex.height;
         Color col;
         for (int v = 0; v < maskTex.height; v++)
         {
@@ -172,7 +172,8 @@ public class CutOutImage : MonoBehaviour
 
     void OnDestroy()
     {
-        // Clears the mask from the shared material when this object goes.
+        // Clears the mask from the shared material when this object goes, then frees the mask.
         GetComponent<Renderer>().sharedMaterial.SetTexture("_MaskTex", null);
+        Destroy(maskTex);
     }
 }

@@ -93,7 +93,7 @@ namespace DRATEREX.Town.Pets
             base.OnHoveringOverArea(area);
 
             // Matched by name; renaming the hover area in the scene turns pickup off.
-            if(area.name == "PoopBagHover")
+            if(area.name == "PoopBagHover" && !Packed)
             {
                 ItemDraggable item = area.Owner as ItemDraggable;
                 // Assumes the dropping is parented under an ActionAreaAttach; it is pulled out
