@@ -68,7 +68,7 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void J35_SandCastleGrowsFromBucketfuls()
+        public void SandCastleGrowsFromBucketfuls()
         {
             var bucket = Item<BeachSandBucketItem>("Bucket", V(-6, -3));
             bucket.Set("sandRenderer", Svg("Sand", bucket.transform));
@@ -102,7 +102,7 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void J36_TreasureBoxDugUnlockedOpened()
+        public void TreasureBoxDugUnlockedOpened()
         {
             var tex = new Texture2D(32, 32);
             var sand = Make<SpriteRenderer>("Sand", V(0, 0, -1), null, 2);
@@ -146,7 +146,7 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void J37_CoconutFallsWhilePoolHoldsOne()
+        public void CoconutFallsWhilePoolHoldsOne()
         {
             var tree = Make<BeachCoconutTree>("Tree", V(0, 2), null, 2);
             var nut = Mover("Nut", V(0, 2));
@@ -172,7 +172,7 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void J38_WormsRaiseAndSinkTheBottle()
+        public void WormsRaiseAndSinkTheBottle()
         {
             var bottle = Make<BeachDriftBottle>("Bottle", V(0, -2));
             var b = bottle.transform;
@@ -206,7 +206,7 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void J39_MoveUpAndDownAndCrab()
+        public void MoveUpAndDownAndCrab()
         {
             var mover = Mover("Shell", V(2, 2));
             var events = new List<bool>();
@@ -234,7 +234,7 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void J40_PelicanBeakIdleAndMouth()
+        public void PelicanBeakIdleAndMouth()
         {
             var pelican = Make<DPRaycastReceiver>("Pelican", V(-3, 0), null, 2).gameObject.AddComponent<BeachPelican>();
             var p = pelican.transform;
@@ -258,7 +258,7 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void J41_RadioSwapsMusic()
+        public void RadioSwapsMusic()
         {
             EngineLoop.RegisterScene("Beach", () => { });
             UnityEngine.SceneManagement.SceneManager.LoadScene("Beach");
@@ -283,7 +283,7 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void J42_SeaTakesCastlesAndWetsConch()
+        public void SeaTakesCastlesAndWetsConch()
         {
             var sea = Make<SeaWaterArea>("Sea", V(5, 0), null, 4);
             var conch = Item<BeachConchItem>("Conch", V(-5, 3));
@@ -307,7 +307,7 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void J43_BeachAmbience()
+        public void BeachAmbience()
         {
             var gullArt = Anim("GullArt");
             var gulls = Completions(gullArt);

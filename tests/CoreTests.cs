@@ -31,7 +31,7 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void J01_CutOutImageClearsSandTexels()
+        public void CutOutImageClearsSandTexels()
         {
             var main = new Texture2D(64, 64);
             for (int u = 0; u < 64; u++) main.SetPixel(u, 0, Color.clear); // a hole already in the sand
@@ -67,7 +67,7 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void J02_SingletonIsLazyAndDelegatesHoldTargetsWeakly()
+        public void SingletonIsLazyAndDelegatesHoldTargetsWeakly()
         {
             Counted.DestroyInstance();
             Counted.Inits = Counted.Disposes = 0;
@@ -111,7 +111,7 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void J03_ItemsRestoreTheirStateOnAFreshObject()
+        public void ItemsRestoreTheirStateOnAFreshObject()
         {
             TestScene.SceneManager();
             var letters = ScriptableObject.CreateInstance<LetterBoxManager>().Set("boxSVGs", TestScene.Art(26));
@@ -162,7 +162,7 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void J03_SaveRecordsCopyTheirBaseFields()
+        public void SaveRecordsCopyTheirBaseFields()
         {
             var item = new ItemSaveData { UniqueId = "u", DefaultLocationId = "home", ItemId = "cake", LocationId = "table", Position = Vector3.one, LocalPosition = Vector3.up, EffectSaveData = true };
             Assert.Equal("u", new ToyStoreStageSaveData(item).UniqueId);
@@ -230,7 +230,7 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void J03_SceneKeepsSaveDataByUniqueIdAcrossAReload()
+        public void SceneKeepsSaveDataByUniqueIdAcrossAReload()
         {
             ActionAreaAttach deck = null;
             ItemDraggable ball = null, poop = null;

@@ -14,7 +14,7 @@ using UObj = UnityEngine.Object;
 namespace DRATEREX.Town.Tests
 {
     /// <summary>
-    /// Deep sea jobs (J44-J47, J60) and the scene builders MountainPoolSpaTests shares.
+    /// Deep sea jobs and the scene builders MountainPoolSpaTests shares.
     /// </summary>
     public class DeepSeaTests
     {
@@ -101,7 +101,7 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void J44_BubblesRisePopToPoolAndStickToFish()
+        public void BubblesRisePopToPoolAndStickToFish()
         {
             var coral = Sea(out var pool, out var small, out var group);
             Frames();
@@ -140,7 +140,7 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void J45_FishRoamFleeAndFollowTheirGroup()
+        public void FishRoamFleeAndFollowTheirGroup()
         {
             var coral = Sea(out var pool, out var small, out var _);
             var plane = UObj.FindObjectOfType<DPPlane>();
@@ -191,7 +191,7 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void J46_CannonBreaksStatuePartsSnapOnlyInOrder()
+        public void CannonBreaksStatuePartsSnapOnlyInOrder()
         {
             SceneManager();
             var statue = Make<DeepSeaStoneStatue>("Statue");
@@ -251,7 +251,7 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void J47_ShellStandCoralAndPortal()
+        public void ShellStandCoralAndPortal()
         {
             SceneManager();
             var floor = Put<ActionAreaAttach>("Floor", V(0, -4), 2);
@@ -291,7 +291,7 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void J60_CannonSlotShrinksBallAbsoluteSlotSorts()
+        public void CannonSlotShrinksBallAbsoluteSlotSorts()
         {
             SceneManager();
             var slot = Put<DeepSeaCannonButtleAttachSlot>("Slot", V(0, 0), 1);

@@ -15,7 +15,7 @@ using LetterID = DRATEREX.Town.Mall.ToyStoreLetterCube.LetterID;
 namespace DRATEREX.Town.Tests
 {
     /// <summary>
-    /// Mall jobs J13-J22: wrapping rules, packed toys, pet toys, letter cubes, dinosaurs, jigsaw, tumbler.
+    /// Mall jobs: wrapping rules, packed toys, pet toys, letter cubes, dinosaurs, jigsaw, tumbler.
     /// </summary>
     public class MallTests
     {
@@ -48,7 +48,7 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void J13_RejectWrappedItemAreaRefusesOrLocksWrapping()
+        public void RejectWrappedItemAreaRefusesOrLocksWrapping()
         {
             var giftTable = Item<ActionAreaAttachRejectWrappedItem>("GiftTable", -4f, 0f, null, 2f).Set("canWrap", true);
             var shelf = Item<ActionAreaAttachRejectWrappedItem>("Shelf", 4f, 0f, null, 2f);
@@ -68,7 +68,7 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void J14_PackableUnpacksOnFirstUnwrappedTap()
+        public void PackableUnpacksOnFirstUnwrappedTap()
         {
             var stick = Item<StackingTubeStick>("Stick", 0f);
             var particles = Child<ParticleSystem>(stick, "WrapEffect");
@@ -92,7 +92,7 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void J15_ThermometerAnimatesOnlyInPetMouth()
+        public void ThermometerAnimatesOnlyInPetMouth()
         {
             var pet = Item<ItemPet>("Pet", 4f);
             var mouth = Item<ActionAreaPetMouth>("Mouth", 4f, 2f, pet, 2f);
@@ -112,7 +112,7 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void J16_LetterCubesSpellingANameCheerTheAnimals()
+        public void LetterCubesSpellingANameCheerTheAnimals()
         {
             var letters = Art(26);
             EngineLoop.RegisterResource("Managers/LetterBoxManager", ScriptableObject.CreateInstance<LetterBoxManager>().Set("boxSVGs", letters));
@@ -148,7 +148,7 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void J17_DinosaursPaceOrFlyInTheirAreaUntilLifted()
+        public void DinosaursPaceOrFlyInTheirAreaUntilLifted()
         {
             var park = Item<ActionAreaAttach>("Park", 0f, 0f, null, 8f);
             var walker = Item<MallPlayGroundSmallWalkerDinosaurItem>("Walker", -1f, -2f, park).Set("moveSpeed", 1f);
@@ -184,7 +184,7 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void J18_AnimatorExtensionPlaysNamedAnimation()
+        public void AnimatorExtensionPlaysNamedAnimation()
         {
             var animator = Make<SVGAnimatorExtension>("Animator");
             var svg = animator.gameObject.AddComponent<SVGRenderer>();
@@ -211,7 +211,7 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void J19_TubeSortingGroupIsOffOnlyInDispenser()
+        public void TubeSortingGroupIsOffOnlyInDispenser()
         {
             var dispenser = Item<ToyStoreTubeAttachPoint>("Dispenser", -4f, 0f, null, 2f);
             Item<ActionAreaAttach>("Shelf", 4f, 0f, null, 2f);
@@ -224,7 +224,7 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void J20_JigsawSlotLocksTheRightPieceAndResets()
+        public void JigsawSlotLocksTheRightPieceAndResets()
         {
             Type slotType = typeof(MallPlayGroundJigsawItem).Assembly.GetType("DRATEREX.Town.Mall.PlayGroundJigsawAreaSlot");
             var slots = new ActionAreaAttachSlot[2];
@@ -262,7 +262,7 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void J21_TumblerShakesOnTapAndRestsInHand()
+        public void TumblerShakesOnTapAndRestsInHand()
         {
             const string Idle = "PlayGroundTumblerIdle", Shake = "PlayGroundTumblerShake";
             var tumbler = Item<MallPlayGroundTumblerItem>("Tumbler", 0f, 0f, Item<ActionAreaAttach>("Table", 0f, 0f, null, 2f));
@@ -294,7 +294,7 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void J22_MiniToyAttachesWhereDroppedOrFallsBack()
+        public void MiniToyAttachesWhereDroppedOrFallsBack()
         {
             var box = Item<ActionAreaAttach>("ToyBox", 4f, 0f, null, 2f);
             var shelf = Item<ActionAreaAttach>("Shelf", -4f, 0f, null, 2f);

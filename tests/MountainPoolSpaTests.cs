@@ -13,7 +13,7 @@ using static DRATEREX.Town.Tests.TestScene;
 namespace DRATEREX.Town.Tests
 {
     /// <summary>
-    /// Mountain, zipline, pool and spa jobs (J48-J55).
+    /// Mountain, zipline, pool and spa jobs.
     /// </summary>
     public class MountainPoolSpaTests
     {
@@ -44,7 +44,7 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void J48_SkiLiftCarriesAnimalAcross()
+        public void SkiLiftCarriesAnimalAcross()
         {
             SceneManager();
             var start = V(24.03357f, 10.06084f);
@@ -77,7 +77,7 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void J49_HalfWayAnimalRidesRestOfSlope()
+        public void HalfWayAnimalRidesRestOfSlope()
         {
             SceneManager();
             var foot = Put<ActionAreaAttach>("Foot", V(20, -6), 2);
@@ -99,7 +99,7 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void J50_ZiplineRideWithEmptyHands()
+        public void ZiplineRideWithEmptyHands()
         {
             SceneManager();
             var left = V(-39.74705f, 11.80393f);
@@ -132,7 +132,7 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void J51_IceRoomsTakeHatsAndBigItems()
+        public void IceRoomsTakeHatsAndBigItems()
         {
             SceneManager();
             var floor = Put<ActionAreaAttach>("Floor", V(0, -4), 3);
@@ -175,7 +175,7 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void J52_BalloonsLightsSnowUfoFishingFish()
+        public void BalloonsLightsSnowUfoFishingFish()
         {
             SceneManager();
             var manager = Comp<HolidayMountainBalloonManager>("Balloons");
@@ -239,7 +239,7 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void J53_PoolSlideSprayWaterBoardOctopus()
+        public void PoolSlideSprayWaterBoardOctopus()
         {
             SceneManager();
             var fx = Comp<HolidaySplashEffect>("Splash");
@@ -310,7 +310,7 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void J54_ShakeMachineFillsDrinks()
+        public void ShakeMachineFillsDrinks()
         {
             SceneManager();
             var slot = Put<ActionAreaAttachSlot>("Slot", V(0, 0), 1);
@@ -347,7 +347,7 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void J55_SpaBathMasksShowerCurtain()
+        public void SpaBathMasksShowerCurtain()
         {
             SceneManager();
             var tub = Put<HolidaySpaFacialMaskArea>("Tub", V(0, 0), 3).Set("facialMaskColor", Color.green).Set("addMudParticle", true);

@@ -14,7 +14,7 @@ using static DRATEREX.Town.Tests.MallTests;
 namespace DRATEREX.Town.Tests
 {
     /// <summary>
-    /// Pets jobs J23-J30: cakes and their tools, eggs, hotel rooms, pet box, poop bag, fish eyes.
+    /// Pets jobs: cakes and their tools, eggs, hotel rooms, pet box, poop bag, fish eyes.
     /// </summary>
     public class PetsTests
     {
@@ -64,7 +64,7 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void J23_CakeTakesOneDecorationAndCandiesOneByOne()
+        public void CakeTakesOneDecorationAndCandiesOneByOne()
         {
             var old = Tool<PetsResortCakePastryBag>("OldBag", -6f, -3f, CakeToolTypeEnum.PastryBag);
             old.Set("pastryBagSVG", Child<SVGRenderer>(old, "Art")).Set("pastryBagAsset", Art(4));
@@ -99,7 +99,7 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void J24_BowlFillsMoldsAndBakingOpensTheCakeAreas()
+        public void BowlFillsMoldsAndBakingOpensTheCakeAreas()
         {
             var mold = Tool<PetsResortCakeMoldTool>("CakeMold", -4f, 0f, CakeToolTypeEnum.CakeMold);
             var cakeArea = Item<ActionAreaAttach>("BigCakeArea", -4f, -3f, mold, 2f);
@@ -134,7 +134,7 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void J25_ToolsTiltWhileUsedAndBowlsStayOutOfItems()
+        public void ToolsTiltWhileUsedAndBowlsStayOutOfItems()
         {
             var tray = Item<ItemDraggable>("Tray", 4f, -3f);
             var trayArea = Item<ActionAreaAttach>("TraySpot", 4f, -3f, tray, 2f);
@@ -163,7 +163,7 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void J26_EggTakesColoursAndHatchesIntoItsPet()
+        public void EggTakesColoursAndHatchesIntoItsPet()
         {
             var nest = Make<SaveableObjectStatic>("Nest", new Vector3(0f, -3f));
             var nestArea = Item<ActionAreaAttach>("NestArea", 0f, -3f, nest, 4f);
@@ -208,7 +208,7 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void J27_HangRoomSwingsWithPetAndDoorRoomTogglesOnTaps()
+        public void HangRoomSwingsWithPetAndDoorRoomTogglesOnTaps()
         {
             RoomSlot("RightSlot", 4f, DirectionTypeEnum.Right);
             var hang = Item<PetResortHotelRoomHang>("HangRoom", 0f, -3f).Set("attachDirection", DirectionTypeEnum.Left | DirectionTypeEnum.Right);
@@ -302,7 +302,7 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void J28_PetBoxOpensAndClosesOnEachTap()
+        public void PetBoxOpensAndClosesOnEachTap()
         {
             var box = Item<PetResortPetBoxItem>("PetBox", 0f);
             var parts = new[] { Part(box, "Open"), Part(box, "Closed"), Part(box, "PetArea") };
@@ -316,7 +316,7 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void J29_PoopBagPicksUpTheDroppingAndPacks()
+        public void PoopBagPicksUpTheDroppingAndPacks()
         {
             var floor = Item<ActionAreaAttach>("Floor", 0f, -2f, null, 4f);
             var poop = Item<ItemDraggable>("Poop", 1f, -2f, floor);
@@ -337,7 +337,7 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void J30_FishEyesBlinkAfterRandomWaits()
+        public void FishEyesBlinkAfterRandomWaits()
         {
             var eyes = new Component[] { Make<PetResortFishEye>("PetFish"), Make<DeepSeaFishEye>("SeaFish") };
             foreach (var eye in eyes)

@@ -92,7 +92,7 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void J31_WheelTapAndDragSteer()
+        public void WheelTapAndDragSteer()
         {
             Bridge();
             Tap(WheelAt);
@@ -142,7 +142,7 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void J32_WindowScrollsAndIslandTap()
+        public void WindowScrollsAndIslandTap()
         {
             Bridge();
             // Backwards from Beach: wraps past 1 on to Mountain.
@@ -165,7 +165,7 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void J33_DisplaysFollowProgress()
+        public void DisplaysFollowProgress()
         {
             Bridge();
             Tap(IslandTap(2));
@@ -193,7 +193,7 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void J34_ProgressRestoredFromIsland()
+        public void ProgressRestoredFromIsland()
         {
             EngineLoop.RegisterScene("Ship", () => BuildShip().Set("uniqueId", "ship"));
             Scenes("Beach", "Start");
@@ -245,7 +245,7 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void J56_WaterWavesDayAndNight()
+        public void WaterWavesDayAndNight()
         {
             SceneManager();
             var time = Make<DayNightController>("DayNight").Set("nightStartHour", 0).Set("nightEndHour", 0);
@@ -262,7 +262,7 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void J57_IslandPortals()
+        public void IslandPortals()
         {
             HolidayScenePortal portal = null;
             StreetSVGAnimator door = null;
@@ -294,7 +294,7 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void J58_MusicAndRadio()
+        public void MusicAndRadio()
         {
             EngineLoop.RegisterScene("Beach", () => Make<HolidayMusicPlayer>("Music"));
             Loader.LoadScene("Beach");
@@ -315,7 +315,7 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void J59_StartScene()
+        public void StartScene()
         {
             Camera main = null;
             GameObject logo = null;

@@ -23,7 +23,7 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void J04_CloudsDriftToTheEndAndRestartFromAStartPoint()
+        public void CloudsDriftToTheEndAndRestartFromAStartPoint()
         {
             TestScene.SceneManager();
             var cloud = TestScene.Make<CloudController>("Cloud", new Vector3(-5f, 2f));
@@ -51,7 +51,7 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void J05_StarsGrowSpinAndShrinkInALoop()
+        public void StarsGrowSpinAndShrinkInALoop()
         {
             TestScene.SceneManager();
             var sky = TestScene.Make<StarController>("Sky");
@@ -78,7 +78,7 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void J06_CoffeeMachineFillsDrinksWhileOpen()
+        public void CoffeeMachineFillsDrinksWhileOpen()
         {
             TestScene.SceneManager();
             var machine = TestScene.Go("Machine");
@@ -114,7 +114,7 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void J07_ChestHidesItsItemsAndSortsThemOneAboveAnother()
+        public void ChestHidesItsItemsAndSortsThemOneAboveAnother()
         {
             TestScene.SceneManager();
             var chest = TestScene.Make<StreetHouse1ChestInsideArea>("Chest", Vector3.zero, null, 3);
@@ -141,7 +141,7 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void J08_TrashBinSwallowsDroppedItemsAndAnimates()
+        public void TrashBinSwallowsDroppedItemsAndAnimates()
         {
             TestScene.SceneManager();
             var bin = TestScene.Make<StreetHouse1TrashBinArea>("Bin", new Vector3(3f, 0f), null, 2);
@@ -173,7 +173,7 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void J09_BoatDragsOnlyWithARiderAndFollowsIt()
+        public void BoatDragsOnlyWithARiderAndFollowsIt()
         {
             TestScene.SceneManager();
             var cameraController = TestScene.Make<CameraController>("CameraController");
@@ -222,7 +222,7 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void J10_FrogBlinksLooksAroundAndClicks()
+        public void FrogBlinksLooksAroundAndClicks()
         {
             TestScene.SceneManager();
             var frog = TestScene.Make<StreetParkFrog>("Frog");
@@ -249,7 +249,7 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void J11_VendingMachineHoldsItemsAndDropsTheFirstToTheTray()
+        public void VendingMachineHoldsItemsAndDropsTheFirstToTheTray()
         {
             TestScene.SceneManager();
             var machine = TestScene.Make<StreetParkVendingMachineArea>("Machine", Vector3.zero, null, 3);
@@ -283,7 +283,7 @@ namespace DRATEREX.Town.Tests
         }
 
         [Fact]
-        public void J12_CarItemsSnapAndStayOnTheCarPlane()
+        public void CarItemsSnapAndStayOnTheCarPlane()
         {
             TestScene.SceneManager();
             var plane = TestScene.Make<DPPlane>("Road", new Vector3(0f, 0f, 2f));
