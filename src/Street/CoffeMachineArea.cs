@@ -31,7 +31,7 @@ namespace DRATEREX.Town.Street
         /// </summary>
         private Vector3 waterParticlePosition;
 
-        private DG.Tweening.Tweener shakeTweener;
+        private Tweener shakeTweener;
 
         #region Inherited
 
@@ -96,7 +96,7 @@ namespace DRATEREX.Town.Street
         {
             base.OnActionInterrupted(itemDraggable);
 
-            DettachParticleFromItem();
+            DetachParticleFromItem();
         }
 
         #endregion
@@ -182,7 +182,7 @@ namespace DRATEREX.Town.Street
             }
         }
 
-        private void DettachParticleFromItem()
+        private void DetachParticleFromItem()
         {
             particleWater.transform.parent = transform;
         }
