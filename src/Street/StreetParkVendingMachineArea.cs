@@ -41,7 +41,7 @@ namespace DRATEREX.Town.Street
             LocalSceneManager.Instance.OnSceneInitialized -= OnSceneInitialized;
             // Arranging waits for scene initialization so items placed during setup land on their
             // points.
-            ArrangItems();
+            ArrangeItems();
         }
 
         protected override void OnDestroy()
@@ -52,7 +52,7 @@ namespace DRATEREX.Town.Street
                 itemTweenerList[i].Kill();
             }
         }
-        private void ArrangItems()
+        private void ArrangeItems()
         {
             for (int i = 0; i < possessedObjects.Count; i++)
             {
@@ -109,7 +109,7 @@ namespace DRATEREX.Town.Street
         protected override void OnItemPositioned(ItemDraggable itemDraggable)
         {
             base.OnItemPositioned(itemDraggable);
-            ArrangItems();
+            ArrangeItems();
             // Stored items stay hidden until they are dropped.
             itemDraggable.ToggleObject(ObjectState.InActive, true);
         }
