@@ -29,7 +29,7 @@ namespace DRATEREX.Town.Street
 				// Each star starts invisible at zero scale.
 				foreach(var star in this.transform)
 				{
-					(star as Transform).transform.localScale = Vector3.zero;
+					(star as Transform).localScale = Vector3.zero;
 					Twinkle(star as Transform);
 				}
 			}
