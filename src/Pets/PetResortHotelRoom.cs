@@ -26,7 +26,7 @@ namespace DRATEREX.Town.Pets
         /// </summary>
         [SerializeField] DirectionTypeEnum directionType;
 
-        private Vector3 originalAtttachLocalposition;
+        private Vector3 originalAttachLocalPosition;
         #endregion
 
         #region ----> Properties
@@ -49,21 +49,21 @@ namespace DRATEREX.Town.Pets
 
             // Stored so an interrupted attach can undo what a rectangle room set through
             // SetSlotAttachPoint.
-            originalAtttachLocalposition = slotAttachPoint.localPosition;
+            originalAttachLocalPosition = slotAttachPoint.localPosition;
         }
 
         public override bool CanItemTriggerArea(ItemDraggable item, bool ignoreActiveStatus = false)
         {
-            bool res = base.CanItemTriggerArea(item, ignoreActiveStatus);
+            bool canTrigger = base.CanItemTriggerArea(item, ignoreActiveStatus);
             PetResortHotelRoomBase room = item as PetResortHotelRoomBase;
             if(room != null)
             {
                 // Bitwise test: a room flagged Left and Right fits either slot; a room with no
                 // flags fits none.
-                res = res && ((room.AttachDirectionType & directionType) > 0);
+                canTrigger = canTrigger && ((room.AttachDirectionType & directionType) > 0);
             }
 
-            return res;
+            return canTrigger;
         }
         #endregion
 
@@ -73,7 +73,7 @@ namespace DRATEREX.Town.Pets
             base.OnActionInterrupted(itemDraggable);
 
             // Puts back the attach point that a wide room may have moved.
-            slotAttachPoint.localPosition = originalAtttachLocalposition;
+            slotAttachPoint.localPosition = originalAttachLocalPosition;
         }
         /// <summary>
         /// 设置slot基准点

@@ -20,7 +20,7 @@ namespace DRATEREX.Town.Pets
         #region ----> Interface
         public override bool CanAttachArea(ActionArea area)
         {
-            bool isAttach = base.CanAttachArea(area);
+            bool canAttach = base.CanAttachArea(area);
 
             // Checked after the base call and overrides its result.
             for(int i = 0; i < petSlotArea.Length; i++)
@@ -31,7 +31,7 @@ namespace DRATEREX.Town.Pets
                 }
             }
 
-            return isAttach;
+            return canAttach;
         }
         #endregion
     }

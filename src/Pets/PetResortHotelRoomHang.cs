@@ -22,11 +22,11 @@ namespace DRATEREX.Town.Pets
         /// Clip name read in Initialize in play mode; the drag and detach handlers index the
         /// animation by it.
         /// </summary>
-        private string aniamtionName;
+        private string animationName;
         /// <summary>
         /// True only while sitting on a room area or slot; a pet arriving then starts the swing.
         /// </summary>
-        private bool isAttachOtherRooom;
+        private bool isAttachedToRoom;
         #endregion
 
         #region ----> Interface
@@ -34,14 +34,14 @@ namespace DRATEREX.Town.Pets
         {
             base.Initialize();
 
-            isAttachOtherRooom = false;
+            isAttachedToRoom = false;
 
             if(Application.isPlaying)
             {
                 petSlotArea.OnItemInPosition += OnItemInPosition;
                 petSlotArea.OnItemDetached += OnItemDetached;
 
-                aniamtionName = roomAnimation.clip.name;
+                animationName = roomAnimation.clip.name;
             }
         }
 
@@ -63,17 +63,17 @@ namespace DRATEREX.Town.Pets
             }
 
             // Rewinds before stopping so the swing starts from its first frame next time.
-            roomAnimation[aniamtionName].time = 0f;
+            roomAnimation[animationName].time = 0f;
             roomAnimation.Stop();
 
-            isAttachOtherRooom = false;
+            isAttachedToRoom = false;
         }
         #endregion
 
         #region ----> Method
         private void OnItemInPosition(ActionAreaAttach area, ItemDraggable item)
         {
-            if(isAttachOtherRooom)
+            if(isAttachedToRoom)
             {
                 PlayAnimation();
             }
@@ -81,7 +81,7 @@ namespace DRATEREX.Town.Pets
 
         private void OnItemDetached(ActionAreaAttach area, ItemDraggable item)
         {
-            roomAnimation[aniamtionName].time = 0f;
+            roomAnimation[animationName].time = 0f;
             // Sample applies frame zero at once, so the room does not stay frozen mid-swing after
             // the pet leaves.
             roomAnimation.Sample();
@@ -107,7 +107,7 @@ namespace DRATEREX.Town.Pets
 
             // Reached for a PetResortHotelRoomArea too, where areaSlot is null; a side hanger then
             // keeps its art as it is.
-            isAttachOtherRooom = true;
+            isAttachedToRoom = true;
             switch(roomType)
             {
                 case SpecialRoomTypeEnum.HangTop:

@@ -58,15 +58,15 @@ namespace DRATEREX.Town.Pets
 
         private void OnTapOpenDoor(DPRaycastHit touch)
         {
-            DoorState(true);
+            SetDoorState(true);
         }
 
         private void OnTapCloseDoor(DPRaycastHit touch)
         {
-            DoorState(false);
+            SetDoorState(false);
         }
 
-        private void DoorState(bool isOpen)
+        private void SetDoorState(bool isOpen)
         {
             tapOpenDoorCollider.enabled = !isOpen;
             tapCloseDoorCollider.enabled = isOpen;

@@ -30,16 +30,16 @@ namespace DRATEREX.Town.Pets
         {
             base.TriggerAreaState(area);
 
-            PetResortHotelRoomAreaSlot areaSolt = area as PetResortHotelRoomAreaSlot;
+            PetResortHotelRoomAreaSlot areaSlot = area as PetResortHotelRoomAreaSlot;
             // Off a room slot, both bottom areas push out their item and close.
-            if(areaSolt == null)
+            if(areaSlot == null)
             {
                 InterruptItemByBottomArea(rectangleAttachLeftArea);
                 InterruptItemByBottomArea(rectangleAttachRightArea);
                 return;
             }
 
-            RectangleRoom(areaSolt);
+            RectangleRoom(areaSlot);
         }
 
         #endregion
