@@ -13,13 +13,13 @@ namespace DRATEREX.Town
         {
             [SerializeField] private PetResortBigCakeItem bigCakeItem;
             private int candyCount;
-            private float intervalTime;
+            private float timeSinceLastCandy;
 
             private void Update()
             {
                 // Time since the last candy was added; a candy counts only after more than 0.5 s,
                 // so one hover adds one candy.
-                intervalTime += Time.deltaTime;
+                timeSinceLastCandy += Time.deltaTime;
             }
 
             public override void OnItemHovering(ItemDraggable itemDraggable)
@@ -38,12 +38,12 @@ namespace DRATEREX.Town
                 else
                 {
                     var candyItem = itemDraggable as PetResortCakeCandyItem;
-                    if (candyItem && intervalTime > 0.5f)
+                    if (candyItem && timeSinceLastCandy > 0.5f)
                     {
                         // Capped at 4, the same as PetResortBigCakeItem.MaxCandyCount.
-                        if (candyCount < 4)
+                        if (candyCount < PetResortBigCakeItem.MaxCandyCount)
                         {
-                            intervalTime = 0f;
+                            timeSinceLastCandy = 0f;
                             bigCakeItem.SetCakeCandyCount(++candyCount);
                         }
                     }

@@ -81,7 +81,7 @@ namespace DRATEREX.Town.Pets
 
             isPouring = true;
 
-            StopRoateTween();
+            StopRotateTween();
             tween = transform.DOLocalRotate(new Vector3(0f, 0f, 45f), 0.5f);
         }
 
@@ -94,7 +94,7 @@ namespace DRATEREX.Town.Pets
             if(!isPouring)
                 return;
 
-            StopRoateTween();
+            StopRotateTween();
 
             isPouring = false;
             if(withTween)
@@ -107,7 +107,7 @@ namespace DRATEREX.Town.Pets
             }
         }
 
-        private void StopRoateTween()
+        private void StopRotateTween()
         {
             if(tween != null && tween.IsActive())
             {

@@ -88,9 +88,9 @@ namespace DRATEREX.Town.Pets
 
         private void OnItemHovering(ActionAreaAttach area, ItemDraggable item)
         {
-            PetsResortCakeTools cake = item as PetsResortCakeTools;
+            PetsResortCakeTools tool = item as PetsResortCakeTools;
             // Only the cake bowl fills the mold; other tools hovering over it change nothing.
-            if(cake != null && cake.CurrentCakeToolType == CakeToolTypeEnum.CakeBowl)
+            if(tool != null && tool.CurrentCakeToolType == CakeToolTypeEnum.CakeBowl)
             {
                 SetBakeCakeState(true);
             }

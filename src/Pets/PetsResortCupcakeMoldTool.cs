@@ -90,8 +90,8 @@ namespace DRATEREX.Town.Pets
 
         private void OnItemHovering(ActionAreaAttach area, ItemDraggable item)
         {
-            PetsResortCakeTools cake = item as PetsResortCakeTools;
-            if(cake != null && cake.CurrentCakeToolType == CakeToolTypeEnum.CakeBowl)
+            PetsResortCakeTools tool = item as PetsResortCakeTools;
+            if(tool != null && tool.CurrentCakeToolType == CakeToolTypeEnum.CakeBowl)
             {
                 SetBakeCakeState(true);
             }
