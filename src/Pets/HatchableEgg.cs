@@ -158,11 +158,11 @@ namespace DRATEREX.Town.Pets
         /// <summary>
         /// Returns null for a pattern with no entry, which leaves the pattern renderer empty.
         /// </summary>
-        private SVGAsset GetAsset(PetPattern patterm)
+        private SVGAsset GetAsset(PetPattern pattern)
         {
             for (int i = 0; i < assets.Length; i++)
             {
-                if (assets[i].Pattern == patterm)
+                if (assets[i].Pattern == pattern)
                     return assets[i].Asset;
             }
             return null;

@@ -105,13 +105,13 @@ namespace DRATEREX.Town.Pets
             }
         }
 
-        private void SetBagState(bool bPack)
+        private void SetBagState(bool packed)
         {
-            Packed = bPack;
-            unpackObject.gameObject.SetActive(!bPack);
-            packObject.gameObject.SetActive(bPack);
+            Packed = packed;
+            unpackObject.SetActive(!packed);
+            packObject.SetActive(packed);
             // A packed bag closes its poop area, so it takes no more.
-            poopArea.gameObject.SetActive(!bPack);
+            poopArea.gameObject.SetActive(!packed);
         }
         #endregion
     }
