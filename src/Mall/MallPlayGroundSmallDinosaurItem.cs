@@ -26,7 +26,7 @@ namespace DRATEREX.Town.Mall
         [SerializeField]
         private Core.StreetSVGAnimator walkAnimator;
         private Vector3 specialDirectorScale = new Vector3(-1, 1, 1);
-        private Vector3 normalDirestorScale = new Vector3(1, 1, 1);
+        private Vector3 normalDirectorScale = new Vector3(1, 1, 1);
         private ActionTypeEnum currentActionType;
         private IEnumerator cacheIEnumerator;
         private bool startDoTween;
@@ -79,7 +79,7 @@ namespace DRATEREX.Town.Mall
                 }
                 else
                 {
-                    transform.GetChild(0).localScale = normalDirestorScale;
+                    transform.GetChild(0).localScale = normalDirectorScale;
                 }
             }
             else
@@ -90,7 +90,7 @@ namespace DRATEREX.Town.Mall
                 }
                 else
                 {
-                    transform.GetChild(0).localScale = normalDirestorScale;
+                    transform.GetChild(0).localScale = normalDirectorScale;
                 }
             }
         }
@@ -107,7 +107,7 @@ namespace DRATEREX.Town.Mall
             GetNewPosition(ref newPos);
 
             // Distance-based time jittered by ±20% so several dinosaurs do not move in lockstep.
-            var moveTime = Core.ItemTweener.GetMoveTime(transform.position, newPos) * UnityEngine.Random.Range(0.8f, 1.2f);
+            var moveTime = Core.ItemTweener.GetMoveTime(transform.position, newPos) * Random.Range(0.8f, 1.2f);
             // Lower moveSpeed means slower motion: at 0.3 a 1 second base time becomes about 3.3
             // seconds. Each finished move picks the next action.
             transform.DOMove(newPos, moveTime * (1f / moveSpeed)).SetEase(Ease.Linear).OnComplete(NextAction);
