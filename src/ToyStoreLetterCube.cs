@@ -97,34 +97,34 @@ namespace DRATEREX.Town
             {
                 // get top
                 ToyStoreLetterCube top = this;
-                ToyStoreLetterCube letter = this;
+                ToyStoreLetterCube cube = this;
                 
-                while (letter != null)
+                while (cube != null)
                 {
                     // Stops when the parent is not a letter block, so a non-letter item breaks the
                     // stack.
-                    top = letter;
-                    letter = top.Parent as ToyStoreLetterCube;
+                    top = cube;
+                    cube = top.Parent as ToyStoreLetterCube;
                 }
                 string combo = string.Empty;
                 
                 // now start the check from top
-                letter = top;
-                while (letter != null)
+                cube = top;
+                while (cube != null)
                 {
                     // Enum ToString gives the letter name, so A, B gives "AB".
-                    combo += letter.Letter;
+                    combo += cube.Letter;
                     // Assumes every block has at least one saveable area; only the first possessed
                     // object is followed.
-                    var arr = letter.GetSaveableAreas()[0].PossessedObjects;
-                    if (arr != null && arr.Count > 0)
+                    var itemsBelow = cube.GetSaveableAreas()[0].PossessedObjects;
+                    if (itemsBelow != null && itemsBelow.Count > 0)
                     {
                         // A non-letter item below ends the word there.
-                        letter = arr[0] as ToyStoreLetterCube;
+                        cube = itemsBelow[0] as ToyStoreLetterCube;
                     }
                     else
                     {
-                        letter = null;
+                        cube = null;
                     }
                 }
 
