@@ -20,8 +20,8 @@ namespace DRATEREX.Town
             private string idleAnimationName = "PlayGroundTumblerIdle";
             // ReSharper disable once InconsistentNaming
             private string shakeAnimationName = "PlayGroundTumblerShake";
-            private bool isTapItem;
-            private IEnumerator cacheEnumerator;
+            private bool isShaking;
+            private IEnumerator pendingIdleReturn;
             private int soundId = -1;
             public override void Initialize()
             {
@@ -39,7 +39,7 @@ namespace DRATEREX.Town
             {
                 base.OnItemTriggeredArea(area);
                 // Don't interrupt a shake in progress with the idle loop.
-                if (!isTapItem)
+                if (!isShaking)
                 {
                     currentAnimation.Play(idleAnimationName);
                 }
@@ -55,9 +55,9 @@ namespace DRATEREX.Town
                 currentAnimation.Sample();
                 currentAnimation.Stop();
                 // A pending return-to-idle would restart the animation in the hand, so cancel it.
-                if (cacheEnumerator != null)
+                if (pendingIdleReturn != null)
                 {
-                    InvokeHelper.CancelInvoke(cacheEnumerator);
+                    InvokeHelper.CancelInvoke(pendingIdleReturn);
                 }
                 ItemSoundManager.Instance.StopCustomItemSound(soundId);
             }
@@ -66,13 +66,13 @@ namespace DRATEREX.Town
             {
                 base.OnDetachedFromArea(area);
                 
-                if (cacheEnumerator != null)
+                if (pendingIdleReturn != null)
                 {
-                    InvokeHelper.CancelInvoke(cacheEnumerator);
+                    InvokeHelper.CancelInvoke(pendingIdleReturn);
                 }
                 currentAnimation.Stop();
                 ItemSoundManager.Instance.StopCustomItemSound(soundId);
-                isTapItem = false;
+                isShaking = false;
                 // Shaking may leave it tilted; clear the rotation so it sits upright when dropped.
                 transform.localEulerAngles = UnityEngine.Vector3.zero;
             }
@@ -81,7 +81,7 @@ namespace DRATEREX.Town
             protected override void OnItemTap()
             {
                 base.OnItemTap();
-                isTapItem = true;
+                isShaking = true;
                 currentAnimation.Play(shakeAnimationName);
 
                 // Stop the previous looping sound first so repeated taps don't stack loops.
@@ -93,16 +93,16 @@ namespace DRATEREX.Town
                 
                 // Restart the 5 second timer on every tap, so idle resumes 5 seconds after the
                 // last tap.
-                if(cacheEnumerator != null)
+                if(pendingIdleReturn != null)
                 {
-                    InvokeHelper.CancelInvoke(cacheEnumerator);
+                    InvokeHelper.CancelInvoke(pendingIdleReturn);
                 }
-                cacheEnumerator = InvokeHelper.Invoke(
+                pendingIdleReturn = InvokeHelper.Invoke(
                     () =>
                     {
                         currentAnimation.Play(idleAnimationName);
                         ItemSoundManager.Instance.StopCustomItemSound(soundId);
-                        isTapItem = false;
+                        isShaking = false;
                     }, 
                     5f
                 );
