@@ -52,7 +52,7 @@ namespace DRATEREX.Town
                 }
 
                 InterruptAction(this.jigsawItem);
-                this.jigsawItem.RestJigsawItem((JigsawTypeEnum)index);
+                this.jigsawItem.ResetJigsawItem((JigsawTypeEnum)index);
              }
         }
     }

@@ -62,7 +62,7 @@ namespace DRATEREX.Town.Mall
             isRightPosition = isRight;
         }
 
-        public void RestJigsawItem(JigsawTypeEnum jigsawType)
+        public void ResetJigsawItem(JigsawTypeEnum jigsawType)
         {
             if (jigsawRender != null && (int)jigsawType < jigsawAssets.Length)
             {
