@@ -97,19 +97,19 @@ public class CutOutImage : MonoBehaviour
 		// Example: a 4-unit-wide sprite at x = 0, touched at x = 1, gives (1 + 2) / 4 = 0.75,
 		// which is mask column 24.
 		var point = Vector3.Scale(diff , new Vector3(1f / bounds.size.x , 1f / bounds.size.y , 0f) );
-		Vector3 screenPosition;
-		screenPosition = new Vector3(
+		Vector3 stampPosition;
+		stampPosition = new Vector3(
 			point.x * maskTex.width ,
 			point.y * maskTex.height , 
 			0);
 
 		// Centres the stamp on the touch. An 8-texel stamp at column 24 starts at column 20.
-		screenPosition.x = screenPosition.x - stampTex.width / 2f;
-		screenPosition.y = screenPosition.y - stampTex.height / 2f;
+		stampPosition.x = stampPosition.x - stampTex.width / 2f;
+		stampPosition.y = stampPosition.y - stampTex.height / 2f;
 
 		// Clips the stamp so it never writes past the right or top edge of the mask.
-		int width = Mathf.Min((int)stampDimensions.x, maskTex.width - (int)screenPosition.x);
-		int height = Mathf.Min((int)stampDimensions.y, maskTex.height - (int)screenPosition.y);
+		int width = Mathf.Min((int)stampDimensions.x, maskTex.width - (int)stampPosition.x);
+		int height = Mathf.Min((int)stampDimensions.y, maskTex.height - (int)stampPosition.y);
 
 		width = Mathf.Max(width, 0);
 		height = Mathf.Max(height, 0);
@@ -118,8 +118,8 @@ public class CutOutImage : MonoBehaviour
 		int maskHeight = maskTex.height;
 
 		// Stamp rows and columns that fall left of or below the mask are skipped.
-		int minX = -(int)screenPosition.x;
-		int minY = -(int)screenPosition.y;
+		int minX = -(int)stampPosition.x;
+		int minY = -(int)stampPosition.y;
 
 		if (minX < 0) minX = 0;
 		if (minY < 0) minY = 0;
@@ -127,12 +127,12 @@ public class CutOutImage : MonoBehaviour
 		minX = Mathf.Min((int)stampDimensions.x, minX);
 		minY = Mathf.Min((int)stampDimensions.y, minY);
 
-		bool stampHasAlpha, externalMaskHasAlpha;
-		int screenPosition_x = (int)screenPosition.x,
-			screenPosition_y = (int)screenPosition.y;
+		bool stampHasAlpha, maskHasAlpha;
+		int stampX = (int)stampPosition.x,
+			stampY = (int)stampPosition.y;
 
 		Color col;
-		var old = remaining;
+		var remainingBefore = remaining;
 
 		for (int v = minY; v < height; v++)
 		{
@@ -140,13 +140,13 @@ public class CutOutImage : MonoBehaviour
 			{
 				col = stampTex.GetPixel(u, v);
 				stampHasAlpha = col.a > 0;
-				externalMaskHasAlpha = maskTex.GetPixel(screenPosition_x + u, screenPosition_y + v).a > 0;
+				maskHasAlpha = maskTex.GetPixel(stampX + u, stampY + v).a > 0;
 		
 				if (stampHasAlpha)
 				{
-					if (externalMaskHasAlpha)
+					if (maskHasAlpha)
 					{
-						maskTex.SetPixel(screenPosition_x + u, screenPosition_y + v, zeroColor);
+						maskTex.SetPixel(stampX + u, stampY + v, zeroColor);
 						remaining--;
 					}
 				}
@@ -159,7 +159,7 @@ public class CutOutImage : MonoBehaviour
 		{
 			Debug.Log("Done");
 		}
-		var eraseAmount =  old - remaining;
+		var eraseAmount =  remainingBefore - remaining;
 
 		return eraseAmount;
 	}
