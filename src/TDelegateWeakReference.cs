@@ -8,7 +8,7 @@ using System.Runtime.CompilerServices;
 /// </summary>
 public class WeakDalegateBase
 {
-    public System.WeakReference Target;
+    public WeakReference Target;
 
     public WeakDalegateBase(WeakReference target){
         Target = target;
