@@ -37,10 +37,10 @@ namespace DRATEREX.Town.Holiday
         protected string releaseSoundName = "DeepSea_Fish_Release";
 
         [SerializeField]
-		protected DeepSeaFish.FishTypeEnum fishType = DeepSeaFish.FishTypeEnum.Small;
+		protected FishTypeEnum fishType = FishTypeEnum.Small;
 
 		[SerializeField]
-		protected DeepSeaFish.FishLayerEnum fishLayer = DeepSeaFish.FishLayerEnum.FirstLayer;
+		protected FishLayerEnum fishLayer = FishLayerEnum.FirstLayer;
 
 		protected DPDrag2D currentDPDrag = null;
 
@@ -65,7 +65,7 @@ namespace DRATEREX.Town.Holiday
 
 		protected int maxLayer;
 
-		protected bool isDraging;
+		protected bool isDragging;
 
 		protected float fishDirection;
 
@@ -82,7 +82,7 @@ namespace DRATEREX.Town.Holiday
 
         private float touchTime;
 
-		public DeepSeaFish.FishTypeEnum CurrentFishType
+		public FishTypeEnum CurrentFishType
 		{
 			get
 			{
@@ -97,7 +97,7 @@ namespace DRATEREX.Town.Holiday
 			base.Initialize();
 			// Only first-layer fish may sit in Range_04. For second-layer fish maxLayer equals
 			// minLayer, so they stay in Range_02.
-			bool flag = this.fishLayer == DeepSeaFish.FishLayerEnum.FirstLayer;
+			bool isFirstLayer = this.fishLayer == FishLayerEnum.FirstLayer;
 			// The DPPlane is centred on its transform. With centre (0,0), width 10 and height 4,
 			// the area is (-5,-2) to (5,2).
 			this.swimAreaMin = new Vector2(this.boundaries.transform.position.x - this.boundaries.width * 0.5f, this.boundaries.transform.position.y - this.boundaries.height * 0.5f);
@@ -106,17 +106,17 @@ namespace DRATEREX.Town.Holiday
 			{
 				this.SwimToRandomPosition();
 			}
-			this.currentDPDrag = base.GetComponent<DPDrag2D>();
+			this.currentDPDrag = GetComponent<DPDrag2D>();
 			if (this.currentDPDrag)
 			{
-				this.currentDPDrag.OnDragStart += new DPDrag.DragHandler(this.OnDragStart);
-				this.currentDPDrag.OnDragEnd += new DPDrag.DragHandler(this.OnDragEnd);
+				this.currentDPDrag.OnDragStart += this.OnDragStart;
+				this.currentDPDrag.OnDragEnd += this.OnDragEnd;
 			}
 			this.minLayer = SortingLayer.GetLayerValueFromName("Range_02");
-			this.maxLayer = (flag ? SortingLayer.GetLayerValueFromName("Range_04") : this.minLayer);
+			this.maxLayer = (isFirstLayer ? SortingLayer.GetLayerValueFromName("Range_04") : this.minLayer);
 			this.SetSortingLayerValueAndOrder(this.maxLayer, this.currentOrder);
             randomIntervalTime = Random.Range(intervalTime * 0.5f, intervalTime);
-			this.isDraging = false;
+			this.isDragging = false;
 
             HaveBubble = false;
         }
@@ -171,8 +171,8 @@ namespace DRATEREX.Town.Holiday
             }
             if (this.currentDPDrag)
 			{
-				this.currentDPDrag.OnDragStart -= new DPDrag.DragHandler(this.OnDragStart);
-				this.currentDPDrag.OnDragEnd -= new DPDrag.DragHandler(this.OnDragEnd);
+				this.currentDPDrag.OnDragStart -= this.OnDragStart;
+				this.currentDPDrag.OnDragEnd -= this.OnDragEnd;
 			}
 		}
 
@@ -188,9 +188,9 @@ namespace DRATEREX.Town.Holiday
             soundStartId = LocalSceneManager.Instance.SoundPlayer.Play(tapSoundName, transform);
             // Kills both the swim and idle tweens so the fish follows the finger and does not
             // drift.
-            base.transform.DOKill(false);
+            transform.DOKill(false);
 			this.SetSortingLayerValueAndOrder(this.maxLayer, this.currentOrder);
-			this.isDraging = true;
+			this.isDragging = true;
             touchTime = Time.time;
             if (effect)
             {
@@ -203,7 +203,7 @@ namespace DRATEREX.Town.Holiday
         {
             // A drag end without a matching start is ignored. KillTweens also clears the flag to
             // cancel the flee.
-            if (!isDraging)
+            if (!isDragging)
             {
                 return;
             }
@@ -222,7 +222,7 @@ namespace DRATEREX.Town.Holiday
                 LocalSceneManager.Instance.SoundPlayer.Stop(soundEndId, -1f);
             }
             soundEndId = LocalSceneManager.Instance.SoundPlayer.Play(releaseSoundName, transform);
-            this.isDraging = false;
+            this.isDragging = false;
             // Bubbles pop only on a quick tap under 0.2 s. A longer drag leaves them.
             if (HaveBubble && Time.time - touchTime < 0.2f)
             {
@@ -237,7 +237,7 @@ namespace DRATEREX.Town.Holiday
 
 		public void KillTweens()
 		{
-			this.isDraging = false;
+			this.isDragging = false;
 			if (this.swimTween != null && this.swimTween.IsPlaying())
 			{
 				this.swimTween.Kill(false);
@@ -266,11 +266,11 @@ namespace DRATEREX.Town.Holiday
 		{
 			this.GetNewTargetPos();
 			// Duration is distance divided by speed. For example, 6 units at 2 units/s takes 3 s.
-			float num = Vector2.Distance(base.transform.position, this.targetPos) / swimSpeed;
+			float duration = Vector2.Distance(transform.position, this.targetPos) / swimSpeed;
             // Bobs 0.1 units up and down over 2 s, for as long as the delay lasts.
             // OnSwimmingTweenStart kills it once the move begins.
-            idleTween = base.transform.DOLocalMoveY(base.transform.localPosition.y + 0.1f, 2f, false).SetLoops(-1, LoopType.Yoyo);
-			this.swimTween = base.transform.DOMove(this.targetPos, num, false).SetDelay(delay).SetEase(Ease.InOutCubic).OnComplete(new TweenCallback(this.SwimToRandomPosition)).OnPlay(new TweenCallback(this.OnSwimmingTweenStart));
+            idleTween = transform.DOLocalMoveY(transform.localPosition.y + 0.1f, 2f, false).SetLoops(-1, LoopType.Yoyo);
+			this.swimTween = transform.DOMove(this.targetPos, duration, false).SetDelay(delay).SetEase(Ease.InOutCubic).OnComplete(this.SwimToRandomPosition).OnPlay(this.OnSwimmingTweenStart);
 		}
 
 		private void OnSwimmingTweenStart()
@@ -283,49 +283,49 @@ namespace DRATEREX.Town.Holiday
 		{
 			// Unflipped scale faces left, so fishDirection 1 means heading left and -1 means
 			// heading right.
-			bool flag = base.transform.position.x > this.targetPos.x;
-			if (flag)
+			bool targetOnLeft = transform.position.x > this.targetPos.x;
+			if (targetOnLeft)
             {
-				base.transform.localScale = Vector3.one;
+				transform.localScale = Vector3.one;
 				this.fishDirection = 1f;
 			}
 			else
 			{
-				base.transform.localScale = new Vector3(-1f, 1f, 1f);
+				transform.localScale = new Vector3(-1f, 1f, 1f);
 				this.fishDirection = -1f;
 			}
 		}
 
 		protected virtual void GetNewTargetPos()
 		{
-			Vector2 from = (Vector2)(base.transform.position);
+			Vector2 from = (Vector2)(transform.position);
 			this.targetPos.x = Random.Range(this.swimAreaMin.x, this.swimAreaMax.x);
 			this.targetPos.y = Random.Range(this.swimAreaMin.y, this.swimAreaMax.y);
 			// When the vertical gap exceeds the horizontal one, x is pushed further by that gap.
 			// From (0,0) to (1,4), x becomes 5. The target may then lie outside the area.
-			float num = Mathf.Abs(from.y - this.targetPos.y);
-			float num2 = Mathf.Abs(from.x - this.targetPos.x);
-			if (num > num2)
+			float yDistance = Mathf.Abs(from.y - this.targetPos.y);
+			float xDistance = Mathf.Abs(from.x - this.targetPos.x);
+			if (yDistance > xDistance)
 			{
 				if (from.x < this.targetPos.x)
 				{
-					this.targetPos.x += num;
+					this.targetPos.x += yDistance;
 				}
 				else
 				{
-					this.targetPos.x -= num;
+					this.targetPos.x -= yDistance;
 				}
 			}
 			// A big or group fish facing left with a target to its right is sent 8 units past the
 			// left edge instead. It keeps its heading and leaves the area.
-			if ((this.fishType == DeepSeaFish.FishTypeEnum.Big || this.fishType == DeepSeaFish.FishTypeEnum.Group) && (from.x <= this.targetPos.x && base.transform.localScale.x > 0f))
+			if ((this.fishType == FishTypeEnum.Big || this.fishType == FishTypeEnum.Group) && (from.x <= this.targetPos.x && transform.localScale.x > 0f))
 			{
 				this.targetPos.x = this.swimAreaMin.x - 8f;
 			}
 			// Mirror case: a fish facing right, not beyond the right edge, with a target to its
 			// left exits 8 units past the right edge.
-			if ((this.fishType == DeepSeaFish.FishTypeEnum.Big || this.fishType == DeepSeaFish.FishTypeEnum.Group) && from.x >= this.targetPos.x) {
-				if(base.transform.localScale.x < 0f && from.x <= this.swimAreaMax.x)
+			if ((this.fishType == FishTypeEnum.Big || this.fishType == FishTypeEnum.Group) && from.x >= this.targetPos.x) {
+				if(transform.localScale.x < 0f && from.x <= this.swimAreaMax.x)
 				{
 					this.targetPos.x = this.swimAreaMax.x + 8f;
 				}
