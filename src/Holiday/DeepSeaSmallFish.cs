@@ -7,13 +7,13 @@ namespace DRATEREX.Town.Holiday
     {
         private Vector2 currentTartgetPosition;
 
-        public void SetTartgetPosition(Vector2 targetPosition)
+        public void SetTargetPosition(Vector2 targetPosition)
         {
             currentTartgetPosition = targetPosition;
         }
 
         /// <summary>
-        /// The target comes only from the group via SetTartgetPosition, never from the boundaries.
+        /// The target comes only from the group via SetTargetPosition, never from the boundaries.
         /// </summary>
         protected override void GetNewTargetPos()
         {

@@ -67,12 +67,12 @@ namespace DRATEREX.Town.Holiday
             {
                 // The offset adds the same value to x and y, 0.5–3 units diagonally. A fish uses
                 // its new target the next time it runs FishSwim.
-                fishGroup[i].SetTartgetPosition(targetPos + Vector2.one * Random.Range(0.5f, 3f));
+                fishGroup[i].SetTargetPosition(targetPos + Vector2.one * Random.Range(0.5f, 3f));
             }
             // Duration is TargetTransform's distance divided by swimSpeed. For example, 9 units at
             // 3 units/s takes 3 s.
-            float num = Vector2.Distance(TargetTransform.position, this.targetPos) / swimSpeed;
-            this.swimTween = TargetTransform.DOMove(this.targetPos, num, false).SetDelay(delay).SetEase(Ease.InOutCubic).OnComplete(new TweenCallback(this.SwimToRandomPosition));
+            float duration = Vector2.Distance(TargetTransform.position, this.targetPos) / swimSpeed;
+            this.swimTween = TargetTransform.DOMove(this.targetPos, duration, false).SetDelay(delay).SetEase(Ease.InOutCubic).OnComplete(this.SwimToRandomPosition);
         }
 
         private void GetNewTargetPos()
@@ -81,17 +81,17 @@ namespace DRATEREX.Town.Holiday
             Vector2 from = (Vector2)(transform.position);
             this.targetPos.x = Random.Range(this.swimAreaMin.x, this.swimAreaMax.x);
             this.targetPos.y = Random.Range(this.swimAreaMin.y, this.swimAreaMax.y);
-            float num = Mathf.Abs(from.y - this.targetPos.y);
-            float num2 = Mathf.Abs(from.x - this.targetPos.x);
-            if (num > num2)
+            float yDistance = Mathf.Abs(from.y - this.targetPos.y);
+            float xDistance = Mathf.Abs(from.x - this.targetPos.x);
+            if (yDistance > xDistance)
             {
                 if (from.x < this.targetPos.x)
                 {
-                    this.targetPos.x += num;
+                    this.targetPos.x += yDistance;
                 }
                 else
                 {
-                    this.targetPos.x -= num;
+                    this.targetPos.x -= yDistance;
                 }
             }
 
