@@ -56,7 +56,7 @@ namespace DRATEREX.Town.Holiday
             {
                 for (int i = 0; i < statuePart.Length; i++)
                 {
-                    statuePart[i].FinishDelegate += new Action<int>(FinishMakeStatue);
+                    statuePart[i].FinishDelegate += FinishMakeStatue;
                     statuePart[i].SetSeaStoneStatue(this);
                 }
                 // Only finishing the head restores the Full state.
@@ -68,14 +68,14 @@ namespace DRATEREX.Town.Holiday
         {
             for (int i = 0; i < statuePart.Length; i++)
             {
-                statuePart[i].FinishDelegate -= new Action<int>(FinishMakeStatue);
+                statuePart[i].FinishDelegate -= FinishMakeStatue;
             }
         }
 
-        private void FinishMakeStatue(int index)
+        private void FinishMakeStatue(int part)
         {
             // Holds only the latest finished part. It is not a combined set of flags.
-            FinishPart = (StatuePartEnum)index;
+            FinishPart = (StatuePartEnum)part;
             if(FinishPart == finalPart)
             {
                 CurrentStatueState = StatueState.Full;

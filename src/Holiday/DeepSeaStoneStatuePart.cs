@@ -27,8 +27,8 @@ namespace DRATEREX.Town.Holiday
 
         private Collider2D currentDragCollider = null;
 
-        private DPDrag2D statuePart;
-        private const float MIN_DRAW_DISTANCE = 2f;
+        private DPDrag2D partDrag;
+        private const float SNAP_DISTANCE = 2f;
         private int maxLayer;
         private int currentLayerValue;
         private int currentOrderValue;
@@ -37,13 +37,13 @@ namespace DRATEREX.Town.Holiday
         public override void Initialize()
         {
             base.Initialize();
-            statuePart = GetComponent<DPDrag2D>();
+            partDrag = GetComponent<DPDrag2D>();
             currentDragCollider = GetComponent<Collider2D>();
-            if (statuePart != null)
+            if (partDrag != null)
             {
-                statuePart.OnDragStart += new DPDrag.DragHandler(OnDragStart);
-                statuePart.OnDragging += new DPDrag.DragHandler(OnDragging);
-                statuePart.OnDragEnd += new DPDrag.DragHandler(OnDragEnd);
+                partDrag.OnDragStart += OnDragStart;
+                partDrag.OnDragging += OnDragging;
+                partDrag.OnDragEnd += OnDragEnd;
             }
             // The hint stays hidden until the part is dragged.
             tipsStatue.SetActive(false);
@@ -59,11 +59,11 @@ namespace DRATEREX.Town.Holiday
 
         private void OnDestroy()
         {
-            if (statuePart != null)
+            if (partDrag != null)
             {
-                statuePart.OnDragStart -= new DPDrag.DragHandler(OnDragStart);
-                statuePart.OnDragging -= new DPDrag.DragHandler(OnDragging);
-                statuePart.OnDragEnd -= new DPDrag.DragHandler(OnDragEnd);
+                partDrag.OnDragStart -= OnDragStart;
+                partDrag.OnDragging -= OnDragging;
+                partDrag.OnDragEnd -= OnDragEnd;
             }
             // Kills the snap tween so FinishDelegate cannot fire after destroy.
             transform.DOKill(false);
@@ -85,13 +85,13 @@ namespace DRATEREX.Town.Holiday
         private void OnDragEnd(DPDrag drag)
         {
             tipsStatue.SetActive(false);
-            if (CheckDistance(MIN_DRAW_DISTANCE))
+            if (CheckDistance(SNAP_DISTANCE))
             {
                 // Integer division: a foot (1) needs None (0), a body (2) needs Foot (1), a head
                 // (4) needs Body (2).
                 if((int)currentStoneStatue.FinishPart == (int)statuePartType / 2)
                 {
-                    MoveTotarget();
+                    MoveToTarget();
                 }
                 else
                 {
@@ -109,7 +109,7 @@ namespace DRATEREX.Town.Holiday
             return (targetPoint.position - transform.position).magnitude < distance;
         }
 
-        private void MoveTotarget()
+        private void MoveToTarget()
         {
             SetSortingLayerValueAndOrder(currentLayerValue, currentOrderValue);
             // The statue learns of the part only when the 0.5 s snap ends.
