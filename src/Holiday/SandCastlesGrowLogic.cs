@@ -19,24 +19,24 @@ namespace DRATEREX.Town.Holiday
         /// </summary>
         public bool SetSandState(SandStateEnum state)
         {
-            int num = (int)state;
-            if (num < 0)
+            int stage = (int)state;
+            if (stage < 0)
                 return false;
 
-            if(sandKinds.Length <= num)
+            if(sandKinds.Length <= stage)
             {
-                num = sandKinds.Length - 1;
-                sandSVG.vectorGraphics = sandKinds[num];
+                stage = sandKinds.Length - 1;
+                sandSVG.vectorGraphics = sandKinds[stage];
                 return false;
             }
 
-            sandSVG.vectorGraphics = sandKinds[num];
+            sandSVG.vectorGraphics = sandKinds[stage];
             if(growEffect != null)
             {
                 growEffect.Play(0);
             }
 
-            return !(num == sandKinds.Length - 1);
+            return !(stage == sandKinds.Length - 1);
         }
     }
 }

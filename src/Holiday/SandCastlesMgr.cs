@@ -12,7 +12,7 @@ namespace DRATEREX.Town.Holiday
         [SerializeField]
         private ActionAreaAttach itemPool;
 
-        private ItemDraggable itemDrag;
+        private ItemDraggable generatedItem;
         public SandStateEnum currentSandState { get; private set; }
 
         public override void Initialize()
@@ -32,8 +32,8 @@ namespace DRATEREX.Town.Holiday
                 mSandItemGenerator.OnItemGenerated -= OnItemGenerated;
                 mSandItemGenerator = null;
             }
-            if (itemDrag) {
-                itemDrag = null;
+            if (generatedItem) {
+                generatedItem = null;
             }
         }
 
@@ -53,9 +53,8 @@ namespace DRATEREX.Town.Holiday
 
             // With 3 kinds, stage 0 advances to 1 silently. Stage 1 advances to 2, which is last,
             // so the generator turns on but true is still returned.
-            int tmp = (int)currentSandState + 1;
-            SandStateEnum nextState = (SandStateEnum)tmp;
-            currentSandState = (SandStateEnum)tmp;
+            SandStateEnum nextState = currentSandState + 1;
+            currentSandState = nextState;
             if (!SetSandCastlesState(nextState))
             {
                 mSandItemGenerator.gameObject.SetActive(true);
@@ -73,7 +72,7 @@ namespace DRATEREX.Town.Holiday
             // The generator is switched off 0.1 s after producing an item. The castle then
             // restarts from None.
             InvokeHelper.Invoke(DelayDisableGenerator, 0.1f);
-            itemDrag = item;
+            generatedItem = item;
             ResetData();
         }
 
