@@ -78,12 +78,12 @@ namespace DRATEREX.Town.Holiday
             item = null;
             if (itemPool != null)
             {
-                var tool = itemPool.PossessedObjects;
-                if (tool.Count > 0)
+                var poolItems = itemPool.PossessedObjects;
+                if (poolItems.Count > 0)
                 {
                     // If the first possessed object is not an ItemDraggable, nothing drops and the
                     // method returns false.
-                    item = tool[0] as ItemDraggable;
+                    item = poolItems[0] as ItemDraggable;
                     itemPool.InterruptAction(item);
                 }
             }

@@ -31,7 +31,7 @@ namespace DRATEREX.Town.Holiday
 
         private int soundId = -1;
         private float moveDistance = 0.7f;
-        private Color tranparency = new Color(1, 1, 1, 0.5f);
+        private Color transparency = new Color(1, 1, 1, 0.5f);
         public override void Initialize()
         {
             base.Initialize();
@@ -44,7 +44,7 @@ namespace DRATEREX.Town.Holiday
         {
             LocalSceneManager.Instance.OnSceneInitialized -= OnSceneInitialized;
             WaveShadeState(false);
-            ChangeSVGTranparency(tranparency);
+            ChangeSVGTransparency(transparency);
         }
 
         public void MoveUp()
@@ -54,7 +54,7 @@ namespace DRATEREX.Town.Holiday
             DOTween.Kill(bottleTransform, true);
             PlaySound(surfaceSound);
             driftBottleEffect.Stop();
-            ChangeSVGTranparency(Color.white);
+            ChangeSVGTransparency(Color.white);
             // Rises 0.7 over 1 s after a 0.5 s delay. The wave shade and slot turn on only when
             // the rise has finished.
             bottleTransform.DOMoveY((bottleTransform.position.y + moveDistance), 1).SetDelay(0.5f).OnComplete(() =>
@@ -67,7 +67,7 @@ namespace DRATEREX.Town.Holiday
         {
             DOTween.Kill(bottleTransform, true);
             PlaySound(sinkSound);
-            ChangeSVGTranparency(tranparency);
+            ChangeSVGTransparency(transparency);
             bottleTransform.DOMoveY((bottleTransform.position.y - moveDistance), 1).SetDelay(0.5f).OnComplete(() =>
             {
                 WaveShadeState(false);
@@ -92,13 +92,13 @@ namespace DRATEREX.Town.Holiday
             // Only the first held item has its raycast receiver switched.
             if (driftBottleAreaSlot.PossessedObjects.Count > 0)
             {
-                var data = driftBottleAreaSlot.PossessedObjects[0];
-                data.GetComponent<DPRaycastReceiver>().enabled = active;
+                var heldItem = driftBottleAreaSlot.PossessedObjects[0];
+                heldItem.GetComponent<DPRaycastReceiver>().enabled = active;
             }
             driftBottleAreaSlot.CanItemTriggeState = active;
         }
 
-        void ChangeSVGTranparency(Color color)
+        void ChangeSVGTransparency(Color color)
         {
             for (int i = 0; i < tranparencySVGRenderer.Length; i++)
             {

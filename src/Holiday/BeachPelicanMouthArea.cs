@@ -12,7 +12,7 @@ namespace DRATEREX.Town.Holiday
         StreetSVGAnimator waterSprayAnimation;
 
 
-        protected override void OnItemPositioned(DRATEREX.Town.Core.ItemDraggable itemDraggable)
+        protected override void OnItemPositioned(ItemDraggable itemDraggable)
         {
             // Base placement runs first. Both water animations then restart from the beginning for
             // every placed item.

@@ -38,7 +38,7 @@ namespace DRATEREX.Town.Holiday
         private void WormMoveState(string name, bool moveState)
         {
             WormMoveStateDic[name] = moveState;
-            if (CheckWornsState())
+            if (CheckWormsState())
             {
                 // The target of the check flips with the bottle, so the next trigger needs every
                 // worm to report the opposite value.
@@ -72,7 +72,7 @@ namespace DRATEREX.Town.Holiday
             }
         }
 
-        bool CheckWornsState()
+        bool CheckWormsState()
         {
             // Returns true for an empty dictionary.
             foreach (var data in WormMoveStateDic)

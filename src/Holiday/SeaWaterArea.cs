@@ -18,8 +18,8 @@ namespace DRATEREX.Town.Holiday
 
         public override bool TriggerAction(ItemDraggable item, bool useTween = false, Vector2? desiredPosition = null)
         {
-            bool b = base.TriggerAction(item, useTween, desiredPosition);
-            if (b)
+            bool accepted = base.TriggerAction(item, useTween, desiredPosition);
+            if (accepted)
             {
                 if (item is BeachSandCastlesItem)
                 {
@@ -27,7 +27,7 @@ namespace DRATEREX.Town.Holiday
                     item.ToggleObject(ObjectState.InActive, true);
                 }
             }
-            return b;
+            return accepted;
         }
 
         /// <summary>
