@@ -68,7 +68,7 @@ namespace DRATEREX.Town.Holiday
 
         private void ShellAreaState()
         {
-            ToggleShellArea(2);
+            ToggleShellArea((int)ObjectState.InActiveAndHiding);
             // After the scene starts, the held animal is hidden 0.55 s later.
             InvokeHelper.Invoke<ObjectState>(CheckAnimalState, ObjectState.InActiveAndHiding, 0.55f);
         }

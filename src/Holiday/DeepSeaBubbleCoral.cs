@@ -104,12 +104,12 @@ namespace DRATEREX.Town.Holiday
             return pos;
         }
 
-        public void PushBubbleInPool(DeepSeaBubble mSeaBubble)
+        public void PushBubbleInPool(DeepSeaBubble bubble)
         {
             // Pooled bubbles are parked at the pool point until reused.
-            mSeaBubble.transform.SetParent(bubblePoolPoint);
-            mSeaBubble.transform.localPosition = Vector3.zero;
-            seaBubblePoolList.Add(mSeaBubble);
+            bubble.transform.SetParent(bubblePoolPoint);
+            bubble.transform.localPosition = Vector3.zero;
+            seaBubblePoolList.Add(bubble);
         }
 
         /// <summary>
@@ -118,19 +118,19 @@ namespace DRATEREX.Town.Holiday
         /// </summary>
         public DeepSeaBubble PopFromPool()
         {
-            DeepSeaBubble popMeteor;
+            DeepSeaBubble bubble;
             if (seaBubblePoolList.Count <= 0)
             {
-                popMeteor = Instantiate(seaBubble, bubblePoolPoint) ;
-                popMeteor.Initialize();
-                popMeteor.SetBubbleCoral(this, deepSeaFishList);
+                bubble = Instantiate(seaBubble, bubblePoolPoint) ;
+                bubble.Initialize();
+                bubble.SetBubbleCoral(this, deepSeaFishList);
             }
             else
             {
-                popMeteor = seaBubblePoolList[0];
+                bubble = seaBubblePoolList[0];
                 seaBubblePoolList.RemoveAt(0);
             }
-            return popMeteor;
+            return bubble;
         }
     }
 }

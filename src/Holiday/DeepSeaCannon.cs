@@ -34,12 +34,12 @@ namespace DRATEREX.Town.Holiday
         public override void Initialize()
         {
 			base.Initialize();
-			currentRaycastReceiver.OnTouch += new DPRaycastReceiver.TouchHandler(OnTouch);
+			currentRaycastReceiver.OnTouch += OnTouch;
 		}
 
         private void OnDestroy()
         {
-            currentRaycastReceiver.OnTouch -= new DPRaycastReceiver.TouchHandler(OnTouch);
+            currentRaycastReceiver.OnTouch -= OnTouch;
             // Killing the bullet's tweens also drops the path tween's OnComplete, so HitStatue
             // cannot run after the cannon is gone.
             if(bulletItem)
