@@ -57,7 +57,7 @@ namespace DRATEREX.Town.Holiday
                 return;
             }
             isDestroy = false;
-            currentReceiver.OnTap += OnReceiverRelease;
+            currentReceiver.OnTap += OnReceiverTap;
             myTransform = transform;
             canHitFish = true;
             currentCollider.enabled = true;
@@ -99,7 +99,7 @@ namespace DRATEREX.Town.Holiday
 
         private void OnDestroy()
         {
-            currentReceiver.OnTap -= OnReceiverRelease;
+            currentReceiver.OnTap -= OnReceiverTap;
             mDeepSeaFishList.Clear();
             Reset();
         }
@@ -140,12 +140,12 @@ namespace DRATEREX.Town.Holiday
                 isDestroy = true;
             }
         }
-        private void OnReceiverRelease(TapInfo info)
+        private void OnReceiverTap(TapInfo info)
         {
             DestroyBubble();
         }
 
-        private void HitFish(DeepSeaFish mFish)
+        private void HitFish(DeepSeaFish fish)
         {
             // Cleared before the isDestroy check, so a popping bubble also stops looking for fish.
             canHitFish = false;
@@ -153,7 +153,7 @@ namespace DRATEREX.Town.Holiday
             {
                 return;
             }
-            if(mFish.CurrentFishType == DeepSeaFish.FishTypeEnum.Group)
+            if(fish.CurrentFishType == DeepSeaFish.FishTypeEnum.Group)
             {
                 DestroyBubble();
             }
@@ -163,16 +163,16 @@ namespace DRATEREX.Town.Holiday
                 // pops only on tap. Scale is reset because the growth tween is cut off.
                 transform.DOKill();
                 transform.localScale = Vector3.one;
-                Transform target = mFish.transform.GetChild(0);
-                mFish.HaveBubble = true;
-                currentDeepSeaFish = mFish;
+                Transform target = fish.transform.GetChild(0);
+                fish.HaveBubble = true;
+                currentDeepSeaFish = fish;
                 transform.DOMove(target.position, 0.1f).OnComplete(() =>
                 {
                     currentCollider.enabled = false;
 
                     // Drawn 10 orders above the fish.
-                    SetSortingLayerValueAndOrder(mFish.GetSortingLayerValue(), mFish.GetOrderInLayer()+ NEED_ADD_SORTORDER);
-                    transform.SetParent(mFish.transform);
+                    SetSortingLayerValueAndOrder(fish.GetSortingLayerValue(), fish.GetOrderInLayer()+ NEED_ADD_SORTORDER);
+                    transform.SetParent(fish.transform);
                     transform.localPosition = target.localPosition;
                 });
             }
