@@ -21,9 +21,9 @@ namespace DRATEREX.Town.Holiday
             int startIndex = GetNearestReferenceIndex(position);
             Vector3 ap = position - referenceArray[startIndex].Position;
             Vector3 ab = referenceArray[startIndex + 1].Position - referenceArray[startIndex].Position;
-            float reasult = Vector3.Dot(ap, ab);
-            float absLength = ab.magnitude;
-            return Mathf.Lerp(referenceArray[startIndex].Progress, referenceArray[startIndex + 1].Progress, reasult / (absLength * absLength));
+            float dot = Vector3.Dot(ap, ab);
+            float abLength = ab.magnitude;
+            return Mathf.Lerp(referenceArray[startIndex].Progress, referenceArray[startIndex + 1].Progress, dot / (abLength * abLength));
         }
 
         /// <summary>
