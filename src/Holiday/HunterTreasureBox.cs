@@ -49,7 +49,7 @@ namespace DRATEREX.Town.Holiday
         const string openSound = "Beach_Chest_Open";
         const string closeSound = "Beach_Chest_Close";
 
-        private bool findTresureBox;
+        private bool foundTreasureBox;
         private bool isOpen;
         private bool isUnlocked;
 
@@ -91,7 +91,7 @@ namespace DRATEREX.Town.Holiday
             canDigSand = false;
             tapLock.enabled = false;
 
-            findTresureBox = false;
+            foundTreasureBox = false;
 
             // With no digging the box counts as found at once, and the sand touch handlers are
             // never subscribed.
@@ -125,7 +125,7 @@ namespace DRATEREX.Town.Holiday
             canDigSand = true;
             DPInput.Instance.OnTouchUp += OnTouchReleaseAnywhere;
 
-            if (!findTresureBox)
+            if (!foundTreasureBox)
             {
                 PlaySound("Beach_Sand_Wipe");
             }
@@ -160,7 +160,7 @@ namespace DRATEREX.Town.Holiday
 
         private void FindTheBox()
         {
-            findTresureBox = true;
+            foundTreasureBox = true;
             hideSandCurrentBoxCollider.enabled = false;
             hideTreasureBoxSand.gameObject.SetActive(false);
             // The unlock area and lock tap only work once the sand is gone.
@@ -194,9 +194,9 @@ namespace DRATEREX.Town.Holiday
         /// When opening, items are shown before the areas are enabled. When closing, the cover is
         /// swapped first and items are hidden after the areas.
         /// </summary>
-        private void PlayCoverAnimation(bool _isOpen)
+        private void PlayCoverAnimation(bool open)
         {
-            isOpen = _isOpen;
+            isOpen = open;
 
             if (isOpen)
             {
