@@ -39,9 +39,9 @@ namespace DRATEREX.Town.Holiday
 		/// <summary>
 		/// While false the item stays put. On resume it drifts back toward originalPosition.
 		/// </summary>
-		public void SetFloatState(bool mCanFloat)
+		public void SetFloatState(bool canFloat)
 		{
-			this.canFloat = mCanFloat;
+			this.canFloat = canFloat;
 		}
 	}
 }

@@ -82,13 +82,13 @@ namespace DRATEREX.Town.Holiday
         /// </summary>
         private void OnStartAnimationFinish()
         {
-            cameraController.ZoomIn(ZOOM_IN_DURATION, HideExtraOjects);
+            cameraController.ZoomIn(ZOOM_IN_DURATION, HideExtraObjects);
             Invoke("EndAnimation", SHOW_LOGO_DELAY);
             Invoke("AnimateInPlayButton", SHOW_UI_DELAY);
             PlayEndAnimation();
         }
 
-        private void HideExtraOjects()
+        private void HideExtraObjects()
         {
             for(int i=0;i < hideObject.Length;i++)
             {
