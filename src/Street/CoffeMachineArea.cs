@@ -27,7 +27,7 @@ namespace DRATEREX.Town.Street
         private int soundID;
 
         /// <summary>
-        /// The local position of water particle
+        /// The world position of the water particle
         /// </summary>
         private Vector3 waterParticlePosition;
 
