@@ -186,7 +186,7 @@ namespace DRATEREX.Town.Tests
             Go("Worms").AddComponent(typeof(BeachDriftBottle).Assembly.GetType("DRATEREX.Town.Holiday.BeachSpecialWorms")).Set("wormsMove", worms).Set("driftBottle", bottle);
             var letter = Item<ItemDraggable>("Letter", V(3, -4));
             Frames(1);
-            Assert.False(shade.activeSelf || slot.CanItemTriggeState);
+            Assert.False(shade.activeSelf || slot.CanItemTriggerState);
 
             worms[0].OnAnimatorMove();
             Run(0.3f);
@@ -195,12 +195,12 @@ namespace DRATEREX.Town.Tests
             Run(0.3f);
             Assert.True(Playing("Surface"));
             Run(1.5f);
-            Assert.True(shade.activeSelf && slot.CanItemTriggeState && art.transform.position.y > -1.35f);
+            Assert.True(shade.activeSelf && slot.CanItemTriggerState && art.transform.position.y > -1.35f);
             Drag(V(3, -4), V(0, -2));
 
             // The worms come back up by themselves; once all are up the bottle sinks, and the letter in it stays put.
             Run(5);
-            Assert.True(!shade.activeSelf && !slot.CanItemTriggeState && art.transform.position.y < -1.95f);
+            Assert.True(!shade.activeSelf && !slot.CanItemTriggerState && art.transform.position.y < -1.95f);
             Drag(V(0, -2), V(3, -4));
             Assert.True(slot.PossessedObjects.Contains(letter) && letter.transform.position == V(0, -2));
         }

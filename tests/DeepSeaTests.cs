@@ -161,7 +161,7 @@ namespace DRATEREX.Town.Tests
             Assert.True(Vector3.Distance(V(0, 0), P(fish)) > 1);
             // Each group member is sent to the group's target plus one diagonal offset.
             Assert.NotEqual(V(0, 0), target.position);
-            var offset = member.Get<Vector2>("currentTartgetPosition") - grp.Get<Vector2>("targetPos");
+            var offset = member.Get<Vector2>("currentTargetPosition") - grp.Get<Vector2>("targetPos");
             Assert.True(Mathf.Abs(offset.x - offset.y) < 1e-3f && offset.x >= 0.5f && offset.x <= 3f);
 
             Drag(P(fish), P(fish) + Vector3.up, 5);

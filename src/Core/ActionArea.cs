@@ -123,7 +123,7 @@ namespace DRATEREX.Town.Core
         /// <summary>
         /// Whether the item dragged over this area makes it react (OnItemHovering).
         /// </summary>
-        public virtual bool CanItemTriggerHooverArea(ItemDraggable item)
+        public virtual bool CanItemTriggerHoverArea(ItemDraggable item)
         {
             return item != null && IsActive && !SaveableObject.IsUnder(transform, item.transform);
         }

@@ -376,7 +376,7 @@ namespace DRATEREX.Town.Core
             {
                 foreach (ActionArea area in hit.GetComponents<ActionArea>())
                 {
-                    if (area.CanItemTriggerHooverArea(this))
+                    if (area.CanItemTriggerHoverArea(this))
                     {
                         OnHoveringOverArea(area);
                     }

@@ -95,7 +95,7 @@ namespace DRATEREX.Town.Holiday
                 var heldItem = driftBottleAreaSlot.PossessedObjects[0];
                 heldItem.GetComponent<DPRaycastReceiver>().enabled = active;
             }
-            driftBottleAreaSlot.CanItemTriggeState = active;
+            driftBottleAreaSlot.CanItemTriggerState = active;
         }
 
         void ChangeSVGTransparency(Color color)

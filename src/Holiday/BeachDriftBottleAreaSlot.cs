@@ -7,11 +7,11 @@ namespace DRATEREX.Town.Holiday
     /// </summary>
     public class BeachDriftBottleAreaSlot : ActionAreaAttachSlot
     {
-        public bool CanItemTriggeState { get; set; } = true;
+        public bool CanItemTriggerState { get; set; } = true;
 
         public override bool CanItemTriggerArea(ItemDraggable item, bool ignoreActiveStatus = false)
         {
-            return CanItemTriggeState && base.CanItemTriggerArea(item, ignoreActiveStatus);
+            return CanItemTriggerState && base.CanItemTriggerArea(item, ignoreActiveStatus);
         }
     }
 }

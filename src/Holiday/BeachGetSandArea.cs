@@ -5,7 +5,7 @@ namespace DRATEREX.Town.Holiday
 {
     public class BeachGetSandArea : ActionArea
     {
-        public override bool CanItemTriggerHooverArea(ItemDraggable item)
+        public override bool CanItemTriggerHoverArea(ItemDraggable item)
         {
             return item is BeachSandBucketItem;
         }

@@ -5,11 +5,11 @@ namespace DRATEREX.Town.Holiday
 {
     public class DeepSeaSmallFish : DeepSeaFish
     {
-        private Vector2 currentTartgetPosition;
+        private Vector2 currentTargetPosition;
 
         public void SetTargetPosition(Vector2 targetPosition)
         {
-            currentTartgetPosition = targetPosition;
+            currentTargetPosition = targetPosition;
         }
 
         /// <summary>
@@ -17,7 +17,7 @@ namespace DRATEREX.Town.Holiday
         /// </summary>
         protected override void GetNewTargetPos()
         {
-            this.targetPos = currentTartgetPosition;
+            this.targetPos = currentTargetPosition;
         }
 
         protected override void FishSwim(float delay, float swimSpeed)

@@ -8,7 +8,7 @@ namespace DRATEREX.Town.Holiday
         [SerializeField]
         private SandCastlesMgr mSandCastles;
 
-        public override bool CanItemTriggerHooverArea(ItemDraggable item)
+        public override bool CanItemTriggerHoverArea(ItemDraggable item)
         {
             return item is BeachSandBucketItem;
         }
