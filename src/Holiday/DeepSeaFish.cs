@@ -298,7 +298,7 @@ namespace DRATEREX.Town.Holiday
 
 		protected virtual void GetNewTargetPos()
 		{
-			Vector2 from = (Vector2)(transform.position);
+			Vector2 from = transform.position;
 			this.targetPos.x = Random.Range(this.swimAreaMin.x, this.swimAreaMax.x);
 			this.targetPos.y = Random.Range(this.swimAreaMin.y, this.swimAreaMax.y);
 			// When the vertical gap exceeds the horizontal one, x is pushed further by that gap.

@@ -78,7 +78,7 @@ namespace DRATEREX.Town.Holiday
         private void GetNewTargetPos()
         {
             // Position and scale are read from this object, while the tween moves TargetTransform.
-            Vector2 from = (Vector2)(transform.position);
+            Vector2 from = transform.position;
             this.targetPos.x = Random.Range(this.swimAreaMin.x, this.swimAreaMax.x);
             this.targetPos.y = Random.Range(this.swimAreaMin.y, this.swimAreaMax.y);
             float yDistance = Mathf.Abs(from.y - this.targetPos.y);
