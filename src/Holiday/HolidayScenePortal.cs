@@ -25,7 +25,7 @@ namespace DRATEREX.Town.Holiday
 
         private bool isActive = true;
 
-        private bool bInitinalize;
+        private bool isInitialized;
 
         public override void Initialize()
         {
@@ -67,11 +67,11 @@ namespace DRATEREX.Town.Holiday
         {
             // The first call always goes through, even when the state already matches, so the
             // initial state gets applied and an enable sound can play on first use.
-            if (isActive == active && bInitinalize)
+            if (isActive == active && isInitialized)
             {
                 return;
             }
-            bInitinalize = true;
+            isInitialized = true;
 
             isActive = active;
 

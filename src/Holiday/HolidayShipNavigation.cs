@@ -19,7 +19,7 @@ namespace DRATEREX.Town.Holiday
         private GameObject[] shipNavigationControllerReferences;
 
         private HolidayShipDestinationResolver resolver;
-        private List<IShipNavigationDisplayer> displayerLIst;
+        private List<IShipNavigationDisplayer> displayerList;
         private HolidayShipNavigationLock controllerLock;
 
         public override void Initialize()
@@ -91,14 +91,14 @@ namespace DRATEREX.Town.Holiday
 
         private void InitializeDisplayerAndController()
         {
-            displayerLIst = new List<IShipNavigationDisplayer>();
+            displayerList = new List<IShipNavigationDisplayer>();
             for (int i = 0; i < shipNavigationDisplayerReferences.Length; i++)
             {
                 IShipNavigationDisplayer d = shipNavigationDisplayerReferences[i].GetComponent<IShipNavigationDisplayer>();
                 // Displayers are set up before controllers, so the list is ready before any input
                 // can move progress.
                 d.Setup(resolver);
-                displayerLIst.Add(d);
+                displayerList.Add(d);
             }
 
             for (int i = 0; i < shipNavigationControllerReferences.Length; i++)
@@ -122,9 +122,9 @@ namespace DRATEREX.Town.Holiday
 
         private void UpdateDisplayer(HolidayScenes from, HolidayScenes to, float lerp)
         {
-            for (int i = 0; i < displayerLIst.Count; i++)
+            for (int i = 0; i < displayerList.Count; i++)
             {
-                displayerLIst[i].SetDestination(from, to, lerp);
+                displayerList[i].SetDestination(from, to, lerp);
             }
         }
 

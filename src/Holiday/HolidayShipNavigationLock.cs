@@ -13,13 +13,13 @@ namespace DRATEREX.Town.Holiday
 
         public bool Lock(INavationLockUser user)
         {
-            bool reasult = false;
+            bool result = false;
             if (currentUser == null)
             {
                 currentUser = user;
-                reasult = true;
+                result = true;
             }
-            return reasult;
+            return result;
         }
 
         public void Unlock(INavationLockUser user)

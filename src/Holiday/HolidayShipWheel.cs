@@ -119,7 +119,7 @@ namespace DRATEREX.Town.Holiday
         {
             // The drag transform reports angles in 0..360, so a raw jump like 359 to 1 is read as
             // +2 instead of -358.
-            delta = DeltaAngelInCircle(previousAngle, drag.transform.localEulerAngles.z);
+            delta = DeltaAngleInCircle(previousAngle, drag.transform.localEulerAngles.z);
             rotateStatistics.Append(delta);
 
             currentAngle += delta;
@@ -136,7 +136,7 @@ namespace DRATEREX.Town.Holiday
             previousAngle = drag.transform.localEulerAngles.z;
         }
 
-        private float DeltaAngelInCircle(float from, float to)
+        private float DeltaAngleInCircle(float from, float to)
         {
             if (to - from > 180)
             {
