@@ -48,7 +48,7 @@ namespace DRATEREX.Town.Holiday
                 OnItemMovedFinished(itemDraggable);
             }, remainingDuration);
             invokeList.Add(invoke);
-            stopUpdatTime = Time.time + remainingDuration;
+            stopUpdateTime = Time.time + remainingDuration;
 
             // Starting the clip at t lets the item continue from where it was dropped instead of
             // from the top.

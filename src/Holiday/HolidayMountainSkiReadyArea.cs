@@ -29,7 +29,7 @@ namespace DRATEREX.Town.Holiday
         /// <summary>
         /// Time.time at which the last run ends; until then the riders are sorted as they move.
         /// </summary>
-        protected float stopUpdatTime;
+        protected float stopUpdateTime;
         protected List<IEnumerator> invokeList = new List<IEnumerator>();
         protected List<int> soundIDList = new List<int>();
 
@@ -61,7 +61,7 @@ namespace DRATEREX.Town.Holiday
             {
                 OnItemMovedFinished(itemDraggable);
             }, animationClip.length));
-            stopUpdatTime = Time.time + animationClip.length;
+            stopUpdateTime = Time.time + animationClip.length;
 
             var animation = itemDraggable.gameObject.AddComponent<Animation>();
             animation.AddClip(animationClip, MOVE_ANIMATION);
@@ -73,7 +73,7 @@ namespace DRATEREX.Town.Holiday
 
         private void Update()
         {
-            if (Time.time > stopUpdatTime)
+            if (Time.time > stopUpdateTime)
             {
                 return;
             }

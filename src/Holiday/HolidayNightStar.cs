@@ -16,7 +16,7 @@ namespace DRATEREX.Town.Holiday
 		private SVGImporter.SVGRenderer starLine;
 		private SVGImporter.SVGRenderer flashStar;
 		private Color starLineColor;
-		private Color flashStarClocor;
+		private Color flashStarColor;
 		private float addTime;
 		private float intervalTime = 5f;
 
@@ -55,7 +55,7 @@ namespace DRATEREX.Town.Holiday
 
 				if(this.flashStar != null)
 				{
-					this.flashStarClocor = this.flashStar.color;
+					this.flashStarColor = this.flashStar.color;
 				}
 			}
 		}
@@ -82,8 +82,8 @@ namespace DRATEREX.Town.Holiday
 				this.intervalTime = Random.Range(5, 20);
 
                 // Flash alpha lands between 0.3 and 1.3 depending on the time.
-                this.flashStarClocor.a = Mathf.Sin(Time.time) * 0.5f + 0.8f;
-				this.flashStar.color = this.flashStarClocor;
+                this.flashStarColor.a = Mathf.Sin(Time.time) * 0.5f + 0.8f;
+				this.flashStar.color = this.flashStarColor;
                 this.flashStar.transform.DOKill();
                 // DOKill first so flashes don't stack. Two Yoyo loops grow to 1.5 and return, 1
                 // second in total.

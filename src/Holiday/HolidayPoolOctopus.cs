@@ -31,7 +31,7 @@ namespace DRATEREX.Town.Holiday
         private SVGRenderer tapRender;
         private SVGRenderer tapLoopRender;
 
-        private OctopusState currnetOctopusState = OctopusState.Idle;
+        private OctopusState currentOctopusState = OctopusState.Idle;
         private bool splashShowing;
         private float stopSplashCountdown;
 
@@ -56,14 +56,14 @@ namespace DRATEREX.Town.Holiday
 
         private void HandleOnTouch(DPRaycastHit touch)
         {
-            if (currnetOctopusState == OctopusState.Idle)
+            if (currentOctopusState == OctopusState.Idle)
             {
-                currnetOctopusState = OctopusState.TransitionToPlay;
+                currentOctopusState = OctopusState.TransitionToPlay;
                 ToggleAnimation(true);
             }
-            else if (currnetOctopusState == OctopusState.Playing)
+            else if (currentOctopusState == OctopusState.Playing)
             {
-                currnetOctopusState = OctopusState.TransitionToIdle;
+                currentOctopusState = OctopusState.TransitionToIdle;
                 ToggleAnimation(false);
                 ToggleWater(false);
             }
@@ -98,21 +98,21 @@ namespace DRATEREX.Town.Holiday
         private void OnTapAnimationFinish(StreetSVGAnimator animator)
         {
             animator.OnComplete.RemoveListener(OnTapAnimationFinish);
-            if (currnetOctopusState == OctopusState.TransitionToIdle)
+            if (currentOctopusState == OctopusState.TransitionToIdle)
             {
                 this.idleRender.enabled = true;
                 this.tapRender.enabled = false;
-                currnetOctopusState = OctopusState.Idle;
+                currentOctopusState = OctopusState.Idle;
             }
 
-            else if (currnetOctopusState == OctopusState.TransitionToPlay)
+            else if (currentOctopusState == OctopusState.TransitionToPlay)
             {
                 ToggleWater(true);
                 this.tapRender.enabled = false;
 
                 this.tapLoopRender.enabled = true;
                 this.tapLoopAnimator.Play();
-                currnetOctopusState = OctopusState.Playing;
+                currentOctopusState = OctopusState.Playing;
             }
         }
 

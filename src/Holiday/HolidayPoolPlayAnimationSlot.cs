@@ -60,7 +60,7 @@ namespace DRATEREX.Town.Holiday
             isPlaying = true;
 
             // Methods are invoked by name, so renaming them silently stops these calls.
-            Invoke("OnAnimationFInish", moveAnimation[moveAnimation.clip.name].length);
+            Invoke("OnAnimationFinish", moveAnimation[moveAnimation.clip.name].length);
             // Runs at 80% of the clip, e.g. 1.6 s into a 2 s clip. If the item is already over a
             // target area, it finishes early and cancels the full-length finish.
             Invoke("TryToAttach", moveAnimation[moveAnimation.clip.name].length * 0.8f);
@@ -75,13 +75,13 @@ namespace DRATEREX.Town.Holiday
                     new List<System.Type>{typeof(HolidayPoolPlayAnimationSlot), typeof(ActionAreaAttach)});
                 if (area != null)
                 {
-                    OnAnimationFInish();
-                    CancelInvoke("OnAnimationFInish");
+                    OnAnimationFinish();
+                    CancelInvoke("OnAnimationFinish");
                 }
             }
         }
 
-        private void OnAnimationFInish()
+        private void OnAnimationFinish()
         {
             isPlaying = false;
 

@@ -51,7 +51,7 @@ namespace DRATEREX.Town.Holiday
         [SerializeField]
         private EffectController effect;
 
-        private ShakeCategory currentCagetory = ShakeCategory.None;
+        private ShakeCategory currentCategory = ShakeCategory.None;
         /// <summary>
         /// Nullable so only one machine sound runs: switching category keeps the current sound, and
         /// turning off clears it.
@@ -85,9 +85,9 @@ namespace DRATEREX.Town.Holiday
         /// </summary>
         private void HandleOnItemInPosition(ActionAreaAttach area, ItemDraggable item)
         {
-            if (currentCagetory != ShakeCategory.None)
+            if (currentCategory != ShakeCategory.None)
             {
-                ChangeDrinkCategory(currentCagetory);
+                ChangeDrinkCategory(currentCategory);
             }
         }
 
@@ -95,14 +95,14 @@ namespace DRATEREX.Town.Holiday
         {
             // A different category switches the colour without restarting the sound. The same
             // category turns the machine off.
-            if (category != currentCagetory)
+            if (category != currentCategory)
             {
-                currentCagetory = category;
+                currentCategory = category;
                 TurnOnMachine();
             }
             else
             {
-                currentCagetory = ShakeCategory.None;
+                currentCategory = ShakeCategory.None;
                 TurnOffMachine();
             }
         }
@@ -113,11 +113,11 @@ namespace DRATEREX.Town.Holiday
             {
                 soundId = LocalSceneManager.Instance.SoundPlayer.Play("SwimmingPool_ShakeMachine", transform);
             }
-            ChangeParticleColor(GetCategoryColor(currentCagetory));
+            ChangeParticleColor(GetCategoryColor(currentCategory));
 
             if (HasDrink())
             {
-                ChangeDrinkCategory(currentCagetory);
+                ChangeDrinkCategory(currentCategory);
             }
         }
 
