@@ -14,7 +14,7 @@ namespace DRATEREX.Town.Holiday
         private float currentProgress;
         private float targetProgress;
 
-        private float tempFloat;
+        private float nextProgress;
 
         public bool ChangeWithBuffer = true;
 
@@ -63,11 +63,11 @@ namespace DRATEREX.Town.Holiday
         {
             if (currentProgress != targetProgress)
             {
-                tempFloat = MoveTowardsInCircle(currentProgress, targetProgress, maxDeltaMovement);
+                nextProgress = MoveTowardsInCircle(currentProgress, targetProgress, maxDeltaMovement);
                 // Positive means moving backwards. GetNearestDestinationProgress and the wheel
                 // depend on this sign.
-                DeltaProgress = currentProgress - tempFloat;
-                currentProgress = tempFloat;
+                DeltaProgress = currentProgress - nextProgress;
+                currentProgress = nextProgress;
                 ClampProgress();
                 FireEvent();
             }
@@ -126,20 +126,20 @@ namespace DRATEREX.Town.Holiday
             // index 2 to index 3 at lerp 0.4. After the last destination the leg wraps round to
             // index 0.
             float percent = progress / ProgressPerDestination;
-            int fi = Mathf.FloorToInt(percent);
-            int ti = fi + 1 >= DestinationArray.Length ? 0 : fi + 1;
-            lerp = percent - fi;
-            from = DestinationArray[fi];
-            to = DestinationArray[ti];
+            int fromIndex = Mathf.FloorToInt(percent);
+            int toIndex = fromIndex + 1 >= DestinationArray.Length ? 0 : fromIndex + 1;
+            lerp = percent - fromIndex;
+            from = DestinationArray[fromIndex];
+            to = DestinationArray[toIndex];
             return true;
         }
 
         public float GetNearestDestinationProgress(float progress, bool calculateDelta = true)
         {
             float value = progress / ProgressPerDestination;
-            int fi = Mathf.FloorToInt(value);
-            int ti = fi + 1 >= DestinationArray.Length ? 0 : fi + 1;
-            float lerp = value - fi;
+            int fromIndex = Mathf.FloorToInt(value);
+            int toIndex = fromIndex + 1 >= DestinationArray.Length ? 0 : fromIndex + 1;
+            float lerp = value - fromIndex;
 
             // When moving forward, the snap goes to the next island only past 90% of the leg; when
             // moving backward, it goes there already past 10%. Either way, slight motion snaps
@@ -157,7 +157,7 @@ namespace DRATEREX.Town.Holiday
                 }
             }
 
-            return ProgressPerDestination * (lerp > threshold ? ti : fi);
+            return ProgressPerDestination * (lerp > threshold ? toIndex : fromIndex);
         }
     }
 }

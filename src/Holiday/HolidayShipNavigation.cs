@@ -94,17 +94,17 @@ namespace DRATEREX.Town.Holiday
             displayerList = new List<IShipNavigationDisplayer>();
             for (int i = 0; i < shipNavigationDisplayerReferences.Length; i++)
             {
-                IShipNavigationDisplayer d = shipNavigationDisplayerReferences[i].GetComponent<IShipNavigationDisplayer>();
+                IShipNavigationDisplayer displayer = shipNavigationDisplayerReferences[i].GetComponent<IShipNavigationDisplayer>();
                 // Displayers are set up before controllers, so the list is ready before any input
                 // can move progress.
-                d.Setup(resolver);
-                displayerList.Add(d);
+                displayer.Setup(resolver);
+                displayerList.Add(displayer);
             }
 
             for (int i = 0; i < shipNavigationControllerReferences.Length; i++)
             {
-                IShipNavigationController c = shipNavigationControllerReferences[i].GetComponent<IShipNavigationController>();
-                c.Setup(resolver);
+                IShipNavigationController controller = shipNavigationControllerReferences[i].GetComponent<IShipNavigationController>();
+                controller.Setup(resolver);
             }
         }
 
