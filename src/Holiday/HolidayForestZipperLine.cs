@@ -147,11 +147,11 @@ namespace DRATEREX.Town.Holiday
 			// The camera pans to the far end: the right end when starting from the left, the left
 			// end otherwise.
 			float cameraTargetX = isLeft ? waypoints[waypoints.Length - 1].x : waypoints[0].x;
-			this.slotTween = base.transform.DOPath(isLeft ? waypoints : reverseWaypoints, 5.0f).SetEase(Ease.InOutQuad).OnComplete(() =>
+			this.slotTween = transform.DOPath(isLeft ? waypoints : reverseWaypoints, 5.0f).SetEase(Ease.InOutQuad).OnComplete(() =>
 			{
 				OnSlotMoveComplete(itemDraggable);
 			});
-			this.cameraMovingTweener = cameraTarget.transform.DOMoveX(cameraTargetX, 5.0f).SetEase(Ease.InOutQuad);
+			this.cameraMovingTweener = cameraTarget.DOMoveX(cameraTargetX, 5.0f).SetEase(Ease.InOutQuad);
 			this.sequence = DOTween.Sequence().Append(slotTween);
 			this.sequence.Join(cameraMovingTweener);
 			// Flipped right away so the next ride runs back the other way.
@@ -159,7 +159,7 @@ namespace DRATEREX.Town.Holiday
 
 			// 받침대가 움직일 때 잠금
 			this.block.SetActive(true);
-			((Behaviour)itemDraggable.Drag).enabled = false;
+			itemDraggable.Drag.enabled = false;
 		}
 
 		protected override void OnActionInterrupted(ItemDraggable itemDraggable)
@@ -207,7 +207,7 @@ namespace DRATEREX.Town.Holiday
 		private void OnSlotMoveComplete(ItemDraggable itemDraggable)
 		{
 			block.SetActive(false);
-			((Behaviour)itemDraggable.Drag).enabled = true;
+			itemDraggable.Drag.enabled = true;
 			(itemDraggable as Animal).AnimalVisual.SetFace(AnimalFaceType.Normal, 0.0f);
 		}
 

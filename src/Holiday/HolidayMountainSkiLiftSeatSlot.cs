@@ -73,7 +73,7 @@ namespace DRATEREX.Town.Holiday
             // The camera targets the final point of the path about to run. isLeft still describes
             // this ride here and is flipped only at the end.
             var targetPosition = isLeft ? waypoints[waypoints.Length - 1] : waypoints[0];
-            slotTween = transform.DOPath(isLeft ? waypoints : reverseWaypoints, 4, PathType.Linear, PathMode.Full3D).SetEase(DG.Tweening.Ease.InOutQuad).OnComplete(() =>
+            slotTween = transform.DOPath(isLeft ? waypoints : reverseWaypoints, 4, PathType.Linear, PathMode.Full3D).SetEase(Ease.InOutQuad).OnComplete(() =>
             {
                 OnSlotMoveComplete(itemDraggable);
             });

@@ -71,7 +71,7 @@ namespace DRATEREX.Town.Holiday
 
         private ParticleSystem GetNewInstance()
         {
-            GameObject go = Instantiate(effectPrefab.gameObject);
+            GameObject go = Instantiate(effectPrefab);
             ParticleSystem ps = go.GetComponent<ParticleSystem>();
             ps.transform.parent = transform;
             return ps;

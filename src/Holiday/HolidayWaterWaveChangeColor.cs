@@ -13,13 +13,13 @@ namespace DRATEREX.Town.Holiday
 		[SerializeField]
 		private DayNightController dayNightsystem;
 		[SerializeField]
-		private SVGImporter.SVGRenderer[] waterWaveSVG;
+		private SVGRenderer[] waterWaveSVG;
 		[SerializeField]
 		private Color waterWaveNightColor;
 		[SerializeField]
-		private SVGImporter.SVGRenderer[] dayWaterWaveSVG;
+		private SVGRenderer[] dayWaterWaveSVG;
 		[SerializeField]
-		private SVGImporter.SVGRenderer[] nightWaterWaveSVG;
+		private SVGRenderer[] nightWaterWaveSVG;
 		[SerializeField]
 		private string daySound;
 		[SerializeField]
@@ -86,7 +86,7 @@ namespace DRATEREX.Town.Holiday
 			}
 		}
 		
-		private void SetWaterWaveSVGState( SVGImporter.SVGRenderer[] waterWaveSVG, bool active)
+		private void SetWaterWaveSVGState( SVGRenderer[] waterWaveSVG, bool active)
 		{
 			// Null arrays are skipped, so either the day set or the night set may be left
 			// unassigned.
