@@ -23,7 +23,7 @@ namespace DRATEREX.Town.Holiday
         public override void Initialize()
         {
             base.Initialize();
-            startPositionX = startPoint.transform.position.x;
+            startPositionX = startPoint.position.x;
             pathWidth = endPoint.position.x - startPoint.position.x;
             isOverwritePlayFunction = true;
         }
@@ -37,11 +37,10 @@ namespace DRATEREX.Town.Holiday
                 return;
             }
             itemDraggable.ToggleObject(ObjectState.InActive, true);
-            var itemGameObject = itemDraggable.gameObject;
             
             // t is the fraction of the path already covered along x. With start 0, end 20 and the
             // item at 5, t is 0.25, so a 4 s clip has 3 s left.
-            var t = (itemGameObject.transform.position.x - startPositionX) / pathWidth;
+            var t = (itemDraggable.transform.position.x - startPositionX) / pathWidth;
             var remainingDuration = animationClip.length * (1 - t);
             var invoke = InvokeHelper.Invoke(() =>
             {
