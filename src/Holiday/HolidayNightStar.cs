@@ -24,14 +24,14 @@ namespace DRATEREX.Town.Holiday
 		{
 			// Exactly one route stays active and the rest are disabled. With an empty array none
 			// is chosen and starLine stays null.
-			int randomNum = Random.Range( 0, this.startObject.Length );
+			int routeIndex = Random.Range( 0, this.startObject.Length );
 			GameObject startRoute = null;
 
 			for( int i = 0 ; i < this.startObject.Length ; i++ )
 			{
-				if( i == randomNum )
+				if( i == routeIndex )
 				{
-					startRoute = this.startObject[randomNum];
+					startRoute = this.startObject[routeIndex];
 					startRoute.SetActive( true );
 				}
 				else

@@ -40,7 +40,7 @@ namespace DRATEREX.Town.Holiday
 			if(Application.isPlaying)
 			{
 				// The first apply waits 0.5 seconds. Update handles every later change.
-				InvokeHelper.Invoke(ShouldChangeColor, 0.5f);
+				InvokeHelper.Invoke(ApplyTimeState, 0.5f);
 			}
 		}
 
@@ -51,7 +51,7 @@ namespace DRATEREX.Town.Holiday
 			if(currentTimeState != dayNightsystem.GetTimeState())
 			{
 				currentTimeState = dayNightsystem.GetTimeState();
-				ShouldChangeColor();
+				ApplyTimeState();
 			}
 		}
 
@@ -59,7 +59,7 @@ namespace DRATEREX.Town.Holiday
 		{
 		}
 		
-		private void ShouldChangeColor()
+		private void ApplyTimeState()
 		{ 
 			// Any state other than Night is treated as day.
 			if(currentTimeState == TimeState.Night) 
