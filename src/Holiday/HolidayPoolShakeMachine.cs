@@ -75,9 +75,9 @@ namespace DRATEREX.Town.Holiday
             drinkSlot.OnItemDetached += HandleOnItemDetached;
         }
 
-        private void OnButtonTouch(ShakeCategory button)
+        private void OnButtonTouch(ShakeCategory category)
         {
-            ChangeCategory(button);
+            ChangeCategory(category);
         }
 
         /// <summary>

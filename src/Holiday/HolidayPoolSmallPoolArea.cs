@@ -53,16 +53,16 @@ namespace DRATEREX.Town.Holiday
 
         private void AdjustSprayPosition()
         {
-            Animal a = null;
+            Animal animal = null;
             if (PossessedObjects.Count > 0)
             {
-                a = PossessedObjects[0] as Animal;
+                animal = PossessedObjects[0] as Animal;
             }
             
-            sparyTransform.position = a != null ? a.AnimalVisual.HatPosition : sprayOriginalPosition;
+            sparyTransform.position = animal != null ? animal.AnimalVisual.HatPosition : sprayOriginalPosition;
             // Base is the area's order + 2; with an animal it is base + 70, e.g. area order 10
             // gives 12 or 82.
-            sprayRender.sortingOrder = a != null ? (GetBaseSortingOrder() + 70) : GetBaseSortingOrder();
+            sprayRender.sortingOrder = animal != null ? (GetBaseSortingOrder() + 70) : GetBaseSortingOrder();
         }
 
         private int GetBaseSortingOrder()

@@ -92,8 +92,8 @@ namespace DRATEREX.Town.Holiday
         private void FlyBack()
         {
             //Calculate flying time with fixed speed
-            float DURATION = Vector3.Distance(transform.position, originalPosition) / 10;
-            transform.DOMove(originalPosition, DURATION);
+            float duration = Vector3.Distance(transform.position, originalPosition) / 10;
+            transform.DOMove(originalPosition, duration);
         }
     }
 }
