@@ -122,13 +122,13 @@ namespace DRATEREX.Town.Holiday
 
         public bool GetScenesLerp(float progress, out HolidayScenes from, out HolidayScenes to, out float lerp)
         {
-            // For example, with four destinations, 0.6 gives percent 2.4, so the leg runs from
+            // For example, with four destinations, 0.6 gives destinationPosition 2.4, so the leg runs from
             // index 2 to index 3 at lerp 0.4. After the last destination the leg wraps round to
             // index 0.
-            float percent = progress / ProgressPerDestination;
-            int fromIndex = Mathf.FloorToInt(percent);
+            float destinationPosition = progress / ProgressPerDestination;
+            int fromIndex = Mathf.FloorToInt(destinationPosition);
             int toIndex = fromIndex + 1 >= DestinationArray.Length ? 0 : fromIndex + 1;
-            lerp = percent - fromIndex;
+            lerp = destinationPosition - fromIndex;
             from = DestinationArray[fromIndex];
             to = DestinationArray[toIndex];
             return true;
@@ -136,10 +136,10 @@ namespace DRATEREX.Town.Holiday
 
         public float GetNearestDestinationProgress(float progress, bool calculateDelta = true)
         {
-            float value = progress / ProgressPerDestination;
-            int fromIndex = Mathf.FloorToInt(value);
+            float destinationPosition = progress / ProgressPerDestination;
+            int fromIndex = Mathf.FloorToInt(destinationPosition);
             int toIndex = fromIndex + 1 >= DestinationArray.Length ? 0 : fromIndex + 1;
-            float lerp = value - fromIndex;
+            float lerp = destinationPosition - fromIndex;
 
             // When moving forward, the snap goes to the next island only past 90% of the leg; when
             // moving backward, it goes there already past 10%. Either way, slight motion snaps
