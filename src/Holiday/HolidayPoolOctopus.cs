@@ -160,8 +160,8 @@ namespace DRATEREX.Town.Holiday
 
         private void ToggleSplash(bool on)
         {
-            SVGRenderer svgR = splashAniamtor.GetComponent<SVGRenderer>();
-            svgR.enabled = on;
+            SVGRenderer splashRenderer = splashAniamtor.GetComponent<SVGRenderer>();
+            splashRenderer.enabled = on;
 
             if (on)
             {

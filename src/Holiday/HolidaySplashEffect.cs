@@ -23,10 +23,10 @@ namespace DRATEREX.Town.Holiday
             if (TryGetParticle(out ps))
             {
                 ParticleSystemRenderer[] childParticleRenderers = ps.GetComponentsInChildren<ParticleSystemRenderer>();
-                foreach (ParticleSystemRenderer pR in childParticleRenderers)
+                foreach (ParticleSystemRenderer particleRenderer in childParticleRenderers)
                 {
-                    pR.sortingLayerID = layer;
-                    pR.sortingOrder = order;
+                    particleRenderer.sortingLayerID = layer;
+                    particleRenderer.sortingOrder = order;
                 }
 
                 // The instance stays under this parent after playing until it is reused.
@@ -71,8 +71,8 @@ namespace DRATEREX.Town.Holiday
 
         private ParticleSystem GetNewInstance()
         {
-            GameObject go = Instantiate(effectPrefab);
-            ParticleSystem ps = go.GetComponent<ParticleSystem>();
+            GameObject instance = Instantiate(effectPrefab);
+            ParticleSystem ps = instance.GetComponent<ParticleSystem>();
             ps.transform.parent = transform;
             return ps;
         }

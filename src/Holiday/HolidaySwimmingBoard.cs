@@ -62,9 +62,9 @@ namespace DRATEREX.Town.Holiday
 
         public override SaveData GetSaveData()
         {
-            PositionSaveData sd = new PositionSaveData(base.GetSaveData());
-            sd.Position = new PositionData(dragObject.transform);
-            return sd;
+            PositionSaveData saveData = new PositionSaveData(base.GetSaveData());
+            saveData.Position = new PositionData(dragObject.transform);
+            return saveData;
         }
 
         #endregion
