@@ -17,7 +17,7 @@ namespace DRATEREX.Town.Holiday
 		private SVGImporter.SVGRenderer flashStar;
 		private Color starLineColor;
 		private Color flashStarColor;
-		private float addTime;
+		private float timeSinceFlash;
 		private float intervalTime = 5f;
 
 		private void Awake()
@@ -74,10 +74,10 @@ namespace DRATEREX.Town.Holiday
 				this.starLineColor.a = Mathf.Sin(Time.time * 2f) * 0.4f + 0.8f;
 				this.starLine.color = this.starLineColor;
 			}
-            this.addTime += Time.deltaTime;
-            if (this.flashStar != null && this.addTime > this.intervalTime)
+            this.timeSinceFlash += Time.deltaTime;
+            if (this.flashStar != null && this.timeSinceFlash > this.intervalTime)
             {
-				this.addTime = 0f;
+				this.timeSinceFlash = 0f;
 				// Int overload, so the next flash comes after 5 to 19 seconds.
 				this.intervalTime = Random.Range(5, 20);
 
