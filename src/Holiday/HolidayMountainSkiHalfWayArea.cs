@@ -52,10 +52,10 @@ namespace DRATEREX.Town.Holiday
             // Starting the clip at t lets the item continue from where it was dropped instead of
             // from the top.
             var animation = itemDraggable.gameObject.AddComponent<Animation>();
-            animation.AddClip(animationClip, "moveAnimation");
-            animation["moveAnimation"].normalizedTime = t;
+            animation.AddClip(animationClip, MOVE_ANIMATION);
+            animation[MOVE_ANIMATION].normalizedTime = t;
 
-            animation.Play("moveAnimation");
+            animation.Play(MOVE_ANIMATION);
 
             cameraTweenerController.MoveCamera(cameraTargetPoint.position, remainingDuration, DG.Tweening.Ease.OutQuad);
             var soundID = LocalSceneManager.Instance.SoundPlayer.Play(soundName);

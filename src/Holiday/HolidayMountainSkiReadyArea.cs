@@ -13,7 +13,7 @@ namespace DRATEREX.Town.Holiday
     /// </summary>
     public class HolidayMountainSkiReadyArea : ActionAreaAttach
     {
-        private const string MOVE_ANIMATION = "moveAnimation";
+        protected const string MOVE_ANIMATION = "moveAnimation";
 
         [SerializeField]
         protected AnimationClip animationClip;
