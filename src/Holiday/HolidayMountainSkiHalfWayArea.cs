@@ -23,7 +23,7 @@ namespace DRATEREX.Town.Holiday
         public override void Initialize()
         {
             base.Initialize();
-            startPositionX = startPoint.transform.position.x;
+            startPositionX = startPoint.position.x;
             pathWidth = endPoint.position.x - startPoint.position.x;
             isOverwritePlayFunction = true;
         }
@@ -37,26 +37,25 @@ namespace DRATEREX.Town.Holiday
                 return;
             }
             itemDraggable.ToggleObject(ObjectState.InActive, true);
-            var itemGameObject = itemDraggable.gameObject;
             
             // t is the fraction of the path already covered along x. With start 0, end 20 and the
             // item at 5, t is 0.25, so a 4 s clip has 3 s left.
-            var t = (itemGameObject.transform.position.x - startPositionX) / pathWidth;
+            var t = (itemDraggable.transform.position.x - startPositionX) / pathWidth;
             var remainingDuration = animationClip.length * (1 - t);
             var invoke = InvokeHelper.Invoke(() =>
             {
                 OnItemMovedFinished(itemDraggable);
             }, remainingDuration);
             invokeList.Add(invoke);
-            stopUpdatTime = Time.time + remainingDuration;
+            stopUpdateTime = Time.time + remainingDuration;
 
             // Starting the clip at t lets the item continue from where it was dropped instead of
             // from the top.
             var animation = itemDraggable.gameObject.AddComponent<Animation>();
-            animation.AddClip(animationClip, "moveAnimation");
-            animation["moveAnimation"].normalizedTime = t;
+            animation.AddClip(animationClip, MOVE_ANIMATION);
+            animation[MOVE_ANIMATION].normalizedTime = t;
 
-            animation.Play("moveAnimation");
+            animation.Play(MOVE_ANIMATION);
 
             cameraTweenerController.MoveCamera(cameraTargetPoint.position, remainingDuration, DG.Tweening.Ease.OutQuad);
             var soundID = LocalSceneManager.Instance.SoundPlayer.Play(soundName);

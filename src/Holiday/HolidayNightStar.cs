@@ -16,22 +16,22 @@ namespace DRATEREX.Town.Holiday
 		private SVGImporter.SVGRenderer starLine;
 		private SVGImporter.SVGRenderer flashStar;
 		private Color starLineColor;
-		private Color flashStarClocor;
-		private float addTime;
+		private Color flashStarColor;
+		private float timeSinceFlash;
 		private float intervalTime = 5f;
 
 		private void Awake()
 		{
 			// Exactly one route stays active and the rest are disabled. With an empty array none
 			// is chosen and starLine stays null.
-			int randomNum = Random.Range( 0, this.startObject.Length );
+			int routeIndex = Random.Range( 0, this.startObject.Length );
 			GameObject startRoute = null;
 
 			for( int i = 0 ; i < this.startObject.Length ; i++ )
 			{
-				if( i == randomNum )
+				if( i == routeIndex )
 				{
-					startRoute = this.startObject[randomNum];
+					startRoute = this.startObject[routeIndex];
 					startRoute.SetActive( true );
 				}
 				else
@@ -55,7 +55,7 @@ namespace DRATEREX.Town.Holiday
 
 				if(this.flashStar != null)
 				{
-					this.flashStarClocor = this.flashStar.color;
+					this.flashStarColor = this.flashStar.color;
 				}
 			}
 		}
@@ -74,16 +74,16 @@ namespace DRATEREX.Town.Holiday
 				this.starLineColor.a = Mathf.Sin(Time.time * 2f) * 0.4f + 0.8f;
 				this.starLine.color = this.starLineColor;
 			}
-            this.addTime += Time.deltaTime;
-            if (this.flashStar != null && this.addTime > this.intervalTime)
+            this.timeSinceFlash += Time.deltaTime;
+            if (this.flashStar != null && this.timeSinceFlash > this.intervalTime)
             {
-				this.addTime = 0f;
+				this.timeSinceFlash = 0f;
 				// Int overload, so the next flash comes after 5 to 19 seconds.
 				this.intervalTime = Random.Range(5, 20);
 
                 // Flash alpha lands between 0.3 and 1.3 depending on the time.
-                this.flashStarClocor.a = Mathf.Sin(Time.time) * 0.5f + 0.8f;
-				this.flashStar.color = this.flashStarClocor;
+                this.flashStarColor.a = Mathf.Sin(Time.time) * 0.5f + 0.8f;
+				this.flashStar.color = this.flashStarColor;
                 this.flashStar.transform.DOKill();
                 // DOKill first so flashes don't stack. Two Yoyo loops grow to 1.5 and return, 1
                 // second in total.

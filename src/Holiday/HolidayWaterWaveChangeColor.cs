@@ -13,13 +13,13 @@ namespace DRATEREX.Town.Holiday
 		[SerializeField]
 		private DayNightController dayNightsystem;
 		[SerializeField]
-		private SVGImporter.SVGRenderer[] waterWaveSVG;
+		private SVGRenderer[] waterWaveSVG;
 		[SerializeField]
 		private Color waterWaveNightColor;
 		[SerializeField]
-		private SVGImporter.SVGRenderer[] dayWaterWaveSVG;
+		private SVGRenderer[] dayWaterWaveSVG;
 		[SerializeField]
-		private SVGImporter.SVGRenderer[] nightWaterWaveSVG;
+		private SVGRenderer[] nightWaterWaveSVG;
 		[SerializeField]
 		private string daySound;
 		[SerializeField]
@@ -40,7 +40,7 @@ namespace DRATEREX.Town.Holiday
 			if(Application.isPlaying)
 			{
 				// The first apply waits 0.5 seconds. Update handles every later change.
-				InvokeHelper.Invoke(ShouldChangeColor, 0.5f);
+				InvokeHelper.Invoke(ApplyTimeState, 0.5f);
 			}
 		}
 
@@ -51,7 +51,7 @@ namespace DRATEREX.Town.Holiday
 			if(currentTimeState != dayNightsystem.GetTimeState())
 			{
 				currentTimeState = dayNightsystem.GetTimeState();
-				ShouldChangeColor();
+				ApplyTimeState();
 			}
 		}
 
@@ -59,7 +59,7 @@ namespace DRATEREX.Town.Holiday
 		{
 		}
 		
-		private void ShouldChangeColor()
+		private void ApplyTimeState()
 		{ 
 			// Any state other than Night is treated as day.
 			if(currentTimeState == TimeState.Night) 
@@ -86,7 +86,7 @@ namespace DRATEREX.Town.Holiday
 			}
 		}
 		
-		private void SetWaterWaveSVGState( SVGImporter.SVGRenderer[] waterWaveSVG, bool active)
+		private void SetWaterWaveSVGState( SVGRenderer[] waterWaveSVG, bool active)
 		{
 			// Null arrays are skipped, so either the day set or the night set may be left
 			// unassigned.
