@@ -28,7 +28,7 @@ namespace DRATEREX.Town.Tests
 
         private static Vector3 IslandTap(int i) { return V(2 * i - 2, -4); }
         private HolidayShipDestinationResolver R { get { return nav.Get<HolidayShipDestinationResolver>("resolver"); } }
-        private float P { get { return R.CurrnetProgress; } }
+        private float P { get { return R.CurrentProgress; } }
         private INavationLockUser Holder { get { return R.ControllerLock.CurrentUser; } }
         private static string Active { get { return Loader.GetActiveScene().name; } }
 

@@ -20,7 +20,7 @@ namespace DRATEREX.Town.Holiday
 
         void IShipNavigationDisplayer.SetDestination(HolidayScenes from, HolidayScenes to, float lerp)
         {
-            rotateTransform.localEulerAngles = new Vector3(0, 0, -resolver.CurrnetProgress * 180f);
+            rotateTransform.localEulerAngles = new Vector3(0, 0, -resolver.CurrentProgress * 180f);
         }
     }
 }

@@ -28,7 +28,7 @@ namespace DRATEREX.Town.Holiday
 
         public HolidayScenes[] DestinationArray { get; private set; }
         public float ProgressPerDestination { get; private set; }
-        public float CurrnetProgress { get { return currentProgress; } }
+        public float CurrentProgress { get { return currentProgress; } }
         public float DeltaProgress { get; private set; }
         public HolidayShipNavigationLock ControllerLock { get; private set; }
         /// <summary>

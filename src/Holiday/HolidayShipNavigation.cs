@@ -80,7 +80,7 @@ namespace DRATEREX.Town.Holiday
         {
             var data = new ShipNavigationSaveData(base.GetSaveData());
             // -1 marks progress taken before the resolver exists. On load it is clamped to 0.
-            data.Progress = resolver == null ? -1 : resolver.CurrnetProgress;
+            data.Progress = resolver == null ? -1 : resolver.CurrentProgress;
             return data;
         }
 

@@ -43,7 +43,7 @@ namespace DRATEREX.Town.Holiday
 
         void IShipNavigationDisplayer.SetDestination(HolidayScenes from, HolidayScenes to, float lerp)
         {
-            UpdateFlagPosition(resolver.CurrnetProgress);
+            UpdateFlagPosition(resolver.CurrentProgress);
         }
 
         private void UpdateFlagPosition(float progress)

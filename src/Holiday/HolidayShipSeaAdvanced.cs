@@ -72,7 +72,7 @@ namespace DRATEREX.Town.Holiday
         {
             // progressOffset shifts where on the curve the flag sits. The result is wrapped into
             // 0..1, for example 0.9 + 0.3 becomes 0.2.
-            UpdateFlagPosition(GetCircleClampedProgress(resolver.CurrnetProgress + progressOffset));
+            UpdateFlagPosition(GetCircleClampedProgress(resolver.CurrentProgress + progressOffset));
             UpdateChildren();
         }
 

@@ -86,7 +86,7 @@ namespace DRATEREX.Town.Holiday
 
         private void ResetToNearestDestination()
         {
-            resolver.SetProgress(this, resolver.GetNearestDestinationProgress(resolver.CurrnetProgress), false);
+            resolver.SetProgress(this, resolver.GetNearestDestinationProgress(resolver.CurrentProgress), false);
         }
 
         private void OnTap(TapInfo info)

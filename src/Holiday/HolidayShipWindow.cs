@@ -132,7 +132,7 @@ namespace DRATEREX.Town.Holiday
             offsetStatistics.Clear();
             currentOffset = 0f;
 
-            float progress = resolver.CurrnetProgress;
+            float progress = resolver.CurrentProgress;
             resolver.SetProgress(this, resolver.GetNearestDestinationProgress(progress), false);
 
             resolver.ControllerLock.Unlock(this);
