@@ -1,5 +1,4 @@
 using UnityEngine;
-using System;
 using DRATEREX.Town.Core;
 
 namespace DRATEREX.Town.Holiday
